@@ -1,0 +1,6 @@
+using strange.extensions.signal.impl;
+
+/** Hero caught by watcher or monster angry */
+public class Caught: Signal
+{
+}

@@ -1,0 +1,7 @@
+using strange.extensions.signal.impl;
+/**
+ * The hero stopped wearing the costume
+ * */
+public class CostumeRemoved: Signal<Costume>
+{
+}

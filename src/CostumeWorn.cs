@@ -1,0 +1,7 @@
+using strange.extensions.signal.impl;
+/**
+ * The hero is currently wearing the costume
+ * */
+public class CostumeWorn: Signal<Costume>
+{
+}

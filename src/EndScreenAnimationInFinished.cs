@@ -1,0 +1,8 @@
+using strange.extensions.signal.impl;
+
+/**
+ * Open submodal animation ended 
+ * */
+public class EndScreenAnimationInFinished: Signal
+{
+}

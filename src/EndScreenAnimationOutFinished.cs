@@ -1,0 +1,9 @@
+using strange.extensions.signal.impl;
+
+/**
+ * close submodal animation ended
+ * */
+public class EndScreenAnimationOutFinished: Signal
+{
+    
+}

@@ -1,0 +1,8 @@
+using strange.extensions.signal.impl;
+
+/**
+ * Briefing Has Finished
+ * */
+public class GameplayStarted: Signal
+{
+}

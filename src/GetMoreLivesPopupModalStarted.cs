@@ -1,0 +1,8 @@
+using strange.extensions.signal.impl;
+
+/**
+ * fired when GetMoreLives open 
+ * */
+public class GetMoreLivesPopupModalStarted: Signal
+{
+}

@@ -1,0 +1,8 @@
+using strange.extensions.signal.impl;
+
+/**
+ * Signals that score should be increased
+ * */
+public class IncreaseBonusScore: Signal<int>
+{
+}

@@ -1,0 +1,7 @@
+using strange.extensions.signal.impl;
+/**
+ * Patron got back to papa
+ * */
+public class PatronBlockingEnded: Signal<Patron>
+{
+}

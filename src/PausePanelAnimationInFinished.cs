@@ -1,0 +1,8 @@
+using strange.extensions.signal.impl;
+/**
+ * pause submodal open animation finished
+ * */
+public class PausePanelAnimationInFinished: Signal
+{
+    
+}

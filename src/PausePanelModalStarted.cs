@@ -1,0 +1,7 @@
+using strange.extensions.signal.impl;
+/**
+ *  pause submodal open
+ * */
+public class PausePanelModalStarted: Signal
+{
+}

@@ -1,0 +1,8 @@
+using strange.extensions.signal.impl;
+
+/**
+ * powerup resumed
+ * */
+public class PowerUpStarted: Signal<Powerup>
+{
+}

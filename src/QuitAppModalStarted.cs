@@ -1,0 +1,9 @@
+using strange.extensions.signal.impl;
+
+/// <summary>
+/// Parameterless signal sent when the quit app modal has started.
+/// </summary>
+public class QuitAppModalStarted: Signal
+{
+    
+}

@@ -1,0 +1,8 @@
+using strange.extensions.signal.impl;
+
+/**
+ * Open modal settings animation
+ * */
+public class SettingsPopupAnimationInFinished: Signal
+{
+}

@@ -1,0 +1,8 @@
+using strange.extensions.signal.impl;
+
+/**
+ * start end screen popup
+ * */
+public class ShowEndScreen : Signal<Game.LevelEndCause>
+{
+}
