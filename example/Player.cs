@@ -83,9 +83,13 @@ public static class Player
     private static void Show()
     {
         Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
-        foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject))
+        foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.hideFlags == HideFlags.None).Select(t => t.gameObject))
         {
             Console.WriteLine("object: " + root.name);
+        }
+        foreach (TabTale.AppModalView popup in TabTale.ModalityManager.OpenModals)
+        {
+            Console.WriteLine("popup: " + popup.Handle.Path);
         }
         foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
         {

@@ -79,7 +79,7 @@ public partial class Game
     void OnReturnToMap(GoToMap.ReasonForLeavingLevel reason)
     {
         bool goToOutro = false;
-        if (reason == GoToMap.ReasonForLeavingLevel.SUCCESS)
+        if (reason == GoToMap.ReasonForLeavingLevel.NEXT_LEVEL)
         {
             UpdateMatchScoreAndProgerss();
 			ReportWinToAnalytics();

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 
 //Game controller
-public partial class Game : GameView
+public partial class Game : TabTale.GameView
 {
     #region GAME_MODES
     [Inject]

@@ -372,7 +372,7 @@ public class MessagesListView : GameView {
 
 	public void CheckSendButton(ModalPopupMessage.MessagesTabs enableTab)
 	{
-		if (enableTab == ModalPopupMessage.MessagesTabs.Messages)
+		if (enableTab == ModalPopupMessage.MessagesTabs.MESSAGE)
 		{
 			CheckToDisableSendButton();
 		}

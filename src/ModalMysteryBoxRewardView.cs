@@ -129,7 +129,7 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
     public PlaySoundInAnimation playSoundInAnimation { get; set; }
 
     [Inject]
-    public Publishing.IRewardedAds iRewaredAds { get; set; }
+    public TabTale.Publishing.IRewardedAds iRewaredAds { get; set; }
 
     [Inject]
     public ModalMysteryBoxPrizeListOutFinished modalMysteryBoxPrizeListOutFinished { get; set; }

@@ -260,8 +260,8 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 
     private void PrepareEndScreenForSlide(Game.LevelEndCause levelEndCause)
     {
-        // Every cause other than WON counts as a loss.
-        isWin = levelEndCause == Game.LevelEndCause.WON ? true : false;
+        // Every cause other than WIN counts as a loss.
+        isWin = levelEndCause == Game.LevelEndCause.WIN ? true : false;
         Sprite mainImage = null;
 
         var mapConfigData = mapConfigModel.GetMapConfigById("Default");
@@ -641,7 +641,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
         mapConfigData = mapConfigModel.GetMapConfigById("Default");
         levelIndex = mapConfigData.levelNames.IndexOf(Game.game.level.id);
         PrepareEndScreenForSlide(levelEndCause);
-        animator.SetBool("isWin", levelEndCause == Game.LevelEndCause.WON ? true : false);
+        animator.SetBool("isWin", levelEndCause == Game.LevelEndCause.WIN ? true : false);
         animator.SetTrigger("AnimationIn");        
         generalServices.SetFbRewardsOnNotconnectedPart(notConnectedPart.rewardSoftCurrencyNumberText,
                                                        notConnectedPart.rewardHardCurrencyNumberText,

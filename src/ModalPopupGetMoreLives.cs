@@ -143,7 +143,7 @@ public class ModalPopupGetMoreLives : BaseModalView,IBackButtonListener {
         // refill cost is taken from the coins just bought; the shop notification is shown for
         // every result code, failures included.
         storeManager.BuyItem("StackOfCoins").Done(result => {
-            if (result.resultCode == BuyItemResultCode.SUCCEEDED)
+            if (result.resultCode == BuyItemResultCode.Success)
             {
                 energySystemService.ChargeEnergy(energySystemService.MaxEnergy, false);
                 currencyStateModel.DecreaseCurrency(Currency.SOFT, energyRefillCostSoftCurrency);

@@ -126,7 +126,7 @@ public class ModalPopupOutOfLives : BaseModalView,IBackButtonListener {
         // refills lives and takes the refill cost, and the notification shows for every result
         // code.
         storeManager.BuyItem("StackOfCoins").Done(result => {
-            if (result.resultCode == BuyItemResultCode.SUCCEEDED)
+            if (result.resultCode == BuyItemResultCode.Success)
             {
                 energySystemService.ChargeEnergy(energySystemService.MaxEnergy, false);
                 currencyStateModel.DecreaseCurrency(Currency.SOFT, generalParameters.GetInt("EnergyRefillCostSoftCurrency", 0));

@@ -134,7 +134,7 @@ public class ModalPopupReadMessage : GameView
 					{
 						if (isBetweenRanks(myRank, rewards, i))
 						{
-							if (rewards[i].prize.type == GameElementType.SoftCurrency)
+							if (rewards[i].prize.type == GameElementType.Currency)
 							{
 								rewardSoft = rewards[i].prize.value;
 							}

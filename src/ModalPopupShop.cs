@@ -557,7 +557,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
                 current.priceIconHolder.gameObject.SetActive((data.costs.Count > 0));
 
                 foreach (GameElementData ged in data.costs) {
-                    if (ged.type == GameElementType.CURRENCY) {
+                    if (ged.type == GameElementType.Currency) {
                         Currency itemCurrency = (Currency)Enum.Parse(typeof(Currency), ged.key);
                         if (itemCurrency == Currency.SOFT) {
                             current.priceIconHolder.sprite = itemServices.mapImagesHolder.softCurrencyImage;
@@ -601,7 +601,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
                     //get GameElementData full info from rewarConfigModel
                     foreach (GameElementData ged in rd.rewards) {
 
-                        if (ged.type == GameElementType.CURRENCY) {
+                        if (ged.type == GameElementType.Currency) {
                             Currency rewardableCurrency = (Currency)Enum.Parse(typeof(Currency), ged.key);
                             if (rewardableCurrency == Currency.SOFT) {
                                 current.priceIconHolder.sprite = itemServices.mapImagesHolder.softCurrencyImage;
@@ -1825,7 +1825,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 
     void OnRewardedAdResultSignal(bool watch, GameElementData reward)
     {
-        if (watch && reward.type == GameElementType.CURRENCY) {
+        if (watch && reward.type == GameElementType.Currency) {
             gameElementsData.Clear();
             gameElementsData.Add(reward);
             collectGameElementsSignal.Dispatch(gameElementsData);

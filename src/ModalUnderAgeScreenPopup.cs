@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using LevelLoader;
+using static LevelLoader;
 
 public class ModalUnderAgeScreenPopup : MonoBehaviour
 {

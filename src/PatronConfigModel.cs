@@ -1,0 +1,6 @@
+// The patron table (src/Resources/Config/PatronConfigData.json).
+using TabTale;
+
+public class PatronConfigModel : ConfigModel<PatronConfigData>
+{
+}

@@ -1,0 +1,6 @@
+// The power-up table (src/Resources/Config/PowerupConfigData.json).
+using TabTale;
+
+public class PowerupConfigModel : ConfigModel<PowerupConfigData>
+{
+}
