@@ -1,0 +1,46 @@
+// Drives the engine stand-in the way the host example does: boot with a fresh data folder, frames,
+// handler calls.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Play
+{
+    public static void Boot()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "lasagna-tests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("LASAGNA_DATA_PATH", folder);
+        EngineLoop.Boot();
+        EngineLoop.RunFrames(1);
+    }
+
+    public static void Wait(float seconds)
+    {
+        EngineLoop.RunSeconds(seconds);
+    }
+
+    public static void Call(string type, string method, params string[] args)
+    {
+        EngineLoop.CallHandler(type, method, args);
+        EngineLoop.RunFrames(1);
+    }
+
+    public static void Drag(string type, float dx, float dy)
+    {
+        EventSystem.SimulateDrag(EngineLoop.FindActive<Component>(type), new Vector2(dx, dy), 10);
+    }
+
+    public static T Find<T>() where T : Component
+    {
+        return EngineLoop.FindActive<T>(typeof(T).Name);
+    }
+
+    public static string Scene
+    {
+        get { return Application.loadedLevelName; }
+    }
+}
