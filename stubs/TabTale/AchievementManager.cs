@@ -23,14 +23,7 @@ namespace TabTale
 
         private State Current
         {
-            get
-            {
-                if (state == null)
-                {
-                    state = StateFile.Load<State>(FileName);
-                }
-                return state;
-            }
+            get { return state ?? (state = StateFile.Load<State>(FileName)); }
         }
 
         public void IncreaseProgress(string achievementId, int steps)

@@ -18,14 +18,7 @@ namespace TabTale
 
         private State Current
         {
-            get
-            {
-                if (state == null)
-                {
-                    state = StateFile.Load<State>(FileName);
-                }
-                return state;
-            }
+            get { return state ?? (state = StateFile.Load<State>(FileName)); }
         }
 
         /// <summary>The balance as a currency element (key = the currency's name).</summary>

@@ -25,14 +25,7 @@ namespace TabTale
 
         private State Current
         {
-            get
-            {
-                if (state == null)
-                {
-                    state = StateFile.Load<State>(FileName);
-                }
-                return state;
-            }
+            get { return state ?? (state = StateFile.Load<State>(FileName)); }
         }
 
         /// <summary>The owned item, or null when the player has none.</summary>

@@ -45,14 +45,7 @@ namespace TabTale
 
         private MatchStateData Current
         {
-            get
-            {
-                if (match == null)
-                {
-                    match = StateFile.Load<MatchStateData>(FileName);
-                }
-                return match;
-            }
+            get { return match ?? (match = StateFile.Load<MatchStateData>(FileName)); }
         }
 
         public void StartMatchInLevel(string levelId)

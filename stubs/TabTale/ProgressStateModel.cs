@@ -21,14 +21,7 @@ namespace TabTale
 
         private State Current
         {
-            get
-            {
-                if (state == null)
-                {
-                    state = StateFile.Load<State>(FileName);
-                }
-                return state;
-            }
+            get { return state ?? (state = StateFile.Load<State>(FileName)); }
         }
 
         /// <summary>One progress value; 0 when the player has none yet.</summary>

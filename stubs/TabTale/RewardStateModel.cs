@@ -27,14 +27,7 @@ namespace TabTale
 
         private State Current
         {
-            get
-            {
-                if (state == null)
-                {
-                    state = StateFile.Load<State>(FileName);
-                }
-                return state;
-            }
+            get { return state ?? (state = StateFile.Load<State>(FileName)); }
         }
 
         /// <summary>Records one collection of a reward's prize, now.</summary>
