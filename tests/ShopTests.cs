@@ -99,4 +99,79 @@ public class ShopTests
         Assert.False(restored);
         Assert.Empty(Popups());
     }
+
+    static GameObject MapSales(string startKey, string endKey, int level)
+    {
+        GeneralParameterConfigModel parameters = Get<GeneralParameterConfigModel>();
+        parameters.GetConfig(startKey).value = System.DateTime.UtcNow.AddDays(-1).ToString("s");
+        parameters.GetConfig(endKey).value = System.DateTime.UtcNow.AddSeconds(3).ToString("s");
+        GameObject sales = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Map/Sales"));
+        // What the map does once it knows the current level.
+        sales.GetComponent<PromotingPurchasingManager>().ManagePromotionButtons(level);
+        sales.GetComponentInChildren<ChristmasCostumesPopUpManager>().ManageChristmasButton(level);
+        EngineLoop.RunFrames(2);
+        return sales;
+    }
+
+    static void Expire()
+    {
+        // The periods run on the machine's clock.
+        System.Threading.Thread.Sleep(3100);
+        Play.Wait(1.5f);
+    }
+
+    [Fact]
+    public void SaleOpensFromItsLevelShowsItsButtonsCountdownMeetsUnpaidBillingAndExpires()
+    {
+        Play.Boot();
+        GameObject sales = MapSales("PromotingPurchaseStartTime", "PromotingPurchaseEndTime", 5);
+        PromotingPurchasingManager manager = sales.GetComponent<PromotingPurchasingManager>();
+        Assert.True(manager.starterPackButton.activeSelf);
+        Assert.True(manager.costumesButton.activeSelf);
+        Assert.False(manager.superDiscountButton.activeSelf);
+        Assert.Matches("^0:00:0[0-3]$", manager.starterPackButton.GetComponentInChildren<PromotionPopupTimerView>().timerCounter.text);
+
+        Get<ShowPromotingPurchesPanel>().Dispatch(4);
+        Assert.Empty(Popups());
+        Get<ShowPromotingPurchesPanel>().Dispatch(5);
+        ModalPopupPromotingPurches popup = Play.Find<ModalPopupPromotingPurches>();
+        Assert.True(popup.supersizedPanel.activeSelf);
+        Assert.Equal("$2.99", popup.supersizedPriceText.text);
+        Play.Call("ModalPopupPromotingPurches", "OnClickBuySupersizedPack");
+        Notice("InAppPurchaseFailed");
+        Assert.Equal(new[] { "PromotingPurchasingPanel" }, Popups());
+
+        Expire();
+        Assert.False(manager.starterPackButton.activeSelf);
+        Assert.Equal("Expired!", popup.GetComponentInChildren<PromotionPopupTimerView>().timerCounter.text);
+        Play.Call("ModalPopupPromotingPurches", "OnClickClose");
+        Play.Wait(0.5f);
+        Assert.Empty(Popups());
+    }
+
+    [Fact]
+    public void CampaignButtonAndPopupShowWhileItRunsThroughItsManagerUntilItEnds()
+    {
+        Play.Boot();
+        GameObject sales = MapSales("CampaignStartDataTime", "CampaignEndDataTime", 5);
+        ChristmasCostumesPopUpManager campaign = sales.GetComponentInChildren<ChristmasCostumesPopUpManager>();
+        Assert.True(campaign.christmasButton.activeSelf);
+        Assert.Matches("^0:00:0[0-3]$", campaign.christmasButton.GetComponentInChildren<CampaignPopupTimerView>().timerCounter.text);
+
+        // What the map dispatches while the campaign runs.
+        Get<ShowChristmasCostumesPopUp>().Dispatch();
+        EngineLoop.RunFrames(1);
+        ModalPopupChristmasCostumes popup = Play.Find<ModalPopupChristmasCostumes>();
+        Assert.False(popup.anim.GetCurrentAnimatorStateInfo(0).IsName("Hidden"));
+        Assert.Equal(GameLocalization.Get("christmasNewCostumes"), popup.newCostumes.text);
+        Play.Call("ModalPopupChristmasCostumes", "OnClickHandlerClose");
+        Play.Wait(0.5f);
+        Assert.Empty(Popups());
+
+        Play.Call("ChristmasCostumesPopUpManager", "OnClickHandlerOpenChristmasPopUp");
+        Assert.Equal(new[] { "ChristmasPopUpPanel" }, Popups());
+        Expire();
+        Assert.False(campaign.christmasButton.activeSelf);
+        Assert.Equal("Expired!", Play.Find<ModalPopupChristmasCostumes>().GetComponentInChildren<CampaignPopupTimerView>().timerCounter.text);
+    }
 }
