@@ -23,6 +23,16 @@ public class ShopTests
 
     static ModalPopupShop OpenShop(int coins)
     {
+        Holders(coins);
+        // What the map's shop button does.
+        Open("Shop");
+        Get<ShopModalStarted>().Dispatch(ModalPopupShop.ShopTabs.NONE, "");
+        EngineLoop.RunFrames(2);
+        return Play.Find<ModalPopupShop>();
+    }
+
+    static void Holders(int coins)
+    {
         // The map scene's image holders, which the shop's entries take their pictures from.
         ItemServices items = Get<ItemServices>();
         items.mapImagesHolder = new GameObject("MapImagesHolder").AddComponent<MapImagesHolder>();
@@ -32,11 +42,6 @@ public class ShopTests
         CurrencyStateModel currency = Get<CurrencyStateModel>();
         currency.DecreaseCurrency(Currency.SOFT, currency.GetCurrencyAmount(Currency.SOFT));
         currency.IncreaseCurrency(Currency.SOFT, coins);
-        // What the map's shop button does.
-        Open("Shop");
-        Get<ShopModalStarted>().Dispatch(ModalPopupShop.ShopTabs.NONE, "");
-        EngineLoop.RunFrames(2);
-        return Play.Find<ModalPopupShop>();
     }
 
     static string Notice(string result)
@@ -173,5 +178,38 @@ public class ShopTests
         Expire();
         Assert.False(campaign.christmasButton.activeSelf);
         Assert.Equal("Expired!", Play.Find<ModalPopupChristmasCostumes>().GetComponentInChildren<CampaignPopupTimerView>().timerCounter.text);
+    }
+
+    [Fact]
+    public void CostumeBoughtWithCoinsIsWornAndItsOutfitAppliesInTheNextLevel()
+    {
+        Play.Boot();
+        Holders(1000);
+        InventoryStateModel inventory = Get<InventoryStateModel>();
+        // What the map's character button does.
+        Open("CharacterSelectionPopup");
+        Get<CharacterSelectionModalStarted>().Dispatch();
+        EngineLoop.RunFrames(2);
+        ModalPopupCharacterSelection popup = Play.Find<ModalPopupCharacterSelection>();
+        Assert.Equal(new[] { "CostumeClassic", "CostumeChef", "CostumeWizard" }, popup.charactersContent.GetChildren().Select(c => c.name));
+        Assert.True(inventory.ItemInUse("CostumeClassic"));
+        Assert.False(popup.buyPartStandardBuy.activeSelf);
+        popup.charactersContent.Find("CostumeWizard").GetComponent<ItemCharacter>().OnClickHandlerCharacterSelect();
+        Assert.True(popup.buyPartStandardBuy.activeSelf);
+        Assert.Equal("50", popup.priceStandard.text);
+        popup.charactersContent.Find("CostumeChef").GetComponent<ItemCharacter>().OnClickHandlerCharacterSelect();
+        Assert.Equal(1000.ToString("N0"), popup.priceStandard.text);
+
+        Play.Call("ModalPopupCharacterSelection", "OnclickHandlerBuy");
+        Notice("Success");
+        Assert.Equal(0, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.True(inventory.ItemInUse("CostumeChef"));
+        Assert.False(inventory.ItemInUse("CostumeClassic"));
+        // How the next level reads the worn outfit.
+        OutfitService outfits = Get<OutfitService>();
+        Assert.Equal("ChefOutfit", outfits.GetActiveOutfit().id);
+        Assert.Equal(10, outfits.GetModedGameTime());
+        Play.Call("ModalPopupCharacterSelection", "OnClickHandlerClose");
+        Assert.Empty(Popups());
     }
 }
