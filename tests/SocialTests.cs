@@ -1,0 +1,87 @@
+using System.IO;
+using System.Linq;
+using TabTale;
+using UnityEngine;
+using Xunit;
+
+public class SocialTests
+{
+    private static T Get<T>()
+    {
+        return strange.extensions.context.impl.Context.firstContext.injectionBinder.GetInstance<T>();
+    }
+
+    /// <summary>Boots to the start screen with the age gate answered; social.json (if given) stands in for the network.</summary>
+    private static void Boot(int socialAllowed = 1, string social = null)
+    {
+        Play.Boot();
+        if (social != null)
+        {
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "social.json"), social);
+        }
+        PlayerPrefs.SetInt("isAgePromptAnswered", 1);
+        PlayerPrefs.SetInt("isSocialNetworkAllowed", socialAllowed);
+        Play.Wait(2f);
+    }
+
+    /// <summary>A small view, created where the map would hold it.</summary>
+    private static GameObject Place(string path)
+    {
+        GameObject view = Object.Instantiate(Resources.Load<GameObject>(path));
+        EngineLoop.RunFrames(1);
+        return view;
+    }
+
+    private static string TopPopup
+    {
+        get { return ModalityManager.OpenModals.Count == 0 ? null : ModalityManager.OpenModals.Last().Handle.Path; }
+    }
+
+    private static void FinishLevel(int index)
+    {
+        LevelStateModel levels = Get<LevelStateModel>();
+        LevelStateData level = levels.GetLevel(Get<MapConfigModel>().GetMapConfigById("Default").levelNames[index]);
+        level.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), 1));
+        levels.SetLevel(level);
+    }
+
+    [Fact]
+    public void LogInShowsTheMarkAfterThePermissionPopupAndPromptOpenAtTheirLevelsAndRewardsOnce()
+    {
+        Boot();
+        GeneralParameterConfigModel config = Get<GeneralParameterConfigModel>();
+        FinishLevel(config.GetInt("ShowFaceBookRequestForPermissionAfterLevel", 0));
+        Place("Prefabs/Social/FaceBoookPermissionManager");
+        Assert.Equal("Prefabs/Facebook/ModalFacebookPermissionPopup", TopPopup);
+        Play.Call("ModalFacebookPermissionPopup", "OnNOBtnClicked");
+        Play.Wait(0.5f);
+        Assert.Null(TopPopup);
+        Assert.Equal(1, PlayerPrefs.GetInt("popUpDisplayed"));
+
+        Place("Prefabs/Social/PromptManager");
+        Get<ItemServices>().mapImagesHolder = new GameObject("MapImagesHolder").AddComponent<MapImagesHolder>();
+        int spawnPoint = config.GetInt("FBPanelSpawnPoint_1", 0);
+        Get<ShowPromptPanel>().Dispatch(spawnPoint + 1);
+        Assert.Null(TopPopup);
+        Get<ShowPromptPanel>().Dispatch(spawnPoint);
+        Assert.Equal("Prefabs/Popup/Map/PromptPopup", TopPopup);
+        Assert.Equal("x100", Play.Find<ModalPopupPrompt>().rewardSoftCurrencyNumberText.text);
+
+        FacebookButtonLogin button = Place("Prefabs/Social/FacebookButtonLogin").GetComponent<FacebookButtonLogin>();
+        Assert.False(button.FBCheckIcon.activeSelf);
+        CurrencyStateModel currency = Get<CurrencyStateModel>();
+        int coins = currency.GetCurrencyAmount(Currency.SOFT);
+        Play.Call("ModalPopupPrompt", "OnFacebookButtonClick");
+        Play.Wait(0.5f);
+        Assert.Null(TopPopup);
+        Assert.True(Get<MapStateModel>().FBShowedAtLevel(spawnPoint));
+        Assert.True(button.FBCheckIcon.activeSelf);
+        Assert.True(Get<GeneralServices>().FacebookIsLoggedInAndVerified());
+        Assert.Equal(coins + 100, currency.GetCurrencyAmount(Currency.SOFT));
+        Assert.True(Get<InventoryStateModel>().HasItem("FbConnect"));
+
+        Play.Call("FacebookButtonLogin", "Login");
+        Get<GeneralServices>().GiveTheFbRewardsToPlayer();
+        Assert.Equal(coins + 100, currency.GetCurrencyAmount(Currency.SOFT));
+    }
+}
