@@ -84,4 +84,40 @@ public class SocialTests
         Get<GeneralServices>().GiveTheFbRewardsToPlayer();
         Assert.Equal(coins + 100, currency.GetCurrencyAmount(Currency.SOFT));
     }
+
+    private const string Friends = "{ \"friends\": [ { \"id\": \"ann\", \"name\": \"Ann\", \"maxLevel\": 2, \"scores\": { \"0\": 900 } },"
+        + " { \"id\": \"bob\", \"name\": \"Bob\", \"maxLevel\": 0, \"scores\": { \"0\": 300, \"1\": 50 } }, { \"id\": \"cy\", \"name\": \"Cy\" } ] }";
+
+    [Fact]
+    public void AskForLivesListsFriendsInPairsWithAnInviteSlotAndAsksTheChosenOnes()
+    {
+        Boot(1, Friends);
+        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/AskForLivesPopup"), true, true);
+        Get<AskForLivesPopupModalStarted>().Dispatch();
+        AskForLivesView view = Play.Find<AskForLivesView>();
+        Assert.True(view.notConnectedPanel.activeSelf);
+        Play.Call("FacebookButtonLogin", "Login");
+
+        Assert.True(view.connectedPanel.activeSelf);
+        Transform list = view.parent.transform;
+        Assert.Equal(2, list.childCount);
+        TwoFriendsElementControl second = list.GetChild(1).GetComponent<TwoFriendsElementControl>();
+        TwoFriendsElementControl first = list.GetChild(0).GetComponent<TwoFriendsElementControl>();
+        Assert.Equal("Ann Bob", first.friend1.name.text + " " + first.friend2.name.text);
+        Assert.Equal("Cy", second.friend1.name.text);
+        Assert.False(second.friend2.gameObject.activeSelf);
+        Transform invite = second.transform.GetChild(second.transform.childCount - 1);
+        Assert.Equal(GameLocalization.Get("commonInviteToFriendsButtonLabel"), invite.GetChild(1).GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(view.selectAllToggle.isOn);
+
+        second.friend1.toggle.isOn = false;
+        second.friend1.OnClickHandlerSelectClicked();
+        Assert.False(view.selectAllToggle.isOn);
+        Play.Call("AskForLivesView", "OnClickHandlerSend");
+        Play.Wait(0.1f);
+        Assert.Null(TopPopup);
+        string[] asked = Get<RequestStateModel>().GetAllSharedState().Where(r => r.type == RequestType.askFor && r.status == RequestStatus.Sent).Select(r => r.receiver).ToArray();
+        Assert.Equal(new[] { "ann", "bob" }, asked);
+        Assert.Contains("\"askFor\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "requests.json")));
+    }
 }
