@@ -120,4 +120,30 @@ public class SocialTests
         Assert.Equal(new[] { "ann", "bob" }, asked);
         Assert.Contains("\"askFor\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "requests.json")));
     }
+
+    [Fact]
+    public void LevelLeaderboardListsFriendsWhoReachedTheLevelWithThePlayerAndGiftsALifeFromARow()
+    {
+        Boot(1, Friends);
+        LevelStateModel levels = Get<LevelStateModel>();
+        LevelStateData first = levels.GetLevel("1");
+        first.score = 500;
+        levels.SetLevel(first);
+        LevelFriendsLeaderboardView view = Place("Prefabs/Social/LevelFriendsLeaderboard").GetComponent<LevelFriendsLeaderboardView>();
+        view.CheckLoginAndShowleaderboard(0);
+        Assert.True(view.notConnectedPanel.activeSelf);
+        Play.Call("FacebookButtonLogin", "Login");
+
+        FBFriendListElement[] rows = view.parent.GetComponentsInChildren<FBFriendListElement>();
+        Assert.Equal(new[] { "1 Ann 900", "2 Me 500", "3 Bob 300" }, rows.Select(r => r.rank.text + " " + r.name.text + " " + r.score.text).ToArray());
+        Assert.False(rows[1].rewardButton.gameObject.activeSelf);
+        rows[2].OnClickHandlerRewardButton();
+        Assert.False(rows[2].rewardButton.gameObject.activeSelf);
+        RequestStateData gift = Get<RequestStateModel>().GetAllSharedState().Single(r => r.status == RequestStatus.Sent);
+        Assert.Equal("bob gift", gift.receiver + " " + gift.type);
+
+        view.CheckLoginAndShowleaderboard(1);
+        EngineLoop.RunFrames(1);
+        Assert.Equal(new[] { "Me" }, view.parent.GetComponentsInChildren<FBFriendListElement>().Select(r => r.name.text).ToArray());
+    }
 }
