@@ -59,7 +59,9 @@ public class SocialTests
         Assert.Equal(1, PlayerPrefs.GetInt("popUpDisplayed"));
 
         Place("Prefabs/Social/PromptManager");
-        Get<ItemServices>().mapImagesHolder = new GameObject("MapImagesHolder").AddComponent<MapImagesHolder>();
+        MapImagesHolder holder = new GameObject("MapImagesHolder").AddComponent<MapImagesHolder>();
+        holder.shopImages = new System.Collections.Generic.List<UnityEngine.UI.Image>();
+        Get<ItemServices>().mapImagesHolder = holder;
         int spawnPoint = config.GetInt("FBPanelSpawnPoint_1", 0);
         Get<ShowPromptPanel>().Dispatch(spawnPoint + 1);
         Assert.Null(TopPopup);
