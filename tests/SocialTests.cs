@@ -148,4 +148,43 @@ public class SocialTests
         EngineLoop.RunFrames(1);
         Assert.Equal(new[] { "Me" }, view.parent.GetComponentsInChildren<FBFriendListElement>().Select(r => r.name.text).ToArray());
     }
+
+    [Fact]
+    public void InboxCountsListsByTabAcceptsALifeAndPaysAReadPrize()
+    {
+        Boot(1, Friends.Replace("] }", "], \"requests\": [ { \"id\": \"r1\", \"sender\": \"ann\", \"type\": \"askFor\" },"
+            + " { \"id\": \"r2\", \"sender\": \"bob\", \"type\": \"gift\" }, { \"id\": \"r3\", \"sender\": \"cy\", \"receiver\": \"dan\" } ] }"));
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "events.json"), "[ { \"id\": \"springCup\", \"score\": 120 } ]");
+        ReceivedRequestExtendedView counter = Place("Prefabs/Social/MessagesCounter").GetComponent<ReceivedRequestExtendedView>();
+        Assert.Equal("2", counter.counterText.text);
+
+        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/MessagePopup"));
+        Get<MessagesPopupModalStarted>().Dispatch();
+        Play.Wait(0.5f);
+        ModalPopupMessage inbox = Play.Find<ModalPopupMessage>();
+        MessageAndPrizeItem[] messages = inbox.contentMessage.GetComponentsInChildren<MessageAndPrizeItem>();
+        Assert.Equal(new[] { "Ann asks you for a life.", "Bob sent you a life." }, messages.Select(m => m.messageText.text).ToArray());
+        Assert.False(inbox.contentPrizes.gameObject.activeSelf);
+
+        EnergySystemService energy = Get<EnergySystemService>();
+        energy.ConsumeEnergy(1);
+        int lives = energy.EnergyAmount;
+        messages[1].OnClickHandlerAcceptEnergy();
+        Assert.Equal(lives + 1, energy.EnergyAmount);
+        Assert.Equal("1", counter.counterText.text);
+
+        Play.Call("ModalPopupMessage", "OnClickHandlerPrizes");
+        MessageAndPrizeItem prize = inbox.contentPrizes.GetComponentsInChildren<MessageAndPrizeItem>().Single();
+        Assert.Equal("The \"Spring Cup\" has ended!", prize.messageText.text);
+        int coins = Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT);
+        prize.OnClickHandlerOpenMessage();
+        Assert.Equal("Prefabs/Popup/Map/ReadMessagePopup", TopPopup);
+        ModalPopupReadMessage read = Play.Find<ModalPopupReadMessage>();
+        Assert.Equal("x1000", read.rewardCoinText.text);
+        Assert.Equal(coins + 1000, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.Empty(Get<EventSystemService>().GetEndedEvents());
+        Play.Call("ModalPopupReadMessage", "OnClickHandlerClose");
+        Play.Wait(0.5f);
+        Assert.Equal("Prefabs/Popup/Map/MessagePopup", TopPopup);
+    }
 }
