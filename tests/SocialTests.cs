@@ -187,4 +187,21 @@ public class SocialTests
         Play.Wait(0.5f);
         Assert.Equal("Prefabs/Popup/Map/MessagePopup", TopPopup);
     }
+
+    [Fact(Skip = "Needs the map's popups (Prefabs/Popup/Map/GetMoreLivesPopup, PreLevelPopup) of issue 7")]
+    public void UnderThirteenTheAskFriendsButtonAndTheFriendsLeaderboardStayOff()
+    {
+        Boot(0, Friends);
+        Get<EnergySystemService>().ConsumeEnergy(1);
+        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/GetMoreLivesPopup"));
+        Get<GetMoreLivesPopupModalStarted>().Dispatch();
+        Assert.False(Play.Find<ModalPopupGetMoreLives>().fbButton.gameObject.activeSelf);
+        Play.Call("ModalPopupGetMoreLives", "OnClickHandlerAskForLives");
+        Assert.Equal("Prefabs/Popup/Map/GetMoreLivesPopup", TopPopup);
+
+        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/PreLevelPopup"));
+        Get<PreLevelPopupModalStarted>().Dispatch(0);
+        Play.Wait(0.5f);
+        Assert.False(Play.Find<ModalPopupPreLevel>().bottomPart.gameObject.activeSelf);
+    }
 }
