@@ -124,6 +124,19 @@ public class SocialTests
     }
 
     [Fact]
+    public void AskForLivesWithAnEvenCountAddsTheInviteAsARowOfItsOwn()
+    {
+        Boot(1, "{ \"friends\": [ { \"id\": \"ann\", \"name\": \"Ann\" }, { \"id\": \"bob\", \"name\": \"Bob\" } ] }");
+        Get<ISocialNetworkService>().Login();
+        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/AskForLivesPopup"), true, true);
+        Get<AskForLivesPopupModalStarted>().Dispatch();
+        Transform list = Play.Find<AskForLivesView>().parent.transform;
+        Assert.Equal(2, list.childCount);
+        Assert.True(list.GetChild(0).GetComponent<TwoFriendsElementControl>().friend2.gameObject.activeSelf);
+        Assert.StartsWith("FBInviteElement", list.GetChild(1).name);
+    }
+
+    [Fact]
     public void LevelLeaderboardListsFriendsWhoReachedTheLevelWithThePlayerAndGiftsALifeFromARow()
     {
         Boot(1, Friends);
@@ -172,6 +185,12 @@ public class SocialTests
         messages[1].OnClickHandlerAcceptEnergy();
         Assert.Equal(lives + 1, energy.EnergyAmount);
         Assert.Equal("1", counter.counterText.text);
+
+        messages[0].OnClickHandlerSendEnergy();
+        Assert.Equal("0", counter.counterText.text);
+        Assert.Equal("ann gift", Get<RequestStateModel>().GetAllSharedState().Where(r => r.status == RequestStatus.Sent).Select(r => r.receiver + " " + r.type).Single());
+        EngineLoop.RunFrames(1);
+        Assert.Empty(inbox.contentMessage.GetComponentsInChildren<MessageAndPrizeItem>());
 
         Play.Call("ModalPopupMessage", "OnClickHandlerPrizes");
         MessageAndPrizeItem prize = inbox.contentPrizes.GetComponentsInChildren<MessageAndPrizeItem>().Single();
