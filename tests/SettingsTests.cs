@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using strange.extensions.context.impl;
+using TabTale;
+using UnityEngine;
+using Xunit;
+
+public class SettingsTests
+{
+    private static T Get<T>()
+    {
+        return Context.firstContext.injectionBinder.GetInstance<T>();
+    }
+
+    /// <summary>What the log (standard output) receives while the action runs.</summary>
+    private static string Log(Action action)
+    {
+        TextWriter output = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(output);
+        }
+        return log.ToString();
+    }
+
+    [Fact]
+    public void AnalyticsEventsReachTheStandInWithTheirParameters()
+    {
+        Play.Boot();
+        DeltaDNAEventsService events = Get<DeltaDNAEventsService>();
+        string log = Log(() =>
+        {
+            events.MissionStartedEvent(false, "meals", 1, 2, 3, "1", "Level 1", 0);
+            events.TransactionEvent("Hat", 1, "Hat", "outfit", 300, "SOFT", "SOFT", "Hat", "PURCHASE");
+            events.RewardCollectedEvent("daily", new[] { new TransactionItemData(2, "Magnet", "powerup") }, null, true);
+            events.SalesPopUpImpression("s", "e", "sale", "map");
+        });
+        Assert.Contains("Analytics event missionStarted: appVersion=", log);
+        Assert.Contains("missionID=1, missionName=Level 1, levelObjective=meals, levelObjectiveStarOne=1, levelObjectiveStarThree=3", log);
+        Assert.Contains("productsSpent={virtualCurrencies=[{virtualCurrency={virtualCurrencyAmount=300, virtualCurrencyName=COIN", log);
+        Assert.Contains("reward={rewardName=daily, rewardProducts={items=[{item={itemAmount=2, itemName=Magnet, itemType=powerup}}]}}, rvDoubleReward=True", log);
+        Assert.Contains("Analytics event salesPopUpImpression: campaignStart=s, campaignEnd=e, campaignName=sale, origin=map", log);
+    }
+}
