@@ -10,9 +10,15 @@ public class LasagnaContext : SdkContext
     {
     }
 
-    public override void Launch()
+    /// <summary>The ad board listens before the ad stand-ins, which answer a request at once.</summary>
+    protected override void mapBindings()
     {
         injectionBinder.GetInstance<SignalBoard>();
+        base.mapBindings();
+    }
+
+    public override void Launch()
+    {
         injectionBinder.GetInstance<SaveGameChecker>();
         Application.LoadLevel("TapToPlay");
     }

@@ -47,4 +47,27 @@ public class SettingsTests
         Assert.Contains("reward={rewardName=daily, rewardProducts={items=[{item={itemAmount=2, itemName=Magnet, itemType=powerup}}]}}, rvDoubleReward=True", log);
         Assert.Contains("Analytics event salesPopUpImpression: campaignStart=s, campaignEnd=e, campaignName=sale, origin=map", log);
     }
+
+    [Theory]
+    [InlineData("2", SignalBoard.AdState.NONE)]
+    [InlineData("3", SignalBoard.AdState.INTERSTITIAL_CLOSED)]
+    public void GoingToTheMapAsksForAnInterstitialFromTheConfiguredLevelAndVideosMuteSoundWhileShown(string wonLevel, SignalBoard.AdState state)
+    {
+        Play.Boot();
+        LevelStateData level = Get<LevelStateModel>().GetLevel(wonLevel);
+        level.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), 1));
+        Get<LevelStateModel>().SetLevel(level);
+        SignalBoard board = Get<SignalBoard>();
+        string log = Log(() => LevelLoader.LoadMap());
+        Assert.Equal(state, board.adState);
+        Assert.Equal(state != SignalBoard.AdState.NONE, log.Contains("Interstitial (stand-in): shown and closed"));
+
+        SoundManager sound = Get<SoundManager>();
+        bool mutedWhileShown = false;
+        Get<RewardedAdClosedSignal>().AddOnce(watched => mutedWhileShown = sound.IsLayerMuted(SoundLayer.Music) && sound.IsLayerMuted(SoundLayer.Main));
+        Get<RequestRewardedAdsSignal>().Dispatch(new GameElementData(GameElementType.Currency, "SOFT", 10));
+        Assert.True(mutedWhileShown);
+        Assert.False(sound.IsLayerMuted(SoundLayer.Music));
+        Assert.Equal(SignalBoard.AdState.VIDEO_CLOSED, board.adState);
+    }
 }
