@@ -70,4 +70,36 @@ public class SettingsTests
         Assert.False(sound.IsLayerMuted(SoundLayer.Music));
         Assert.Equal(SignalBoard.AdState.VIDEO_CLOSED, board.adState);
     }
+
+    private static string NoticeText()
+    {
+        GameObject notice = GameObject.Find("UpdatingGameProgress(Clone)");
+        return notice == null ? null : notice.transform.Find("TextPlate/Text").GetComponent<UnityEngine.UI.Text>().text;
+    }
+
+    [Fact]
+    public void ModelSyncShowsTheNoticeOnTheMapAndThenReloadsTheMap()
+    {
+        Play.Boot();
+        Get<ModelSyncStartSignal>().Dispatch();
+        Assert.Null(NoticeText());
+        LevelLoader.LoadCustomScene("Map");
+        Play.Wait(2f);
+        Assert.Equal("Map", Play.Scene);
+
+        Get<ModelSyncStartSignal>().Dispatch();
+        Get<ModelSyncStartSignal>().Dispatch();
+        Play.Wait(0.5f);
+        Assert.Equal("Updating game progress...", NoticeText());
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<Canvas>(), c => c.name == "UpdatingGameProgress(Clone)");
+        Get<ModelSyncCompletedSignal>().Dispatch();
+        for (int frame = 0; frame < 30 && Play.Scene == "Map"; frame++)
+        {
+            EngineLoop.RunFrames(1);
+        }
+        Assert.Equal("Load", Play.Scene);
+        Assert.Null(NoticeText());
+        Play.Wait(2f);
+        Assert.Equal("Map", Play.Scene);
+    }
 }
