@@ -102,4 +102,19 @@ public class SettingsTests
         Play.Wait(2f);
         Assert.Equal("Map", Play.Scene);
     }
+
+    [Fact]
+    public void ConfigUploadSendsEveryRowOfEveryTableToTheServerStandIn()
+    {
+        Play.Boot();
+        new GameObject("Upload").AddComponent<GarfieldUploadConfig>();
+        EngineLoop.RunFrames(1);
+        foreach (string table in Directory.GetFiles(Path.Combine(Views.Folder, "Config"), "*.json"))
+        {
+            string folder = Path.Combine(Application.persistentDataPath, "server", "config", Path.GetFileNameWithoutExtension(table));
+            int rows = System.Text.Json.JsonDocument.Parse(File.ReadAllText(table)).RootElement.GetArrayLength();
+            Assert.Equal(rows, Directory.GetFiles(folder, "*.json").Length);
+        }
+        Assert.Contains("\"value\":\"5\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "server/config/GeneralParameterConfigData/MaxEnergy.json")));
+    }
 }

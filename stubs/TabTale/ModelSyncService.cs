@@ -1,7 +1,9 @@
 // Stand-in for the publisher SDK's game server sync: there is no game server here, so the state models
-// stay in the data folder and no sync ever starts (or times out); an uploaded table row and a data sync
-// request go to the log.
+// stay in the data folder and no sync ever starts (or times out); a data sync request goes to the log, and an
+// uploaded table row to the log and to server/config/<DataClass>/<id>.json in the data folder.
 using System.Collections;
+using System.IO;
+using System.Text.Json;
 using UnityEngine;
 
 namespace TabTale
@@ -30,6 +32,8 @@ namespace TabTale
 
     public class ModelSyncService
     {
+        private static readonly JsonSerializerOptions RowOptions = new JsonSerializerOptions { IncludeFields = true, IgnoreReadOnlyProperties = true };
+
         /// <summary>True when the last sync gave up waiting for the server; no sync runs here.</summary>
         public bool IsTimeOut()
         {
@@ -39,6 +43,9 @@ namespace TabTale
         public IEnumerator UploadConfig(IConfigData config)
         {
             Debug.Log("Game server stand-in: config row " + config.GetType().Name + " " + config.GetId() + " uploaded");
+            string folder = Path.Combine(Application.persistentDataPath, "server", "config", config.GetType().Name);
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, config.GetId() + ".json"), JsonSerializer.Serialize(config, config.GetType(), RowOptions));
             yield break;
         }
     }
