@@ -1,5 +1,7 @@
 using System;
+using Object = UnityEngine.Object;
 using System.IO;
+using System.Linq;
 using strange.extensions.context.impl;
 using TabTale;
 using UnityEngine;
@@ -91,7 +93,7 @@ public class SettingsTests
         Get<ModelSyncStartSignal>().Dispatch();
         Play.Wait(0.5f);
         Assert.Equal("Updating game progress...", NoticeText());
-        Assert.Single(UnityEngine.Object.FindObjectsOfType<Canvas>(), c => c.name == "UpdatingGameProgress(Clone)");
+        Assert.Single(Object.FindObjectsOfType<Canvas>(), c => c.name == "UpdatingGameProgress(Clone)");
         Get<ModelSyncCompletedSignal>().Dispatch();
         for (int frame = 0; frame < 30 && Play.Scene == "Map"; frame++)
         {
@@ -116,5 +118,34 @@ public class SettingsTests
             Assert.Equal(rows, Directory.GetFiles(folder, "*.json").Length);
         }
         Assert.Contains("\"value\":\"5\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "server/config/GeneralParameterConfigData/MaxEnergy.json")));
+    }
+
+    [Fact]
+    public void TemplateControllersStartWinAndLoseMatchesAndChangeScenes()
+    {
+        Play.Boot();
+        GameObject controllers = new GameObject("Controllers");
+        controllers.AddComponent<UIStartMatch>();
+        controllers.AddComponent<GameController>();
+        UIChangeScene change = controllers.AddComponent<UIChangeScene>();
+        Object.DontDestroyOnLoad(controllers);
+        EngineLoop.RunFrames(1);
+
+        Play.Call("UIStartMatch", "StartMatch", "2");
+        Play.Call("GameController", "Win");
+        MatchStateData match = StateFile.Load<MatchStateData>("MatchState.json");
+        Assert.Equal(MatchStatus.Won, match.status);
+        Assert.Equal(1, match.currencyEarned.Single(c => c.key == "Tests").value);
+        Assert.Equal(MatchStatus.Won, Get<LevelStateModel>().GetLevel("2").status);
+        Play.Call("UIStartMatch", "StartMatch", "3");
+        Play.Call("GameController", "Lose");
+        Assert.Empty(StateFile.Load<MatchStateData>("MatchState.json").currencyEarned);
+        Assert.Equal(MatchStatus.Lost, Get<LevelStateModel>().GetLevel("3").status);
+
+        Play.Call("UIChangeScene", "LoadLevel", "Map");
+        Assert.Equal("Map", Play.Scene);
+        change.LoadLevel(4);
+        EngineLoop.RunFrames(1);
+        Assert.Equal("Game", Play.Scene);
     }
 }
