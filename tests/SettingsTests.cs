@@ -148,4 +148,63 @@ public class SettingsTests
         EngineLoop.RunFrames(1);
         Assert.Equal("Game", Play.Scene);
     }
+
+    private static GameObject Box(string layer, float x, float y)
+    {
+        GameObject box = new GameObject(layer);
+        box.layer = LayerMask.NameToLayer(layer);
+        box.transform.position = new Vector3(x, y, 0);
+        box.AddComponent<BoxCollider2D>().size = Vector2.one;
+        return box;
+    }
+
+    [Fact]
+    public void LayoutDesignerPlacesRotatesMovesAndPicksAsTheEditorDrivesIt()
+    {
+        Play.Boot();
+        LayoutDesignerRoot layout = new GameObject("Layout").AddComponent<LayoutDesignerRoot>();
+        LevelDesignerRoot level = layout.gameObject.AddComponent<LevelDesignerRoot>();
+        GameObject table = Box("Obstacles", 2, 5);
+        GameObject seat = Box("TouchAreas", -2, 5);
+        EngineLoop.RunFrames(1);
+
+        GameObject brush = Box("Obstacles", 0, 0);
+        layout.SetBrush(brush, "Table", "Blue", null, LayoutDesignerRoot.BrushMode.OBSTACLE);
+        Assert.False(brush.GetComponent<Collider2D>().enabled);
+        layout.SetBrushPositionFromPosition(new Vector3(1.37f, 20f, 3f));
+        Assert.Equal(new Vector3(1.25f, 10.25f, 0f), brush.transform.position);
+        layout.RotateBrushClockwise();
+        layout.RotateBrushClockwise();
+        layout.RotateBrushAntiClockwise();
+        Assert.Equal(5f, brush.transform.localEulerAngles.z, 3);
+        Assert.Equal(new Vector3(1.25f, 10.25f, 51.25f), layout.GetPlacementPosition());
+        layout.ClearBrush();
+        EngineLoop.RunFrames(1);
+        Assert.True(brush == null);
+        Assert.Equal("", layout.itemName);
+
+        layout.SetBrush(Box("TouchAreas", 0, 0), "Seat", "", null, LayoutDesignerRoot.BrushMode.TOUCH_AREA);
+        layout.SetBrushPositionFromPosition(new Vector3(2.1f, 4.6f, 0f));
+        Assert.Equal(new Vector3(2f, 4.25f, 0f), layout.brushPos);
+        layout.ClearBrush();
+
+        layout.mousePos = new Vector3(2, 5, 0);
+        Assert.Same(table, layout.PickObjectUnderMouse());
+        layout.SetMoveMode(table);
+        Assert.Null(layout.PickObjectUnderMouse());
+        layout.SetBrushPositionFromPosition(new Vector3(-4f, 3f, 0f));
+        layout.SetNormalMode();
+        Assert.Same(table, layout.PickObjectUnderMouse());
+        Assert.Equal(new Vector3(-4f, 3f, 0f), table.transform.position);
+
+        level.SetMousePositionFromPosition(new Vector3(-4, 3, 0));
+        Assert.Null(level.PickObjectUnderMouse());
+        level.SetMousePositionFromPosition(new Vector3(-2, 5, 0));
+        Assert.Same(seat, level.PickObjectUnderMouse());
+
+        LevelCreator creator = new GameObject("Creator").AddComponent<LevelCreator>();
+        creator.obstacles.Add(seat);
+        EngineLoop.RunFrames(1);
+        Assert.Equal(4, Object.FindObjectsOfType<BoxCollider2D>().Count(c => c.name.StartsWith("TouchAreas")));
+    }
 }
