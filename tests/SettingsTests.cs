@@ -207,4 +207,50 @@ public class SettingsTests
         EngineLoop.RunFrames(1);
         Assert.Equal(4, Object.FindObjectsOfType<BoxCollider2D>().Count(c => c.name.StartsWith("TouchAreas")));
     }
+
+    private static bool IsOpen(string path)
+    {
+        return ModalityManager.OpenModals.Any(view => view.Handle.Path == path);
+    }
+
+    [Fact]
+    public void SettingsKeepMusicSignInAndOpenTheirPopupsThenClose()
+    {
+        Play.Boot();
+        PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
+        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/SettingsPopup", IModalMaskType.Masked));
+        Get<SettingsPopupModalStarted>().Dispatch();
+        Play.Wait(1f);
+        ModalPopupSettings settings = Play.Find<ModalPopupSettings>();
+        Assert.Equal("Music", settings.musicTitleText.text);
+        Play.Call("ModalPopupSettings", "OnMusicToggleButton");
+        Assert.Same(settings.musicOff, settings.musicButtonIcon.sprite);
+
+        bool restore = false;
+        Get<RestorePurchaseClicked>().AddOnce(() => restore = true);
+        string log = Log(() =>
+        {
+            foreach (string handler in new[] { "OnClickHandlerFb", "OnClickHandlerGooglePlay", "OnClickHandlerLeaderboard", "OnClickHandlerAchievement",
+                "OnClickReplayButton", "OnClickHandlerDailyReward", "OnClickHandlerRestorePurchase", "onPolicyButtonClick", "OnCreditsButtonCliced" })
+            {
+                Play.Call("ModalPopupSettings", handler);
+            }
+        });
+        Assert.True(IsOpen("Prefabs/Popup/Map/PromptPopup") && IsOpen("Prefabs/Popup/Map/DailyRewardPopUp") && IsOpen("Prefabs/Popup/Map/CreditsPanel"));
+        Assert.True(settings.GooglePlayCheck.activeSelf && settings.googlePlayPanel.activeSelf && restore);
+        foreach (string line in new[] { "Social sync: connected PlayServices", "leaderboard shown", "achievements shown", "PlayFullScreenMovie: IntroVideo/", "OpenURL http://www.publisher.example/privacy_policy.html" })
+        {
+            Assert.Contains(line, log);
+        }
+        Assert.DoesNotContain("Exception", log);
+        Get<InventoryStateModel>().IncreaseQuantity("FbConnect", 1);
+        Play.Call("ModalPopupSettings", "OnClickHandlerFb");
+        Assert.True(settings.fbCheckmark.activeSelf);
+
+        Play.Call("ModalPopupSettings", "OnClickHandlerClose");
+        Play.Wait(1f);
+        Assert.False(IsOpen("Prefabs/Popup/Map/SettingsPopup"));
+        EngineLoop.Boot();
+        Assert.True(Get<SoundManager>().IsLayerMuted(SoundLayer.Music));
+    }
 }
