@@ -253,4 +253,30 @@ public class SettingsTests
         EngineLoop.Boot();
         Assert.True(Get<SoundManager>().IsLayerMuted(SoundLayer.Music));
     }
+
+    [Theory]
+    [InlineData("OnClickHandlerClose", "Close")]
+    [InlineData("OnLaterClicked", "Later")]
+    [InlineData("OnRateUsClicked", "Rate")]
+    public void RateUsOpensAtTheConfiguredLevelsAndNeverAgainOnceAskedSo(string handler, string result)
+    {
+        Play.Boot();
+        new GameObject("RateUs").AddComponent<RateUsManager>();
+        Get<ShowRateUsPanel>().Dispatch(5);
+        Assert.False(IsOpen("Prefabs/Popup/Map/RateUsPopUp"));
+        Get<ShowRateUsPanel>().Dispatch(6);
+        Play.Wait(1f);
+        Play.Find<ModalPopupRateUs>().NeverShowToggle.isOn = true;
+        string log = Log(() => Play.Call("ModalPopupRateUs", handler));
+        Assert.Contains("Rate us: " + result + ", never ask again", log);
+        Assert.Equal(result == "Rate", log.Contains("OpenURL market://"));
+        Play.Wait(1f);
+        Assert.False(IsOpen("Prefabs/Popup/Map/RateUsPopUp"));
+
+        EngineLoop.Boot();
+        Assert.True(Get<MapStateModel>().RateUsShowedAtLevel(6));
+        new GameObject("RateUs").AddComponent<RateUsManager>();
+        Get<ShowRateUsPanel>().Dispatch(15);
+        Assert.False(IsOpen("Prefabs/Popup/Map/RateUsPopUp"));
+    }
 }
