@@ -279,4 +279,27 @@ public class SettingsTests
         Get<ShowRateUsPanel>().Dispatch(15);
         Assert.False(IsOpen("Prefabs/Popup/Map/RateUsPopUp"));
     }
+
+    [Fact]
+    public void CreditsOpenFromSettingsScrollByThemselvesAndByDragThenClose()
+    {
+        Play.Boot();
+        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/SettingsPopup", IModalMaskType.Masked));
+        Play.Call("ModalPopupSettings", "OnCreditsButtonCliced");
+        Transform text = Play.Find<ModalCreditsPanelControl>().ScrollableText;
+        Play.Wait(0.5f);
+        Assert.Equal(-2000f, text.localPosition.y);
+        Play.Wait(1.5f);
+        float scrolled = text.localPosition.y;
+        Assert.InRange(scrolled, -1900f, -1600f);
+        Play.Drag("ModalCreditsPanelControl", 0, 300);
+        Assert.InRange(text.localPosition.y, scrolled + 300f, scrolled + 320f);
+        Play.Wait(5f);
+        Assert.Equal(-800f, text.localPosition.y);
+
+        Play.Call("ModalCreditsPanel", "OnCloseClickButton");
+        Play.Wait(1f);
+        Assert.False(IsOpen("Prefabs/Popup/Map/CreditsPanel"));
+        Assert.True(IsOpen("Prefabs/Popup/Map/SettingsPopup"));
+    }
 }
