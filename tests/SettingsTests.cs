@@ -302,4 +302,23 @@ public class SettingsTests
         Assert.False(IsOpen("Prefabs/Popup/Map/CreditsPanel"));
         Assert.True(IsOpen("Prefabs/Popup/Map/SettingsPopup"));
     }
+
+    [Fact]
+    public void StoryIntroPlaysItsFramesInOrderAndSkipClosesIt()
+    {
+        Play.Boot();
+        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Game/StoryIntro", IModalMaskType.Masked));
+        EngineLoop.RunFrames(1);
+        ModalStoryIntro intro = Play.Find<ModalStoryIntro>();
+        Play.Call("ModalStoryIntro", "BLAblaOPET");
+        Assert.Equal("StoryFrame1", intro.frameHolder[0].sprite.name);
+        Play.Wait(3.5f);
+        Assert.Equal("StoryFrame2", intro.frameHolder[1].sprite.name);
+        Play.Wait(3.25f);
+        Assert.Equal("StoryFrame3", intro.frameHolder[0].sprite.name);
+        Play.Call("ModalStoryIntro", "OnSkipButtonClick");
+        Assert.True(IsOpen("Prefabs/Popup/Game/StoryIntro"));
+        Play.Wait(1.1f);
+        Assert.False(IsOpen("Prefabs/Popup/Game/StoryIntro"));
+    }
 }
