@@ -321,4 +321,26 @@ public class SettingsTests
         Play.Wait(1.1f);
         Assert.False(IsOpen("Prefabs/Popup/Game/StoryIntro"));
     }
+
+    [Fact]
+    public void TutorialPointerPulsarGrowsPulsesOnUnscaledTimeAndShrinksAway()
+    {
+        Play.Boot();
+        Pulsar pulsar = new GameObject("TutorialHand").AddComponent<Pulsar>();
+        EngineLoop.RunFrames(1);
+        Time.timeScale = 0f;
+        pulsar.StartPulse(true);
+        Play.Wait(0.1f);
+        Assert.Equal(Vector3.one, pulsar.transform.localScale);
+        for (int frame = 0; frame < 60; frame++)
+        {
+            EngineLoop.RunFrames(1);
+            Assert.InRange(pulsar.transform.localScale.x, 0.9f, 1.2f);
+        }
+        Assert.NotEqual(1f, pulsar.transform.localScale.x);
+        pulsar.StopPulse();
+        Play.Wait(0.2f);
+        Assert.False(pulsar.active || pulsar.gameObject.activeSelf);
+        Time.timeScale = 1f;
+    }
 }
