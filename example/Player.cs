@@ -57,7 +57,7 @@ public static class Player
                 EngineLoop.RunFrames(1);
                 break;
             case "press":
-                Input.Press(new Vector2(Number(words[1]), Number(words[2])));
+                Input.Press(new Vector2(Number(words[1]), Number(words[2])), words.Length > 3 && words[3] == "right" ? 1 : 0);
                 EngineLoop.RunFrames(1);
                 break;
             case "release":

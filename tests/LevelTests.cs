@@ -54,4 +54,32 @@ public class LevelTests
         Assert.Equal("00:59", Text("TimerText"));
         Assert.Equal("0", Text("ScoreText"));
     }
+
+    [Fact]
+    public void PressingASeatWalksThereReleasingGoesHomeABlockerRefusesAndAForcePressHolds()
+    {
+        Game game = Start("1");
+        Play.Wait(3f);
+        Seat seat = game.allSeats[0];
+        Input.Press(new Vector2(-3, 0));
+        Play.Wait(1f);
+        Assert.True(game.hero.isFeeding());
+        Assert.Equal(seat.patron, game.hero.data.patron);
+        Play.Wait(4f);
+        Assert.True(seat.patron.isBlocking());
+        Assert.True(game.hero.isStanding());
+
+        Input.Release();
+        Play.Wait(1.5f);
+        Assert.True(game.hero.isSafe());
+        Input.Press(new Vector2(-3, 0));
+        Play.Wait(1f);
+        Assert.True(game.hero.isStanding());
+        Assert.Equal(2, game.mealsEaten);
+
+        Input.Press(new Vector2(7, -7), 1);
+        Play.Wait(1f);
+        Assert.Equal(seat.patron, game.hero.data.patron);
+        Assert.False(game.hero.isWalking());
+    }
 }

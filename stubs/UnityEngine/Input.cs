@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Input (one pointer that is both mouse button 0 and touch 0, and keys), set by the host:
+// Stand-in for the Unity engine's Input (one pointer that is both mouse button 0 and touch 0, or the right mouse button alone, and keys), set by the host:
 // Down, Up, Began and Ended are seen for exactly one frame.
 using System;
 using System.Collections.Generic;
@@ -12,6 +12,7 @@ namespace UnityEngine
         private static bool up;
         private static Vector2 pointer;
         private static bool touching;
+        private static bool right;
         private static Touch touch;
         private static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
@@ -24,7 +25,8 @@ namespace UnityEngine
 
         public static bool touchSupported
         {
-            get { return true; }
+            // A right-button press comes from a mouse, so the device reads the mouse then.
+            get { return !right; }
         }
 
         public static int touchCount
@@ -48,7 +50,7 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button)
         {
-            return button == 0 && held;
+            return button == (right ? 1 : 0) && held;
         }
 
         public static bool GetMouseButtonDown(int button)
@@ -77,8 +79,16 @@ namespace UnityEngine
         }
 
         // Host: put the finger (or the mouse button) down at a screen point, or move it there if it is already down.
-        public static void Press(Vector2 screen)
+        public static void Press(Vector2 screen, int button = 0)
         {
+            right = button == 1;
+            if (right)
+            {
+                held = true;
+                pointer = screen;
+                touching = false;
+                return;
+            }
             down |= !held;
             held = true;
             pointer = screen;
@@ -95,7 +105,8 @@ namespace UnityEngine
                 return;
             }
             held = false;
-            up = true;
+            up = !right;
+            right = false;
             touch.phase = TouchPhase.Ended;
         }
 
@@ -132,7 +143,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            held = down = up = touching = false;
+            held = down = up = touching = right = false;
             pointer = Vector2.zero;
             touch = new Touch();
             keysHeld.Clear();
