@@ -1,4 +1,6 @@
 using strange.extensions.context.impl;
+using System.Collections.Generic;
+using System.Linq;
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,6 +31,14 @@ public class LevelTests
         return Game.game;
     }
 
+    private static void WaitUntil(System.Func<bool> done, float seconds)
+    {
+        for (float t = 0; t < seconds && !done(); t += EngineLoop.FrameStep)
+        {
+            EngineLoop.RunFrames(1);
+        }
+    }
+
     private static string Text(string name)
     {
         return GameObject.Find(name).GetComponent<Text>().text;
@@ -45,7 +55,7 @@ public class LevelTests
         Assert.Equal(game.hero.data.startSeat.sittingSpot.position, game.hero.transform.position);
         Assert.Equal(GameLocalization.Get("objectivesBasic"), Text("ObjectiveText"));
         Transform stars = GameObject.Find("Stars").transform;
-        Assert.Equal(new[] { 400f * 2 / 6, 400f * 4 / 6, 400f }, new[] { stars.GetChild(0).localPosition.x, stars.GetChild(1).localPosition.x, stars.GetChild(2).localPosition.x });
+        Assert.Equal(new[] { 100f, 200f, 400f }, new[] { stars.GetChild(0).localPosition.x, stars.GetChild(1).localPosition.x, stars.GetChild(2).localPosition.x });
         Assert.True(Play.Find<LevelUI>().objectiveMsgAnimator.GetCurrentAnimatorStateInfo(0).IsName("SlideIn"));
 
         Play.Wait(3f);
@@ -81,5 +91,37 @@ public class LevelTests
         Play.Wait(1f);
         Assert.Equal(seat.patron, game.hero.data.patron);
         Assert.False(game.hero.isWalking());
+    }
+
+    [Fact]
+    public void FeedingFillsTheBarLaunchesFoodCountsMealsAndStarsDropsCoinsAngersAndPatronsLeave()
+    {
+        Game game = Start("1");
+        Play.Wait(3f);
+        List<int> drops = new List<int>();
+        Context.firstContext.injectionBinder.GetInstance<LevelDropSoftCurrency>().AddListener((patron, amount) => drops.Add(amount));
+        Input.Press(new Vector2(-3, 0));
+        Play.Wait(1.5f);
+        Assert.True(game.feedBar.gameObject.activeSelf);
+        Assert.InRange(game.feedBar.fillCircle.fillAmount, 0.2f, 0.5f);
+        Play.Wait(0.6f);
+        Assert.NotNull(Object.FindObjectOfType<Food>());
+        WaitUntil(() => game.mealsEaten == 2, 3f);
+        Assert.Equal(100, game.score);
+        Assert.Equal(1, game.levelData.starsEarned);
+        Assert.Equal("2", Text("ScoreText"));
+
+        Patron grumpy = game.allSeats[2].patron;
+        Input.Press(new Vector2(0, 3));
+        WaitUntil(() => grumpy.isAngry(), 6f);
+        Input.Release();
+        Assert.Equal(6, game.mealsEaten);
+        Assert.Equal(2, game.levelData.starsEarned);
+        Assert.Equal(game.softCurrencyCollectedInLevel, drops.Sum());
+        Assert.All(drops, amount => Assert.Contains(amount, new[] { 5, 25 }));
+
+        WaitUntil(() => !grumpy.gameObject.activeSelf, 40f);
+        Assert.Equal(2, game.allPatrons.Count);
+        Assert.Equal(Game.State.PLAYING, game.state);
     }
 }
