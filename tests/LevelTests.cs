@@ -124,4 +124,35 @@ public class LevelTests
         Assert.Equal(2, game.allPatrons.Count);
         Assert.Equal(Game.State.PLAYING, game.state);
     }
+
+    [Theory]
+    [InlineData("patron", Game.State.WAITING_FOR_REVIVE)]
+    [InlineData("home", Game.State.PLAYING)]
+    [InlineData("invisible", Game.State.PLAYING)]
+    public void TheWatchersSweepingBeamCatchesTheHeroOutsideTheSafeSeatUnlessInvisible(string where, Game.State after)
+    {
+        Game game = Start("1");
+        List<Game.LevelEndCause> failures = new List<Game.LevelEndCause>();
+        int saved = 0;
+        Context.firstContext.injectionBinder.GetInstance<LevelFailed>().AddListener(failures.Add);
+        Context.firstContext.injectionBinder.GetInstance<HeroSavedFromBeam>().AddListener(() => saved++);
+        Play.Wait(27f);
+        if (where != "home")
+        {
+            Input.Press(new Vector2(-3, 0));
+        }
+        if (where == "invisible")
+        {
+            Powerup ghost = new GameObject("Ghost").AddComponent<Powerup>();
+            ghost.powerType = PowerupConfigData.Type.INVISIBILITY;
+            ghost.duration = 30;
+            Context.firstContext.injectionBinder.GetInstance<PowerUpStarted>().Dispatch(ghost);
+        }
+        WaitUntil(() => game.watcherBeam.normalBeam.cone.beamActive, 8f);
+        Assert.True(game.watcherBeam.GetComponentInParent<Watcher>().isWatching());
+        Play.Wait(6f);
+        Assert.Equal(after, game.state);
+        Assert.Equal(where == "patron" ? new[] { Game.LevelEndCause.FAIL_CAUGHT } : new Game.LevelEndCause[0], failures);
+        Assert.Equal(where == "invisible", saved > 0);
+    }
 }
