@@ -114,6 +114,7 @@ public class LevelTests
         Patron grumpy = game.allSeats[2].patron;
         Input.Press(new Vector2(0, 3));
         WaitUntil(() => grumpy.isAngry(), 6f);
+        Assert.True(grumpy.isAngry());
         Input.Release();
         Assert.Equal(6, game.mealsEaten);
         Assert.Equal(2, game.levelData.starsEarned);
@@ -154,5 +155,40 @@ public class LevelTests
         Assert.Equal(after, game.state);
         Assert.Equal(where == "patron" ? new[] { Game.LevelEndCause.FAIL_CAUGHT } : new Game.LevelEndCause[0], failures);
         Assert.Equal(where == "invisible", saved > 0);
+    }
+
+    [Theory]
+    [InlineData("1", "", "FAIL_TIME_OUT")]
+    [InlineData("1", "kid", "WIN_SMALL")]
+    [InlineData("6", "grumpy", "WIN_BIG")]
+    [InlineData("2", "grumpy", "FAIL_OBJECTIVE_UNFULFILLED")]
+    [InlineData("3", "", "FAIL_OBJECTIVE_UNFULFILLED")]
+    [InlineData("4", "", "FAIL_ALL_PATRONS_LEFT")]
+    [InlineData("5", "", "FAIL_TIME_OUT")]
+    public void EachModesRuleEndsTheLevelAndTheEndIsHandedOn(string level, string play, string end)
+    {
+        Game game = Start(level);
+        List<string> ends = new List<string>();
+        int handedOn = 0;
+        Context.firstContext.injectionBinder.GetInstance<LevelWon>().AddListener(big => ends.Add(big ? "WIN_BIG" : "WIN_SMALL"));
+        Context.firstContext.injectionBinder.GetInstance<LevelFailed>().AddListener(cause => ends.Add(cause.ToString()));
+        Context.firstContext.injectionBinder.GetInstance<ShowEndScreen>().AddListener(cause => handedOn++);
+        Context.firstContext.injectionBinder.GetInstance<ReviveStart>().AddListener((reason, time, cache) => handedOn++);
+        Play.Wait(3f);
+        if (play != "")
+        {
+            Patron patron = game.allPatrons.Select(t => t.GetComponent<Patron>()).First(p => p.config.id == (play == "kid" ? "Kid" : "Grumpy"));
+            Input.Press(patron.seat.transform.position);
+        }
+        if (play == "kid")
+        {
+            WaitUntil(() => game.mealsEaten == 2, 6f);
+            Input.Release();
+        }
+        WaitUntil(() => ends.Count > 0, 70f);
+        Assert.Equal(new[] { end }, ends);
+        Assert.Equal(Game.State.PLAYING_END_ANIMATIONS, game.state);
+        Play.Wait(Game.levelEndAnimationDuration + 0.2f);
+        Assert.Equal(1, handedOn);
     }
 }
