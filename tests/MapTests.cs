@@ -1,0 +1,65 @@
+using System.Linq;
+using TabTale;
+using UnityEngine;
+using Xunit;
+
+public class MapTests
+{
+    private static T Get<T>()
+    {
+        return strange.extensions.context.impl.Context.firstContext.injectionBinder.GetInstance<T>();
+    }
+
+    // Reaches the map as tap-to-play does once level 1 has a star; stars[i] = stars on level i + 1.
+    private static MapUI ToMap(params int[] stars)
+    {
+        Play.Boot();
+        LevelStateModel levels = Get<LevelStateModel>();
+        for (int i = 0; i < stars.Length; i++)
+        {
+            LevelStateData level = levels.GetLevel((i + 1).ToString());
+            level.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), stars[i]));
+            levels.SetLevel(level);
+        }
+        PlayerPrefs.SetInt("isAgePromptAnswered", 1);
+        PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
+        Play.Wait(2f);
+        Play.Call("StartingLoader", "OnClickHandlerLoadLevel", "Map");
+        Play.Wait(2f);
+        return Play.Find<MapUI>();
+    }
+
+    private static LevelStation[] Stations()
+    {
+        return Object.FindObjectsOfType<LevelStation>().OrderBy(s => s.levelindex).ToArray();
+    }
+
+    [Fact]
+    public void MapShowsAStationPerLevelWithItsStarsAndMarksTheCurrentOne()
+    {
+        MapUI map = ToMap(3, 1);
+        Assert.Equal("Map", Play.Scene);
+        LevelStation[] stations = Stations();
+        Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7", "8" }, stations.Select(s => s.buttonText.text));
+        Assert.Equal(new[] { map.starOn, map.starOn, map.starOn }, new[] { stations[0].star1.sprite, stations[0].star2.sprite, stations[0].star3.sprite });
+        Assert.True(stations[0].threeStarLights.activeSelf);
+        Assert.Equal(new[] { map.starOn, map.starOff }, new[] { stations[1].star1.sprite, stations[1].star2.sprite });
+        Assert.Equal(map.vanquishedLevelSprite, stations[1].button.image.sprite);
+        Assert.Equal(map.currentLevelSprite, stations[2].button.image.sprite);
+        Assert.True(stations[2].button.interactable);
+        Assert.Equal(map.disabledLevelSprite, stations[3].button.image.sprite);
+        Assert.False(stations[3].button.interactable);
+        Assert.False(stations[2].stars.activeSelf);
+        Assert.True(Vector3.Distance(stations[1].transform.position + new Vector3(0.4f, -0.3f, 0), map.garfiled.transform.position) < 0.01f);
+        Assert.Equal(0f, map.scrollRect.verticalNormalizedPosition);
+    }
+
+    [Fact]
+    public void MapScrollsToTheTopForItsLastFiveLevels()
+    {
+        MapUI map = ToMap(1, 1, 1, 1, 1);
+        Assert.Equal(1f, map.scrollRect.verticalNormalizedPosition, 3);
+        Assert.False(map.instancedHills[0].activeSelf);
+        Assert.True(map.instancedHills[1].activeSelf);
+    }
+}
