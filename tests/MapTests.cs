@@ -62,4 +62,34 @@ public class MapTests
         Assert.False(map.instancedHills[0].activeSelf);
         Assert.True(map.instancedHills[1].activeSelf);
     }
+
+    [Fact]
+    public void TappingAStationOpensItsPreLevelPopupAndPlayStartsThatLevel()
+    {
+        ToMap(3, 1);
+        Stations()[1].OnClickHandlerShowPreLevelPopup();
+        Play.Wait(0.5f);
+        ModalPopupPreLevel popup = Play.Find<ModalPopupPreLevel>();
+        Assert.Equal("Level 2 ", popup.title.text);
+        Assert.Equal(new[] { popup.starOn, popup.starOff, popup.starOff }, new[] { popup.star1.sprite, popup.star2.sprite, popup.star3.sprite });
+        Assert.Equal("Eat 10 meals", popup.goalScore.text);
+        Assert.Equal(GameLocalization.Get("objectivesAngerManagement"), popup.objective1Text.text);
+        Assert.True(popup.startButton.interactable);
+
+        Play.Call("ModalPopupPreLevel", "OnClickHandlerStart");
+        Play.Wait(2f);
+        Assert.Equal("Game", Play.Scene);
+        Assert.Equal("2", Get<MatchStateModel>().GetLevel());
+    }
+
+    [Theory]
+    [InlineData(2, "OutOfLivesPopup")]
+    [InlineData(1, "PreLevelPopup")]
+    public void WithNoLivesAStationFromTheEnergyLevelOnOpensOutOfLives(int starredLevels, string popup)
+    {
+        ToMap(Enumerable.Repeat(1, starredLevels).ToArray());
+        Get<EnergySystemService>().ConsumeEnergy(5);
+        Stations()[starredLevels].OnClickHandlerShowPreLevelPopup();
+        Assert.EndsWith(popup, ModalityManager.OpenModals.Single().Handle.Path);
+    }
 }
