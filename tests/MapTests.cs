@@ -13,7 +13,12 @@ public class MapTests
     // Reaches the map as tap-to-play does once level 1 has a star; stars[i] = stars on level i + 1.
     private static MapUI ToMap(params int[] stars)
     {
-        Play.Boot();
+        return ToMap(null, stars);
+    }
+
+    private static MapUI ToMap(System.Action<string> before, params int[] stars)
+    {
+        Play.Boot(before);
         LevelStateModel levels = Get<LevelStateModel>();
         for (int i = 0; i < stars.Length; i++)
         {
@@ -91,5 +96,58 @@ public class MapTests
         Get<EnergySystemService>().ConsumeEnergy(5);
         Stations()[starredLevels].OnClickHandlerShowPreLevelPopup();
         Assert.EndsWith(popup, ModalityManager.OpenModals.Single().Handle.Path);
+    }
+
+    [Fact]
+    public void OutOfLivesCountsDownALifeComesBackOnTimeAndCoinsRefillTheRest()
+    {
+        // No lives left, the last one lost almost 30 minutes (EnergyChargeSeconds) ago.
+        string saved = "{\"amount\":0,\"chargeStart\":\"" + System.DateTime.Now.AddSeconds(-1799).ToString("o") + "\"}";
+        MapUI map = ToMap(folder => System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "EnergyState.json"), saved), 1, 1);
+        EnergyCounterExtendedView counter = Play.Find<EnergyCounterExtendedView>();
+        Assert.Equal("0", counter.energyText.text);
+        Play.Call("EnergyCounterExtendedView", "OnClick");
+        ModalPopupOutOfLives popup = Play.Find<ModalPopupOutOfLives>();
+        Assert.Equal("00:00", popup.timerCounter.text);
+
+        System.Threading.Thread.Sleep(1100);
+        Play.Wait(0.1f);
+        Assert.Equal("1", counter.energyText.text);
+        Assert.StartsWith("29:5", popup.timerCounter.text);
+
+        Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 600);
+        Play.Call("ModalPopupOutOfLives", "OnClickHandlerRefillEnergyForHardCurrency");
+        Assert.Equal("5", counter.energyText.text);
+        Assert.Equal(100, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+    }
+
+    [Fact]
+    public void GetMoreLivesWithoutCoinsMeetsTheUnpaidBillingAndChangesNothing()
+    {
+        ToMap(1, 1);
+        Get<EnergySystemService>().ConsumeEnergy(1);
+        Play.Call("EnergyCounterExtendedView", "OnClick");
+        Assert.Equal(GameLocalization.Get("getMoreLivesNewLife"), Play.Find<ModalPopupGetMoreLives>().timerText.text);
+        Play.Call("ModalPopupGetMoreLives", "OnClickHandlerRefillEnergyForHardCurrency");
+        Play.Wait(0.5f);
+        Assert.Equal(GameLocalization.Get("shopNotificationInAppPurchaseFailed"), Play.Find<ModalBuyNotificationPopup>().buyStatus.text);
+        Assert.Equal(4, Get<EnergySystemService>().EnergyAmount);
+        Assert.Equal(0, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+    }
+
+    [Theory]
+    [InlineData(true, 1)]
+    [InlineData(false, 0)]
+    public void LivesFullNoticeShowsOnReturnOnlyIfTheyFilledWhileAway(bool spentBeforeLeaving, int notices)
+    {
+        ToMap(1, 1);
+        if (spentBeforeLeaving)
+        {
+            Get<EnergySystemService>().ConsumeEnergy(1);
+        }
+        EngineLoop.CallAllLive("OnApplicationFocus", false);
+        Get<EnergySystemService>().ChargeEnergy(1);
+        EngineLoop.CallAllLive("OnApplicationFocus", true);
+        Assert.Equal(notices, Object.FindObjectsOfType<ModalPopupEnergyRestored>().Length);
     }
 }

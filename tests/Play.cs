@@ -10,10 +10,16 @@ using Xunit;
 
 public static class Play
 {
-    public static void Boot()
+    /// <summary>before, if given, writes saved state into the fresh data folder before the boot.</summary>
+    public static void Boot(Action<string> before = null)
     {
         string folder = Path.Combine(Path.GetTempPath(), "lasagna-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("LASAGNA_DATA_PATH", folder);
+        if (before != null)
+        {
+            Directory.CreateDirectory(folder);
+            before(folder);
+        }
         EngineLoop.Boot();
         EngineLoop.RunFrames(1);
     }
