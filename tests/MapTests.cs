@@ -88,7 +88,7 @@ public class MapTests
     }
 
     [Theory]
-    [InlineData(2, "OutOfLivesPopup")]
+    [InlineData(3, "OutOfLivesPopup")]
     [InlineData(1, "PreLevelPopup")]
     public void WithNoLivesAStationFromTheEnergyLevelOnOpensOutOfLives(int starredLevels, string popup)
     {
@@ -149,5 +149,36 @@ public class MapTests
         Get<EnergySystemService>().ChargeEnergy(1);
         EngineLoop.CallAllLive("OnApplicationFocus", true);
         Assert.Equal(notices, Object.FindObjectsOfType<ModalPopupEnergyRestored>().Length);
+    }
+
+    [Theory]
+    [InlineData(false, 0)]
+    [InlineData(true, 1)]
+    public void OpeningALevelsGiftBoxThroughTheUnlockPopupGrantsItsItem(bool tapTheStation, int preLevelPopups)
+    {
+        ToMap(1, 1);
+        LevelStation station = Stations()[2];
+        Assert.True(station.unlockGiftBox.GetComponent<UnityEngine.UI.Button>().interactable);
+        if (tapTheStation)
+        {
+            station.OnClickHandlerShowPreLevelPopup();
+        }
+        else
+        {
+            station.unlockGiftBox.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        }
+        ModalUnlockPopup popup = Play.Find<ModalUnlockPopup>();
+        Play.Wait(0.7f);
+        Play.Call("ModalUnlockPopup", "OnTapHandler");
+        Play.Wait(1.7f);
+        Assert.Equal("NEW BOOST!", popup.topTitle.text);
+        Assert.Equal("Tom Token", popup.descTitle.text);
+        Play.Call("ModalUnlockPopup", "OnTapHandler");
+        Play.Wait(0.5f);
+        Assert.Null(Play.Find<ModalUnlockPopup>());
+        Assert.False(station.unlockGiftBox.activeSelf);
+        Assert.True(Get<MapStateModel>().ItemIsUnlocked("SummonTomGroup"));
+        Assert.Equal(3, Get<ItemServices>().GetQuantityForItem("SummonTom"));
+        Assert.Equal(preLevelPopups, Object.FindObjectsOfType<ModalPopupPreLevel>().Length);
     }
 }
