@@ -181,4 +181,29 @@ public class MapTests
         Assert.Equal(3, Get<ItemServices>().GetQuantityForItem("SummonTom"));
         Assert.Equal(preLevelPopups, Object.FindObjectsOfType<ModalPopupPreLevel>().Length);
     }
+
+    [Theory]
+    [InlineData(2, "tutorialMapLives", "LivesOnMapTutorialPosHolder")]
+    [InlineData(3, "tutorialMapShopOpen", "CenterPointTutorialPosHolder")]
+    [InlineData(7, "tutorialMapUpgrade", "CenterPointTutorialPosHolder")]
+    public void MapTutorialsShowTheirMessageWithTomsHeadAtTheirLevels(int starredLevels, string message, string holder)
+    {
+        TutorialMapUI tutorial = ToMap(Enumerable.Repeat(1, starredLevels).ToArray()).tutorialMap;
+        Play.Wait(0.5f);
+        Assert.Equal(GameLocalization.Get(message), tutorial.baloonText.text);
+        Assert.True(tutorial.tutorialDarkOverlay.activeSelf);
+        Assert.True(tutorial.TutorialTomAnimator.GetCurrentAnimatorStateInfo(0).IsName("Talking"));
+        Assert.Equal(tutorial.transform.Find(holder).position, tutorial.headAndBaloon.position);
+        Play.Call("TutorialMapUI", "OnClickHandlerRemovePopup");
+        Assert.False(tutorial.tutorialDarkOverlay.activeSelf);
+    }
+
+    [Fact]
+    public void ShopBeforeLevelThreeOnlyTellsWhereItUnlocks()
+    {
+        TutorialMapUI tutorial = ToMap(1).tutorialMap;
+        Play.Call("MapUI", "OnClickHandlerShop");
+        Assert.Equal(string.Format(GameLocalization.Get("tutorialMapCompleteLevelXToUnlock"), 3), tutorial.baloonText.text);
+        Assert.Empty(ModalityManager.OpenModals);
+    }
 }
