@@ -206,4 +206,21 @@ public class MapTests
         Assert.Equal(string.Format(GameLocalization.Get("tutorialMapCompleteLevelXToUnlock"), 3), tutorial.baloonText.text);
         Assert.Empty(ModalityManager.OpenModals);
     }
+
+    [Fact]
+    public void TheDailyVideoGivesOneTomTokenAndTheRewardNoticeOncePerDay()
+    {
+        MapUI map = ToMap(1);
+        Assert.True(map.getMoneyButton.activeSelf);
+        Play.Call("MapUI", "OnClickHandlerWatchRewardVideo");
+        Assert.Equal(1, Get<ItemServices>().GetQuantityForItem("SummonTom"));
+        Assert.Equal("1 " + GameLocalization.Get("itemShopTomTokenTitle"), Play.Find<ModalPopupRewardNotification>().description.text);
+        Assert.False(map.getMoneyButton.activeSelf);
+        Assert.True(Get<MapStateModel>().isEdgarVideoUsedToday(System.DateTime.Now.DayOfYear));
+        Play.Call("ModalPopupRewardNotification", "OnClickHandlerClose");
+        Play.Wait(0.5f);
+        Assert.Empty(ModalityManager.OpenModals);
+        Play.Call("MapUI", "OnClickHandlerWatchRewardVideo");
+        Assert.Equal(1, Get<ItemServices>().GetQuantityForItem("SummonTom"));
+    }
 }
