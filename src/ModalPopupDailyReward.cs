@@ -310,9 +310,7 @@ public class ModalPopupDailyReward : GameView {
 			}
 		} else { //If the player all the next rewards and accepted them all change the animation for 7-day reward;
 			rewardGrid [6].SetToDayReward ();
-			// Depends on rewardsLocal holding at least ten entries, which happens only because the
-			// list accumulates across opens or the config has more than seven rewards.
-			todayRewardForCollect = rewardsLocal [9];
+			todayRewardForCollect = rewardsLocal [6];
 		}
 	}
 }

@@ -223,4 +223,66 @@ public class MapTests
         Play.Call("MapUI", "OnClickHandlerWatchRewardVideo");
         Assert.Equal(1, Get<ItemServices>().GetQuantityForItem("SummonTom"));
     }
+
+    // The game first started on firstDay; the daily reward was collected on each of the days given.
+    private static ModalPopupDailyReward OpenDailyReward(System.DateTime firstDay, int collected)
+    {
+        string prefs = "{\"firstStartDay\":\"" + firstDay.ToString("yyyy-MM-dd") + "\"}";
+        string rewards = "{\"rewards\":{\"dailyReward\":{\"indices\":[" + string.Join(",", Enumerable.Range(0, collected).Select(i => System.Math.Min(i, 6)))
+            + "],\"lastClaim\":\"" + System.DateTime.Now.AddDays(-1).ToString("o") + "\"}}}";
+        ToMap(folder =>
+        {
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "PlayerPrefs.json"), prefs);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "RewardState.json"), rewards);
+        }, 1, 1, 1);
+        // What the daily reward button of the settings does.
+        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/DailyRewardPopUp", IModalMaskType.NonMasked), true, true);
+        Get<DailyRewardModalStarted>().Dispatch();
+        return Play.Find<ModalPopupDailyReward>();
+    }
+
+    private static bool Shows(DailyRewardTicket ticket, string part)
+    {
+        return ticket.transform.Find(part).gameObject.activeSelf;
+    }
+
+    [Fact]
+    public void DailyRewardGridShowsCollectedTodayAndComingDaysAndCollectGrantsToday()
+    {
+        ModalPopupDailyReward popup = OpenDailyReward(System.DateTime.Now.AddDays(-5), 2);
+        Assert.True(Shows(popup.rewardGrid[0], "Checkmark") && Shows(popup.rewardGrid[1], "Checkmark"));
+        Assert.True(Shows(popup.rewardGrid[2], "TODAY"));
+        Assert.Equal("100", popup.rewardGrid[2].transform.Find("PRICE").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(Shows(popup.rewardGrid[3], "DAY") && !Shows(popup.rewardGrid[3], "Checkmark") && !Shows(popup.rewardGrid[3], "TODAY"));
+        Assert.Equal("500", popup.rewardGrid[6].transform.Find("PRICE").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(popup.collectButton.activeSelf);
+
+        Play.Call("ModalPopupDailyReward", "OnClickHandlerCollect");
+        Play.Wait(0.5f);
+        Assert.Equal(100, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.Equal(3, Get<RewardStateModel>().GetRewardIndexHistory("dailyReward").Count);
+        Assert.Empty(ModalityManager.OpenModals);
+    }
+
+    [Fact]
+    public void AfterAllSevenDaysTheSeventhDaysRewardIsDoubledUpWithAVideo()
+    {
+        ModalPopupDailyReward popup = OpenDailyReward(System.DateTime.Now.AddDays(-9), 7);
+        Assert.True(Shows(popup.rewardGrid[6], "TODAY"));
+        Play.Call("ModalPopupDailyReward", "OnClickHandlerDouble");
+        Play.Wait(0.5f);
+        Assert.Equal(500, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.Empty(ModalityManager.OpenModals);
+    }
+
+    [Theory]
+    [InlineData(0, true)]
+    [InlineData(-1, false)]
+    public void TheDailyRewardStaysInfoOnlyOnTheDayOfTheFirstStart(int firstDay, bool infoMode)
+    {
+        ModalPopupDailyReward popup = OpenDailyReward(System.DateTime.Now.AddDays(firstDay), 0);
+        Assert.Equal(infoMode, popup.okButton.activeSelf);
+        Assert.Equal(!infoMode, popup.collectButton.activeSelf);
+        Assert.True(Shows(popup.rewardGrid[0], "TODAY"));
+    }
 }

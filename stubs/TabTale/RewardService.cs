@@ -57,6 +57,22 @@ namespace TabTale
             collectGameElementsSignal.AddListener(GrantElements);
             openMysteryBoxSignal.AddListener(OpenMysteryBox);
             doubleUpMysteryBoxSignal.AddListener(OnDoubleUpMysteryBox);
+            MarkDayPassedSinceFirstStart();
+        }
+
+        /// <summary>
+        /// Daily rewards can be collected from the day after the game's first start: keeps that day
+        /// ("firstStartDay") and writes the PlayerPrefs string "oneDayPass" ("true"/"false") at each start.
+        /// </summary>
+        private void MarkDayPassedSinceFirstStart()
+        {
+            string today = DateTime.Now.ToString("yyyy-MM-dd");
+            if (!UnityEngine.PlayerPrefs.HasKey("firstStartDay"))
+            {
+                UnityEngine.PlayerPrefs.SetString("firstStartDay", today);
+            }
+            bool passed = string.CompareOrdinal(today, UnityEngine.PlayerPrefs.GetString("firstStartDay", today)) > 0;
+            UnityEngine.PlayerPrefs.SetString("oneDayPass", passed ? "true" : "false");
         }
 
         /// <summary>The prizes of a reward, in order.</summary>
