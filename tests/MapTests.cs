@@ -18,6 +18,7 @@ public class MapTests
 
     private static MapUI ToMap(System.Action<string> before, params int[] stars)
     {
+        LevelLoader.levelName = string.Empty;
         Play.Boot(before);
         LevelStateModel levels = Get<LevelStateModel>();
         for (int i = 0; i < stars.Length; i++)
@@ -36,7 +37,7 @@ public class MapTests
 
     private static LevelStation[] Stations()
     {
-        return Object.FindObjectsOfType<LevelStation>().OrderBy(s => s.levelindex).ToArray();
+        return Play.Find<MapUI>().instancedHills.SelectMany(hill => hill.GetComponent<MapPrefabElement>().levels).ToArray();
     }
 
     [Fact]
@@ -284,5 +285,32 @@ public class MapTests
         Assert.Equal(infoMode, popup.okButton.activeSelf);
         Assert.Equal(!infoMode, popup.collectButton.activeSelf);
         Assert.True(Shows(popup.rewardGrid[0], "TODAY"));
+    }
+
+    [Fact]
+    public void BackOnTheMapFromALevelItsStationPlaysTheStarsEffectAfterAnInterstitial()
+    {
+        ToMap(1, 1, 1, 1, 2);
+        int interstitials = 0;
+        Get<RequestInterstitialSignal>().AddListener(() => interstitials++);
+        LevelLoader.levelName = "5";
+        LevelLoader.LoadMap();
+        foreach (string scene in new[] { "Load", "Map" })
+        {
+            while (Play.Scene != scene)
+            {
+                EngineLoop.RunFrames(1);
+            }
+        }
+        Play.Wait(0.2f);
+        MapUI map = Play.Find<MapUI>();
+        LevelStation station = Stations()[4];
+        Assert.Equal(1, interstitials);
+        Assert.Equal(1f, map.scrollRect.verticalNormalizedPosition, 3);
+        Assert.True(station.stars.transform.GetChild(3).GetChild(1).gameObject.activeSelf);
+        Assert.False(station.star1.gameObject.activeSelf);
+        Play.Wait(1f);
+        Assert.True(station.star1.gameObject.activeSelf);
+        Assert.Equal(new[] { map.starOn, map.starOn, map.starOff }, new[] { station.star1.sprite, station.star2.sprite, station.star3.sprite });
     }
 }
