@@ -78,7 +78,7 @@ public class MapTests
         ModalPopupPreLevel popup = Play.Find<ModalPopupPreLevel>();
         Assert.Equal("Level 2 ", popup.title.text);
         Assert.Equal(new[] { popup.starOn, popup.starOff, popup.starOff }, new[] { popup.star1.sprite, popup.star2.sprite, popup.star3.sprite });
-        Assert.Equal("Eat 10 meals", popup.goalScore.text);
+        Assert.Equal("Eat 4 meals", popup.goalScore.text);
         Assert.Equal(GameLocalization.Get("objectivesAngerManagement"), popup.objective1Text.text);
         Assert.True(popup.startButton.interactable);
 

@@ -207,7 +207,7 @@ public class SocialTests
         Assert.Equal("Prefabs/Popup/Map/MessagePopup", TopPopup);
     }
 
-    [Fact(Skip = "Needs the map's popups (Prefabs/Popup/Map/GetMoreLivesPopup, PreLevelPopup) of issue 7")]
+    [Fact]
     public void UnderThirteenTheAskFriendsButtonAndTheFriendsLeaderboardStayOff()
     {
         Boot(0, Friends);
