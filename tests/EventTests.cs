@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Linq;
+using TabTale;
+using UnityEngine;
+using Xunit;
+
+public class EventTests
+{
+    private static T Get<T>()
+    {
+        return strange.extensions.context.impl.Context.firstContext.injectionBinder.GetInstance<T>();
+    }
+
+    /// <summary>Boots to the start screen with the age gate answered; social.json (if given) stands in for the game server's other players.</summary>
+    private static void Boot(string social = null)
+    {
+        Play.Boot();
+        if (social != null)
+        {
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "social.json"), social);
+        }
+        PlayerPrefs.SetInt("isAgePromptAnswered", 1);
+        Play.Wait(2f);
+    }
+
+    /// <summary>A small view, created where the map would hold it.</summary>
+    private static GameObject Place(string path)
+    {
+        GameObject view = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(path));
+        EngineLoop.RunFrames(1);
+        return view;
+    }
+
+    private static string TopPopup
+    {
+        get { return ModalityManager.OpenModals.Count == 0 ? null : ModalityManager.OpenModals.Last().Handle.Path; }
+    }
+
+    private static void CloseWith(string type)
+    {
+        Play.Call(type, "OnClickHandlerClose");
+        Play.Wait(0.5f);
+        Assert.Null(TopPopup);
+    }
+
+    [Fact]
+    public void TheEventsButtonShowsItsStateAndOpensThePopupOfThatState()
+    {
+        Boot();
+        EventRequestExtendedView button = Place("Prefabs/Events/EventsButton").GetComponent<EventRequestExtendedView>();
+        Assert.Equal("Available", button.timerText.text);
+        Play.Call("EventRequestExtendedView", "OnClick");
+        Assert.Equal("GamePopups/AvailableEventsPopup", TopPopup);
+        CloseWith("ModalPopupEventAvailableEvents");
+
+        Get<EventSystemService>().RegisterToEvent("lasagnaCup");
+        EngineLoop.RunFrames(1);
+        Assert.Matches("^[0-9]+ Days$", button.timerText.text);
+        Play.Call("EventRequestExtendedView", "OnClick");
+        Assert.Equal("GamePopups/AvailableEventsPopup", TopPopup);
+        Play.Call("ModalPopupEventAvailableEvents", "OnClickHandlerLeaderboardsButton");
+        Assert.Equal("GamePopups/EventLeaderboardPopup", TopPopup);
+        try
+        {
+            Environment.SetEnvironmentVariable("LASAGNA_OFFLINE", "1");
+            Play.Call("ModalPopupEventLeaderboard", "OnClickHandlerGoEvent");
+            Assert.Equal("GamePopups/ShowNotConnectedPopup", TopPopup);
+            Assert.NotNull(Play.Find<ModalPopupEventNotConnected>());
+            Get<IModalityManager>().CloseAllModals();
+            Play.Call("EventRequestExtendedView", "OnClick");
+            Assert.Equal("GamePopups/EventNotConnectedPopup", TopPopup);
+            CloseWith("ModalPopupEventNotConnected");
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("LASAGNA_OFFLINE", null);
+        }
+
+        Get<EventConfigModel>().GetConfig("lasagnaCup").endTime = DateTime.Now.AddDays(-1);
+        EngineLoop.RunFrames(1);
+        Assert.Equal("Not available", button.timerText.text);
+        Play.Call("EventRequestExtendedView", "OnClick");
+        Assert.Equal("GamePopups/NoEventsPopup", TopPopup);
+        Assert.Equal("There are no events right now. Check back soon!", Play.Find<ModalPopupEventNoEvents>().desc.text);
+        CloseWith("ModalPopupEventNoEvents");
+    }
+}
