@@ -37,6 +37,13 @@ public class EventTests
         get { return ModalityManager.OpenModals.Count == 0 ? null : ModalityManager.OpenModals.Last().Handle.Path; }
     }
 
+    /// <summary>A tap on the button an SDK view listens to.</summary>
+    private static void Tap(UnityEngine.UI.Button button)
+    {
+        button.onClick.Invoke();
+        EngineLoop.RunFrames(1);
+    }
+
     private static void CloseWith(string type)
     {
         Play.Call(type, "OnClickHandlerClose");
@@ -84,5 +91,33 @@ public class EventTests
         Assert.Equal("GamePopups/NoEventsPopup", TopPopup);
         Assert.Equal("There are no events right now. Check back soon!", Play.Find<ModalPopupEventNoEvents>().desc.text);
         CloseWith("ModalPopupEventNoEvents");
+    }
+
+    [Fact]
+    public void SigningUpRefusesAnEmptyNameThenRegistersWithTheNameAndStartsAnEventLevel()
+    {
+        Boot();
+        Place("Prefabs/Events/EventsButton");
+        Play.Call("EventRequestExtendedView", "OnClick");
+        UnityEngine.UI.Button go = Play.Find<EventAvailableExtendedView>().GetComponent<UnityEngine.UI.Button>();
+        Tap(go);
+        Assert.Equal("GamePopups/EnterEventNamePopup", TopPopup);
+        ModalPopupEnterEventName popup = Play.Find<ModalPopupEnterEventName>();
+        Assert.Matches("^[A-Za-z]+[0-9]{3}$", popup.inputField.text);
+        popup.inputField.text = "";
+        Play.Call("ModalPopupEnterEventName", "OnClick");
+        Assert.Equal("GamePopups/AvailableEventsPopup", TopPopup);
+        Assert.Empty(Get<EventSystemService>().GetCurrentEvents());
+
+        Tap(go);
+        Play.Find<ModalPopupEnterEventName>().inputField.text = "Chef Ann";
+        Play.Call("ModalPopupEnterEventName", "OnClick");
+        Assert.Equal("Chef Ann", Get<SocialStateModel>().GetPlayerName());
+        Assert.Equal("lasagnaCup", Get<EventSystemService>().GetCurrentEvents().Single().id);
+        Assert.Contains("\"lasagnaCup\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "events.json")));
+        Assert.True(EventModeGlobalVars.isLevelEventMode);
+        Assert.InRange(int.Parse(Get<MatchStateModel>().GetLevel()), 1, 3);
+        Play.Wait(3f);
+        Assert.Equal("Game", Play.Scene);
     }
 }
