@@ -120,4 +120,31 @@ public class EventTests
         Play.Wait(3f);
         Assert.Equal("Game", Play.Scene);
     }
+
+    [Fact]
+    public void TheEventPopupShowsTheEventItsPrizesMyScoreRankAndTimeAndTheLeaderboardMeAndTheTop()
+    {
+        string players = string.Join(", ", Enumerable.Range(1, 10).Select(i => "{ \"playerId\": " + i + ", \"playerName\": \"P" + i + "\", \"score\": " + (1100 - 100 * i) + " }"));
+        Boot("{ \"eventPlayers\": { \"lasagnaCup\": [ " + players + " ] } }");
+        Get<SocialStateModel>().SetPlayerName("Chef");
+        Get<EventSystemService>().UpdateEventScore("lasagnaCup", 450);
+        Place("Prefabs/Events/EventsButton");
+        Play.Call("EventRequestExtendedView", "OnClick");
+        ModalPopupEventAvailableEvents popup = Play.Find<ModalPopupEventAvailableEvents>();
+        Assert.Equal("Lasagna Cup", popup.titleOnImage.text);
+        Assert.Equal("1,000 COINS", popup.descOnImage.text);
+        Assert.Equal(new[] { "Top 3 +1", "Top 10 200", "Top 50 50", " " }, popup.tiers.Take(4).Select(t => t.topPlaceTierText.text + " " + (t.firstPrizeSet ? t.tierRewardText.text : t.tierReward2Text.text)));
+        Assert.Equal("450 7", popup.eventYourScore.text + " " + popup.eventYourRank.text);
+        Assert.Matches("^[0-9]+ Days$", Play.Find<EventAvailableExtendedView>().eventCounter.text);
+
+        Play.Call("ModalPopupEventAvailableEvents", "OnClickHandlerLeaderboardsButton");
+        Transform list = Play.Find<ModalPopupEventLeaderboard>().parent.transform;
+        EventLeaderboardItem[] rows = list.GetComponentsInChildren<EventLeaderboardItem>();
+        Assert.Equal(Enumerable.Range(2, 10).Select(r => r.ToString()), rows.Select(r => r.rank.text));
+        EventLeaderboardItem me = rows.Single(r => r.background.color == (Color)new Color32(255, 192, 0, 255));
+        Assert.Equal("7 Chef 450", me.rank.text + " " + me.name.text + " " + me.score.text);
+        Play.Call("ModalPopupEventLeaderboard", "OnClickHandlerTop");
+        Assert.Equal("1 P1 1,000", string.Join(" ", list.GetComponentsInChildren<EventLeaderboardItem>().Select(r => r.rank.text + " " + r.name.text + " " + r.score.text).First()));
+        Assert.Equal(11, list.childCount);
+    }
 }
