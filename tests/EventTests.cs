@@ -147,4 +147,27 @@ public class EventTests
         Assert.Equal("1 P1 1,000", string.Join(" ", list.GetComponentsInChildren<EventLeaderboardItem>().Select(r => r.rank.text + " " + r.name.text + " " + r.score.text).First()));
         Assert.Equal(11, list.childCount);
     }
+
+    [Fact]
+    public void AtTheEventsEndItsMessagePaysThePrizeOfMyRankOnce()
+    {
+        Boot("{ \"eventPlayers\": { \"springCup\": [ { \"playerId\": 1, \"playerName\": \"Ann\", \"score\": 900 } ] } }");
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "events.json"), "[ { \"id\": \"springCup\", \"score\": 120 } ]");
+        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/MessagePopup"));
+        Get<MessagesPopupModalStarted>().Dispatch();
+        Play.Wait(0.5f);
+        Play.Call("ModalPopupMessage", "OnClickHandlerPrizes");
+        MessageAndPrizeItem prize = Play.Find<ModalPopupMessage>().contentPrizes.GetComponentsInChildren<MessageAndPrizeItem>().Single();
+        int coins = Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT);
+        prize.OnClickHandlerOpenMessage();
+
+        ModalPopupReadMessage read = Play.Find<ModalPopupReadMessage>();
+        Assert.Equal("The \"Spring Cup\" has ended!", read.messageText.text);
+        Assert.False(read.coinReward.activeSelf);
+        Assert.Equal("x1", read.rewardBoxText.text);
+        Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("MysteryBoxPremium"));
+        Assert.Equal(coins, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.Empty(Get<EventSystemService>().GetEndedEvents());
+        Assert.Contains("\"concluded\": true", File.ReadAllText(Path.Combine(Application.persistentDataPath, "events.json")));
+    }
 }
