@@ -116,7 +116,7 @@ public class EventTests
         Assert.Equal("lasagnaCup", Get<EventSystemService>().GetCurrentEvents().Single().id);
         Assert.Contains("\"lasagnaCup\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "events.json")));
         Assert.True(EventModeGlobalVars.isLevelEventMode);
-        Assert.InRange(int.Parse(Get<MatchStateModel>().GetLevel()), 1, 3);
+        Assert.Equal("100", Get<MatchStateModel>().GetLevel());
         Play.Wait(3f);
         Assert.Equal("Game", Play.Scene);
     }
@@ -169,5 +169,25 @@ public class EventTests
         Assert.Equal(coins, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
         Assert.Empty(Get<EventSystemService>().GetEndedEvents());
         Assert.Contains("\"concluded\": true", File.ReadAllText(Path.Combine(Application.persistentDataPath, "events.json")));
+    }
+
+    [Fact]
+    public void GoOnTheCurrentEventStartsAnEventModeLevelAndTheMapsReturnReopensTheEventPopup()
+    {
+        Boot();
+        Get<EventSystemService>().UpdateEventScore("lasagnaCup", 450);
+        Place("Prefabs/Events/EventsButton");
+        Play.Call("EventRequestExtendedView", "OnClick");
+        Tap(Play.Find<EventAvailableExtendedView>().GetComponent<UnityEngine.UI.Button>());
+        Assert.Null(TopPopup);
+        Assert.True(EventModeGlobalVars.isLevelEventMode);
+        Assert.Equal(GameDefinitions.GameModes.EVENT_MODE, Get<LevelConfigModel>().GetConfig(Get<MatchStateModel>().GetLevel()).gameMode);
+        Play.Wait(3f);
+        Assert.Equal("Game", Play.Scene);
+
+        Place("Prefabs/Events/EventsButton");
+        Get<EventModalRequested>().Dispatch();
+        Assert.Equal("GamePopups/AvailableEventsPopup", TopPopup);
+        Assert.Equal("450", Play.Find<ModalPopupEventAvailableEvents>().eventYourScore.text);
     }
 }
