@@ -71,6 +71,7 @@ public class EventTests
         try
         {
             Environment.SetEnvironmentVariable("LASAGNA_OFFLINE", "1");
+            Assert.False(Place("Prefabs/Events/EventsButton").activeSelf);
             Play.Call("ModalPopupEventLeaderboard", "OnClickHandlerGoEvent");
             Assert.Equal("GamePopups/ShowNotConnectedPopup", TopPopup);
             Assert.NotNull(Play.Find<ModalPopupEventNotConnected>());

@@ -82,7 +82,10 @@ namespace TabTale
 
         internal void Close(AppModalView view)
         {
-            open.Remove(view);
+            if (!open.Remove(view))
+            {
+                return;
+            }
             Object.Destroy(view.gameObject);
             Debug.Log("Popup closed: " + view.Handle.Path);
         }
