@@ -149,10 +149,14 @@ public class EventTests
         Assert.Equal(11, list.childCount);
     }
 
-    [Fact]
-    public void AtTheEventsEndItsMessagePaysThePrizeOfMyRankOnce()
+    /// <summary>Spring Cup's prizes: 1,000 coins for rank 1, a premium box for ranks 2 and 3, nothing below.</summary>
+    [Theory]
+    [InlineData(1, 1)]
+    [InlineData(3, 0)]
+    public void AtTheEventsEndItsMessagePaysThePrizeOfMyRankOnce(int playersAhead, int boxes)
     {
-        Boot("{ \"eventPlayers\": { \"springCup\": [ { \"playerId\": 1, \"playerName\": \"Ann\", \"score\": 900 } ] } }");
+        string players = string.Join(", ", Enumerable.Range(1, playersAhead).Select(i => "{ \"playerId\": " + i + ", \"score\": 900 }"));
+        Boot("{ \"eventPlayers\": { \"springCup\": [ " + players + " ] } }");
         File.WriteAllText(Path.Combine(Application.persistentDataPath, "events.json"), "[ { \"id\": \"springCup\", \"score\": 120 } ]");
         Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/MessagePopup"));
         Get<MessagesPopupModalStarted>().Dispatch();
@@ -165,8 +169,8 @@ public class EventTests
         ModalPopupReadMessage read = Play.Find<ModalPopupReadMessage>();
         Assert.Equal("The \"Spring Cup\" has ended!", read.messageText.text);
         Assert.False(read.coinReward.activeSelf);
-        Assert.Equal("x1", read.rewardBoxText.text);
-        Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("MysteryBoxPremium"));
+        Assert.Equal(boxes > 0, read.boxReward.activeSelf);
+        Assert.Equal(boxes, Get<InventoryStateModel>().GetQuantity("MysteryBoxPremium"));
         Assert.Equal(coins, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
         Assert.Empty(Get<EventSystemService>().GetEndedEvents());
         Assert.Contains("\"concluded\": true", File.ReadAllText(Path.Combine(Application.persistentDataPath, "events.json")));
