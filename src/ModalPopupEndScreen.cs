@@ -684,8 +684,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
                 goToMap.Dispatch(GoToMap.ReasonForLeavingLevel.NEXT_LEVEL);
                 break;
             case ActionAfterAnimOut.RESTART:
-                // RESTART and RETRY both dispatch levelRetry; levelRestart is never used here.
-                levelRetry.Dispatch();
+                levelRestart.Dispatch();
                 break;
             case ActionAfterAnimOut.RETRY:
                 levelRetry.Dispatch();

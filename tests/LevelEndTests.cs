@@ -66,4 +66,74 @@ public class LevelEndTests
         Assert.Equal(lives - 1, Get<EnergySystemService>().EnergyAmount);
         Assert.Equal(MatchStatus.Lost, Get<LevelStateModel>().GetLevel("3").status);
     }
+
+    // Feeds the kid until two meals are eaten and lets go: a small win on level 1 when the time is up.
+    private static void WinLevel(Game game)
+    {
+        Patron kid = game.allPatrons.Select(t => t.GetComponent<Patron>()).First(p => p.config.id == "Kid");
+        Input.Press(kid.seat.transform.position);
+        Until(() => game.mealsEaten == 2, 6f);
+        Input.Release();
+        Until(() => ModalityManager.OpenModals.Count > 0, 70f);
+    }
+
+    [Fact]
+    public void AWinOpensTheBoxesOneByOneThenCountsUpTheEndScreenAndNextSavesTheResult()
+    {
+        Game game = Start("1");
+        InventoryStateModel inventory = Get<InventoryStateModel>();
+        CurrencyStateModel currency = Get<CurrencyStateModel>();
+        inventory.SetQuantity("MysteryBox", 2);
+        WinLevel(game);
+        int coins = currency.GetCurrencyAmount(Currency.SOFT);
+        Assert.Equal(new[] { "MysteryBoxRewardView" }, Popups());
+        Assert.Equal(1, inventory.GetQuantity("MysteryBox"));
+        Assert.True(coins > 0);
+        Play.Call("ModalMysteryBoxRewardView", "OnDiplayTapClicked");
+        Play.Wait(3.5f);
+        Play.Call("ModalMysteryBoxRewardView", "OnDoubleButtonCliced");
+        Assert.Equal(2 * coins, currency.GetCurrencyAmount(Currency.SOFT));
+        Play.Call("ModalMysteryBoxRewardView", "OnPrizesButtonCliced");
+        Assert.Equal(new[] { "MysteryBoxRewardView", "MysteryBoxPrizeListView" }, Popups());
+        Play.Call("ModalMysteryBoxPrizeListView", "OnCloseButtomCliced");
+        Play.Wait(1f);
+        Play.Call("ModalMysteryBoxRewardView", "OnDiplayTapClicked");
+        Play.Wait(1f);
+        Assert.Equal(new[] { "MysteryBoxRewardView" }, Popups());
+        Assert.Equal(0, inventory.GetQuantity("MysteryBox"));
+        Play.Call("ModalMysteryBoxRewardView", "OnDiplayTapClicked");
+        Play.Wait(3.5f);
+        Play.Call("ModalMysteryBoxRewardView", "OnDiplayTapClicked");
+        Play.Wait(1f);
+        Assert.Equal(new[] { "EndScreen" }, Popups());
+        coins = currency.GetCurrencyAmount(Currency.SOFT);
+
+        Play.Wait(4f);
+        ModalPopupEndScreen end = Play.Find<ModalPopupEndScreen>();
+        Assert.Equal((game.score + game.colectedBonusScore).ToString(), end.winScore.text);
+        Assert.Equal(end.starOn, end.winStar1.sprite);
+        Assert.NotEqual(end.starOn, end.winStar2.sprite);
+        Assert.Equal("+" + (game.softCurrencyCollectedInLevel + game.CalculateEarnedSoftCurrency(1)), end.earnedCoinsText.text);
+        Play.Call("ModalPopupEndScreen", "OnClickHandlerNextLevel");
+        Until(() => Play.Scene == "Map", 5f);
+        Assert.Equal("Map", Play.Scene);
+        LevelStateData saved = Get<LevelStateModel>().GetLevel("1");
+        Assert.Equal(MatchStatus.Won, saved.status);
+        Assert.Equal(game.score, saved.score);
+        Assert.Equal(1, Get<LevelStateModel>().GetLevelProgress("1", Game.LevelProgress.LEVEL_STARS).value);
+        Assert.Equal(coins + game.softCurrencyCollectedInLevel + game.CalculateEarnedSoftCurrency(1), currency.GetCurrencyAmount(Currency.SOFT));
+    }
+
+    [Fact]
+    public void RestartAfterAWinSavesTheWinAndReplaysTheLevel()
+    {
+        Game game = Start("1");
+        WinLevel(game);
+        Play.Call("ModalPopupEndScreen", "OnClickHandlerRestart");
+        Until(() => Game.game != null && Game.game != game && Game.game.state == Game.State.BRIEFING, 5f);
+        Assert.Equal("Game", Play.Scene);
+        Assert.NotSame(game, Game.game);
+        Assert.Equal(MatchStatus.Won, Get<LevelStateModel>().GetLevel("1").status);
+        Assert.Equal(game.softCurrencyCollectedInLevel + game.CalculateEarnedSoftCurrency(1), Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+    }
 }
