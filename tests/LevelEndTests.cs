@@ -136,4 +136,51 @@ public class LevelEndTests
         Assert.Equal(MatchStatus.Won, Get<LevelStateModel>().GetLevel("1").status);
         Assert.Equal(game.softCurrencyCollectedInLevel + game.CalculateEarnedSoftCurrency(1), Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
     }
+
+    [Theory]
+    [InlineData("video")]
+    [InlineData("king")]
+    [InlineData("decline")]
+    [InlineData("timeout")]
+    public void TheReviveScreenAddsTimeOrTheLevelEndsWithALifeLostAndTheLoseScreen(string choice)
+    {
+        Game game = Start("3");
+        if (choice == "king")
+        {
+            Get<InventoryStateModel>().IncreaseQuantity("CostumeKing", 1);
+            Get<InventoryStateModel>().SetItemInUse("CostumeKing");
+        }
+        int lives = Get<EnergySystemService>().EnergyAmount;
+        Until(() => ModalityManager.OpenModals.Count > 0, 70f);
+        Play.Wait(0.6f);
+        Assert.Equal(new[] { "ReviveScreen" }, Popups());
+        Assert.Equal(GameLocalization.Get("commonLevelEndCauseObjectiveUnfulfilled"), Play.Find<ModalPopupRevive>().reviveTitle.text);
+        Assert.Equal(0, Time.timeScale);
+        if (choice == "video" || choice == "king")
+        {
+            float timeLeft = game.levelTimeLeft;
+            Play.Call("ModalPopupRevive", "OnClickHandlerContinue");
+            Play.Wait(0.6f);
+            Assert.Empty(Popups());
+            Assert.Equal(Game.State.PLAYING, game.state);
+            Assert.Equal(1, Time.timeScale);
+            Assert.InRange(game.levelTimeLeft, timeLeft + 14, timeLeft + 15);
+            Assert.Equal(choice == "king", Get<MapStateModel>().IsFreeReviveUsedInLevel("3"));
+            Assert.Equal(lives, Get<EnergySystemService>().EnergyAmount);
+            return;
+        }
+        if (choice == "decline")
+        {
+            Input.PressKey(KeyCode.Escape);
+        }
+        Play.Wait(6f);
+        Assert.Equal(new[] { "EndScreen" }, Popups());
+        Assert.Equal(GameLocalization.Get("commonLevelEndCauseObjectiveUnfulfilled"), Play.Find<ModalPopupEndScreen>().loseTitle.text);
+        Assert.True(Play.Find<ModalPopupEndScreen>().loseTopPart.activeSelf);
+        Assert.Equal(lives - 1, Get<EnergySystemService>().EnergyAmount);
+        Play.Call("ModalPopupEndScreen", choice == "decline" ? "OnClickHandlerRetry" : "OnClickHandlerExit");
+        Until(() => Play.Scene == "Map" || Game.game != game, 5f);
+        Assert.Equal(choice == "decline" ? "Game" : "Map", Play.Scene);
+        Assert.Equal(MatchStatus.Lost, Get<LevelStateModel>().GetLevel("3").status);
+    }
 }
