@@ -183,4 +183,21 @@ public class LevelEndTests
         Assert.Equal(choice == "decline" ? "Game" : "Map", Play.Scene);
         Assert.Equal(MatchStatus.Lost, Get<LevelStateModel>().GetLevel("3").status);
     }
+
+    [Theory]
+    [InlineData("OnClickHandlerYesButton", true)]
+    [InlineData("OnClickHandlerNoButton", false)]
+    public void TheBackKeyOnTheUnfinishedFirstLevelOffersToQuitTheApp(string button, bool quits)
+    {
+        Game game = Start("1");
+        Input.PressKey(KeyCode.Escape);
+        Play.Wait(0.6f);
+        Assert.Equal(new[] { "QuitAppPopup" }, Popups());
+        Assert.Equal(1, Time.timeScale);
+        Play.Call("ModalPopupQuitApp", button);
+        Assert.Equal(quits, EngineLoop.QuitRequested);
+        Assert.Equal(quits ? 1 : 0, Popups().Length);
+        Play.Wait(1f);
+        Assert.Equal(Game.State.PLAYING, game.state);
+    }
 }
