@@ -200,4 +200,19 @@ public class LevelEndTests
         Play.Wait(1f);
         Assert.Equal(Game.State.PLAYING, game.state);
     }
+
+    [Fact]
+    public void WinningTheLastLevelShowsTheOutroAndATapReturnsToTheMap()
+    {
+        Game game = Start(Game.LASTLEVEL_WIN_OUTRO.ToString());
+        WinLevel(game);
+        Play.Call("ModalPopupEndScreen", "OnClickHandlerNextLevel");
+        Play.Wait(1f);
+        Assert.Equal("Game", Play.Scene);
+        Assert.True(Play.Find<LevelUI>().outroImage.gameObject.activeSelf);
+        Assert.Equal(MatchStatus.Won, Get<LevelStateModel>().GetLevel("200").status);
+        Play.Call("LevelUI", "OnClickOutro");
+        Until(() => Play.Scene == "Map", 5f);
+        Assert.Equal("Map", Play.Scene);
+    }
 }
