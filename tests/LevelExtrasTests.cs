@@ -1,0 +1,75 @@
+using strange.extensions.context.impl;
+using System.Linq;
+using TabTale;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class LevelExtrasTests
+{
+    // Starts a level through the match model, as the map does, and waits for the briefing.
+    private static Game Start(string level)
+    {
+        Play.Boot();
+        PlayerPrefs.SetInt("isAgePromptAnswered", 1);
+        Play.Wait(2f);
+        Context.firstContext.injectionBinder.GetInstance<MatchStateModel>().StartMatchInLevel(level);
+        LevelLoader.LoadLevel();
+        WaitUntil(() => Play.Scene == "Game" && Game.game != null && Game.game.state == Game.State.BRIEFING, 3f);
+        return Game.game;
+    }
+
+    private static void WaitUntil(System.Func<bool> done, float seconds)
+    {
+        for (float t = 0; t < seconds && !done(); t += EngineLoop.FrameStep)
+        {
+            EngineLoop.RunFrames(1);
+        }
+    }
+
+    private static T Signal<T>()
+    {
+        return Context.firstContext.injectionBinder.GetInstance<T>();
+    }
+
+    private static string Text(string name)
+    {
+        return GameObject.Find(name).GetComponent<Text>().text;
+    }
+
+    [Theory]
+    [InlineData(PowerupConfigData.Type.TIMEFREEZE)]
+    [InlineData(PowerupConfigData.Type.LASAGNA)]
+    public void APowerUpSpawnsOnAFreeSeatIsPickedUpByWalkingRunsWithItsBarBlinksAndEnds(PowerupConfigData.Type type)
+    {
+        Game game = Start("1");
+        Play.Wait(3f);
+        WaitUntil(() => game.allSeats.Any(s => s.pickup is Powerup), 13f);
+        Seat seat = game.allSeats.First(s => s.pickup is Powerup);
+        Powerup power = (Powerup)seat.pickup;
+        Assert.True(power.gameObject.activeSelf);
+        Assert.NotEqual(game.hero.data.seat, seat);
+        power.powerType = type;
+        int blinks = 0;
+        Signal<PowerUpBlink>().AddListener(p => blinks++);
+        GameObject bar = Play.Find<LevelUI>().powerUpBarFill.transform.parent.gameObject;
+
+        Input.Press(seat.transform.position);
+        WaitUntil(() => game.powerupManager.activePower != null, 3f);
+        Assert.Same(power, game.powerupManager.activePower);
+        Assert.False(power.gameObject.activeSelf);
+        Assert.Null(seat.pickup);
+        Assert.True(bar.activeSelf);
+        Assert.Equal(type == PowerupConfigData.Type.LASAGNA ? 2f : 1f, game.hero.feedingSpeedupFactor());
+        string clock = Text("TimerText");
+        Play.Wait(3f);
+        Assert.Equal(type == PowerupConfigData.Type.TIMEFREEZE, clock == Text("TimerText"));
+        Assert.Equal(0, blinks);
+        Play.Wait(power.duration - 4f);
+        Assert.True(blinks > 0);
+        Assert.NotNull(game.powerupManager.activePower);
+        Play.Wait(2f);
+        Assert.Null(game.powerupManager.activePower);
+        Assert.False(bar.activeSelf);
+    }
+}
