@@ -8,11 +8,12 @@ using Xunit;
 public class LevelExtrasTests
 {
     // Starts a level through the match model, as the map does, and waits for the briefing.
-    private static Game Start(string level)
+    private static Game Start(string level, System.Action setup = null)
     {
         Play.Boot();
         PlayerPrefs.SetInt("isAgePromptAnswered", 1);
         Play.Wait(2f);
+        setup?.Invoke();
         Context.firstContext.injectionBinder.GetInstance<MatchStateModel>().StartMatchInLevel(level);
         LevelLoader.LoadLevel();
         WaitUntil(() => Play.Scene == "Game" && Game.game != null && Game.game.state == Game.State.BRIEFING, 3f);
@@ -71,5 +72,27 @@ public class LevelExtrasTests
         Play.Wait(2f);
         Assert.Null(game.powerupManager.activePower);
         Assert.False(bar.activeSelf);
+    }
+
+    [Fact]
+    public void AMysteryBoxDropsOnAFreeSeatAndWalkingThereCollectsItIntoTheInventory()
+    {
+        Game game = Start("1", () =>
+        {
+            Signal<GeneralParameterConfigModel>().GetConfig("mysteryBoxDropChance").value = "100";
+            Signal<GeneralParameterConfigModel>().GetConfig("mysteryBoxPremiumWeight").value = "0";
+        });
+        Play.Wait(3f);
+        WaitUntil(() => game.allSeats.Any(s => s.pickup is PickupPoolObject), 16f);
+        Seat seat = game.allSeats.First(s => s.pickup is PickupPoolObject);
+        Pickup box = seat.pickup;
+        Assert.Equal("mystery", box.pickupType);
+        Assert.True(box.gameObject.activeSelf);
+
+        Input.Press(seat.transform.position);
+        WaitUntil(() => seat.pickup == null, 3f);
+        Assert.False(box.gameObject.activeSelf);
+        Assert.Equal(1, game.mysteryBoxesCollectedInLevel);
+        Assert.Equal(1, Signal<InventoryStateModel>().GetQuantity("MysteryBox"));
     }
 }
