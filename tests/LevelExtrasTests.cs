@@ -95,4 +95,39 @@ public class LevelExtrasTests
         Assert.Equal(1, game.mysteryBoxesCollectedInLevel);
         Assert.Equal(1, Signal<InventoryStateModel>().GetQuantity("MysteryBox"));
     }
+
+    [Fact]
+    public void SummonTomSpendsATokenTomDancesWithTheDiscoBarAndOdieDistractsTheWatcher()
+    {
+        Game game = Start("6", () => Signal<InventoryStateModel>().SetQuantity("SummonTom", 1));
+        Play.Wait(3f);
+        LevelUI ui = Play.Find<LevelUI>();
+        Assert.True(ui.tomButton.activeSelf);
+        Assert.Equal("1", ui.powerUpCounter.text);
+        Animator jon = Object.FindObjectOfType<Watcher>().animator;
+        Tom tom = Object.FindObjectOfType<Tom>();
+
+        Play.Call("LevelUI", "OnClickHandlerPowerUp");
+        Assert.Equal(0, Signal<InventoryStateModel>().GetQuantity("SummonTom"));
+        Assert.True(ui.discoBar.gameObject.activeSelf);
+        Assert.False(ui.tomButton.activeSelf);
+        Play.Wait(4f);
+        Assert.Equal(-2.4f, tom.transform.position.x, 2);
+        Assert.True(jon.GetCurrentAnimatorStateInfo(0).IsName("Dancing"));
+        Assert.InRange(Object.FindObjectOfType<DiscoBar>().fillCircle.fillAmount, 0.3f, 0.7f);
+        Play.Wait(5f);
+        Assert.False(ui.discoBar.gameObject.activeSelf);
+        Assert.True(jon.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
+        Assert.Equal("0", ui.powerUpCounter.text);
+
+        int arrived = 0;
+        Signal<OdieArrived>().AddListener(() => arrived++);
+        Signal<PowerUpStarted>().Dispatch(game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.ODIE));
+        Play.Wait(3f);
+        Assert.Equal(1, arrived);
+        Assert.True(jon.GetCurrentAnimatorStateInfo(0).IsName("Distracted"));
+        Play.Wait(6f);
+        Assert.True(jon.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
+        Assert.True(game.odie.animator.GetCurrentAnimatorStateInfo(0).IsName("Run"));
+    }
 }
