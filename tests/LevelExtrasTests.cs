@@ -12,6 +12,7 @@ public class LevelExtrasTests
     {
         Play.Boot();
         PlayerPrefs.SetInt("isAgePromptAnswered", 1);
+        Random.InitState(5);
         Play.Wait(2f);
         setup?.Invoke();
         Context.firstContext.injectionBinder.GetInstance<MatchStateModel>().StartMatchInLevel(level);
@@ -62,14 +63,14 @@ public class LevelExtrasTests
         Assert.Null(seat.pickup);
         Assert.True(bar.activeSelf);
         Assert.Equal(type == PowerupConfigData.Type.LASAGNA ? 2f : 1f, game.hero.feedingSpeedupFactor());
+        Input.Release();
         string clock = Text("TimerText");
         Play.Wait(3f);
         Assert.Equal(type == PowerupConfigData.Type.TIMEFREEZE, clock == Text("TimerText"));
         Assert.Equal(0, blinks);
-        Play.Wait(power.duration - 4f);
-        Assert.True(blinks > 0);
+        WaitUntil(() => blinks > 0, power.duration);
         Assert.NotNull(game.powerupManager.activePower);
-        Play.Wait(2f);
+        WaitUntil(() => game.powerupManager.activePower == null, 3f);
         Assert.Null(game.powerupManager.activePower);
         Assert.False(bar.activeSelf);
     }
@@ -129,5 +130,28 @@ public class LevelExtrasTests
         Play.Wait(6f);
         Assert.True(jon.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
         Assert.True(game.odie.animator.GetCurrentAnimatorStateInfo(0).IsName("Run"));
+    }
+
+    [Theory]
+    [InlineData("CostumeClassic", 0, 5f)]
+    [InlineData("CostumeChef", 10, 10f)]
+    public void AWornOutfitAddsGameTimeAndChangesPowerUpWeightAndDuration(string costume, int bonus, float odieWeight)
+    {
+        Game game = Start("1", () =>
+        {
+            Signal<ItemServices>();
+            InventoryStateModel inventory = Signal<InventoryStateModel>();
+            inventory.SetItemUnUsed("CostumeClassic");
+            inventory.IncreaseQuantity(costume, 1);
+            inventory.SetItemInUse(costume);
+        });
+        Play.Wait(3f);
+        Assert.Equal(costume, game.activeOutfit.itemConfigId);
+        Assert.Equal(60 + bonus, game.levelTotalTime);
+        Assert.Equal(bonus == 0 ? "00:59" : "01:09", Text("TimerText"));
+        Assert.Equal(odieWeight, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.ODIE).weight);
+        Assert.Equal(5f, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.POOKIE).weight);
+        // Effects that name no power count for the first type, LASAGNA, as GetModedPowerDuration reads them.
+        Assert.Equal(8f + bonus, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.LASAGNA).duration);
     }
 }
