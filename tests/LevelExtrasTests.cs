@@ -1,0 +1,157 @@
+using strange.extensions.context.impl;
+using System.Linq;
+using TabTale;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class LevelExtrasTests
+{
+    // Starts a level through the match model, as the map does, and waits for the briefing.
+    private static Game Start(string level, System.Action setup = null)
+    {
+        Play.Boot();
+        PlayerPrefs.SetInt("isAgePromptAnswered", 1);
+        Random.InitState(5);
+        Play.Wait(2f);
+        setup?.Invoke();
+        Context.firstContext.injectionBinder.GetInstance<MatchStateModel>().StartMatchInLevel(level);
+        LevelLoader.LoadLevel();
+        WaitUntil(() => Play.Scene == "Game" && Game.game != null && Game.game.state == Game.State.BRIEFING, 3f);
+        return Game.game;
+    }
+
+    private static void WaitUntil(System.Func<bool> done, float seconds)
+    {
+        for (float t = 0; t < seconds && !done(); t += EngineLoop.FrameStep)
+        {
+            EngineLoop.RunFrames(1);
+        }
+    }
+
+    private static T Signal<T>()
+    {
+        return Context.firstContext.injectionBinder.GetInstance<T>();
+    }
+
+    private static string Text(string name)
+    {
+        return GameObject.Find(name).GetComponent<Text>().text;
+    }
+
+    [Theory]
+    [InlineData(PowerupConfigData.Type.TIMEFREEZE)]
+    [InlineData(PowerupConfigData.Type.LASAGNA)]
+    public void APowerUpSpawnsOnAFreeSeatIsPickedUpByWalkingRunsWithItsBarBlinksAndEnds(PowerupConfigData.Type type)
+    {
+        Game game = Start("1");
+        Play.Wait(3f);
+        WaitUntil(() => game.allSeats.Any(s => s.pickup is Powerup), 13f);
+        Seat seat = game.allSeats.First(s => s.pickup is Powerup);
+        Powerup power = (Powerup)seat.pickup;
+        Assert.True(power.gameObject.activeSelf);
+        Assert.NotEqual(game.hero.data.seat, seat);
+        power.powerType = type;
+        int blinks = 0;
+        Signal<PowerUpBlink>().AddListener(p => blinks++);
+        GameObject bar = Play.Find<LevelUI>().powerUpBarFill.transform.parent.gameObject;
+
+        Input.Press(seat.transform.position);
+        WaitUntil(() => game.powerupManager.activePower != null, 3f);
+        Assert.Same(power, game.powerupManager.activePower);
+        Assert.False(power.gameObject.activeSelf);
+        Assert.Null(seat.pickup);
+        Assert.True(bar.activeSelf);
+        Assert.Equal(type == PowerupConfigData.Type.LASAGNA ? 2f : 1f, game.hero.feedingSpeedupFactor());
+        Input.Release();
+        string clock = Text("TimerText");
+        Play.Wait(3f);
+        Assert.Equal(type == PowerupConfigData.Type.TIMEFREEZE, clock == Text("TimerText"));
+        Assert.Equal(0, blinks);
+        WaitUntil(() => blinks > 0, power.duration);
+        Assert.NotNull(game.powerupManager.activePower);
+        WaitUntil(() => game.powerupManager.activePower == null, 3f);
+        Assert.Null(game.powerupManager.activePower);
+        Assert.False(bar.activeSelf);
+    }
+
+    [Fact]
+    public void AMysteryBoxDropsOnAFreeSeatAndWalkingThereCollectsItIntoTheInventory()
+    {
+        Game game = Start("1", () =>
+        {
+            Signal<GeneralParameterConfigModel>().GetConfig("mysteryBoxDropChance").value = "100";
+            Signal<GeneralParameterConfigModel>().GetConfig("mysteryBoxPremiumWeight").value = "0";
+        });
+        Play.Wait(3f);
+        WaitUntil(() => game.allSeats.Any(s => s.pickup is PickupPoolObject), 16f);
+        Seat seat = game.allSeats.First(s => s.pickup is PickupPoolObject);
+        Pickup box = seat.pickup;
+        Assert.Equal("mystery", box.pickupType);
+        Assert.True(box.gameObject.activeSelf);
+
+        Input.Press(seat.transform.position);
+        WaitUntil(() => seat.pickup == null, 3f);
+        Assert.False(box.gameObject.activeSelf);
+        Assert.Equal(1, game.mysteryBoxesCollectedInLevel);
+        Assert.Equal(1, Signal<InventoryStateModel>().GetQuantity("MysteryBox"));
+    }
+
+    [Fact]
+    public void SummonTomSpendsATokenTomDancesWithTheDiscoBarAndOdieDistractsTheWatcher()
+    {
+        Game game = Start("6", () => Signal<InventoryStateModel>().SetQuantity("SummonTom", 1));
+        Play.Wait(3f);
+        LevelUI ui = Play.Find<LevelUI>();
+        Assert.True(ui.tomButton.activeSelf);
+        Assert.Equal("1", ui.powerUpCounter.text);
+        Animator jon = Object.FindObjectOfType<Watcher>().animator;
+        Tom tom = Object.FindObjectOfType<Tom>();
+
+        Play.Call("LevelUI", "OnClickHandlerPowerUp");
+        Assert.Equal(0, Signal<InventoryStateModel>().GetQuantity("SummonTom"));
+        Assert.True(ui.discoBar.gameObject.activeSelf);
+        Assert.False(ui.tomButton.activeSelf);
+        Play.Wait(4f);
+        Assert.Equal(-2.4f, tom.transform.position.x, 2);
+        Assert.True(jon.GetCurrentAnimatorStateInfo(0).IsName("Dancing"));
+        Assert.InRange(Object.FindObjectOfType<DiscoBar>().fillCircle.fillAmount, 0.3f, 0.7f);
+        Play.Wait(5f);
+        Assert.False(ui.discoBar.gameObject.activeSelf);
+        Assert.True(jon.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
+        Assert.Equal("0", ui.powerUpCounter.text);
+
+        int arrived = 0;
+        Signal<OdieArrived>().AddListener(() => arrived++);
+        Signal<PowerUpStarted>().Dispatch(game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.ODIE));
+        Play.Wait(3f);
+        Assert.Equal(1, arrived);
+        Assert.True(jon.GetCurrentAnimatorStateInfo(0).IsName("Distracted"));
+        Play.Wait(6f);
+        Assert.True(jon.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
+        Assert.True(game.odie.animator.GetCurrentAnimatorStateInfo(0).IsName("Run"));
+    }
+
+    [Theory]
+    [InlineData("CostumeClassic", 0, 5f)]
+    [InlineData("CostumeChef", 10, 10f)]
+    public void AWornOutfitAddsGameTimeAndChangesPowerUpWeightAndDuration(string costume, int bonus, float odieWeight)
+    {
+        Game game = Start("1", () =>
+        {
+            Signal<ItemServices>();
+            InventoryStateModel inventory = Signal<InventoryStateModel>();
+            inventory.SetItemUnUsed("CostumeClassic");
+            inventory.IncreaseQuantity(costume, 1);
+            inventory.SetItemInUse(costume);
+        });
+        Play.Wait(3f);
+        Assert.Equal(costume, game.activeOutfit.itemConfigId);
+        Assert.Equal(60 + bonus, game.levelTotalTime);
+        Assert.Equal(bonus == 0 ? "00:59" : "01:09", Text("TimerText"));
+        Assert.Equal(odieWeight, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.ODIE).weight);
+        Assert.Equal(5f, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.POOKIE).weight);
+        // Effects that name no power count for the first type, LASAGNA, as GetModedPowerDuration reads them.
+        Assert.Equal(8f + bonus, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.LASAGNA).duration);
+    }
+}
