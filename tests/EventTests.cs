@@ -24,10 +24,14 @@ public class EventTests
         Play.Wait(2f);
     }
 
-    /// <summary>A small view, created where the map would hold it.</summary>
+    /// <summary>The map's events button, with the map tutorial part that shows or hides it.</summary>
     private static GameObject Place(string path)
     {
         GameObject view = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(path));
+        TutorialMapUI tutorial = new GameObject("TutorialMap").AddComponent<TutorialMapUI>();
+        tutorial.EventButton = view;
+        tutorial.DailyRewardButton = new GameObject("DailyRewardButton", typeof(RectTransform));
+        view.GetComponent<EventRequestExtendedView>().mapTutorial = tutorial;
         EngineLoop.RunFrames(1);
         return view;
     }

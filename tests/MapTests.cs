@@ -29,6 +29,8 @@ public class MapTests
         }
         PlayerPrefs.SetInt("isAgePromptAnswered", 1);
         PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
+        // The log-in permission popup (after level 3) was answered before.
+        PlayerPrefs.SetInt("popUpDisplayed", 1);
         Play.Wait(2f);
         Play.Call("StartingLoader", "OnClickHandlerLoadLevel", "Map");
         Play.Wait(2f);
