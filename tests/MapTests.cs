@@ -315,4 +315,29 @@ public class MapTests
         Assert.True(station.star1.gameObject.activeSelf);
         Assert.Equal(new[] { map.starOn, map.starOn, map.starOff }, new[] { station.star1.sprite, station.star2.sprite, station.star3.sprite });
     }
+
+    [Fact]
+    public void TheMapsButtonsOpenShopSettingsEventsAndMessagesAndALogInPaysItsRewardOnTheMapsNextStart()
+    {
+        ToMap(1, 1, 1, 1, 1, 1, 1, 1);
+        foreach (string[] tap in new[] { new[] { "MapUI", "OnClickHandlerShop", "Prefabs/Popup/Map/Shop" },
+            new[] { "MapUI", "OnClickHandlerSettings", "Prefabs/Popup/Map/SettingsPopup" },
+            new[] { "EventRequestExtendedView", "OnClick", "GamePopups/AvailableEventsPopup" },
+            new[] { "MapUI", "OnClickHandlerMessage", "Prefabs/Popup/Map/MessagePopup" } })
+        {
+            Play.Call(tap[0], tap[1]);
+            Assert.Equal(tap[2], ModalityManager.OpenModals.Last().Handle.Path);
+            Get<IModalityManager>().CloseAllModals();
+            Play.Wait(0.5f);
+        }
+
+        Play.Call("FacebookButtonLogin", "Login");
+        Assert.Equal(0, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        LevelLoader.LoadMap();
+        Play.Wait(4f);
+        Assert.Equal("Map", Play.Scene);
+        Assert.Equal(100, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.True(Get<InventoryStateModel>().HasItem("FbConnect"));
+        Assert.Equal("Prefabs/Popup/Map/PromptPopup", ModalityManager.OpenModals.Last().Handle.Path);
+    }
 }
