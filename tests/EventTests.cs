@@ -181,7 +181,7 @@ public class EventTests
     }
 
     [Fact]
-    public void GoOnTheCurrentEventStartsAnEventModeLevelAndTheMapsReturnReopensTheEventPopup()
+    public void GoOnTheCurrentEventPlaysAnEventLevelOnHungerThatMealsRefillAndAddsItsMealsToMyEventScore()
     {
         Boot();
         Get<EventSystemService>().UpdateEventScore("lasagnaCup", 450);
@@ -190,13 +190,28 @@ public class EventTests
         Tap(Play.Find<EventAvailableExtendedView>().GetComponent<UnityEngine.UI.Button>());
         Assert.Null(TopPopup);
         Assert.True(EventModeGlobalVars.isLevelEventMode);
-        Assert.Equal(GameDefinitions.GameModes.EVENT_MODE, Get<LevelConfigModel>().GetConfig(Get<MatchStateModel>().GetLevel()).gameMode);
-        Play.Wait(3f);
-        Assert.Equal("Game", Play.Scene);
+        Play.Wait(6f);
+        Game game = Game.game;
+        Assert.Equal(GameDefinitions.GameModes.EVENT_MODE, game.level.gameMode);
+        Assert.Equal(Game.State.PLAYING, game.state);
 
-        Place("Prefabs/Events/EventsButton");
-        Get<EventModalRequested>().Dispatch();
-        Assert.Equal("GamePopups/AvailableEventsPopup", TopPopup);
-        Assert.Equal("450", Play.Find<ModalPopupEventAvailableEvents>().eventYourScore.text);
+        // A meal as in the level tests: hold on the first seat; each meal refills the hunger timer.
+        Input.Press(new Vector2(-3, 0));
+        float hunger = game.levelTimeLeft;
+        for (int frame = 0; frame < 150 && game.mealsEaten == 0; frame++)
+        {
+            hunger = game.levelTimeLeft;
+            EngineLoop.RunFrames(1);
+        }
+        Assert.Equal(System.Math.Min(hunger + 5f, game.levelTotalTime), game.levelTimeLeft, 1);
+        Input.Release();
+        Play.Wait(game.levelTimeLeft + 2f);
+        // Hunger ran out: the revive offer; its countdown runs out unanswered.
+        Assert.Equal(Game.State.WAITING_FOR_REVIVE, game.state);
+        Get<ReviveFailed>().Dispatch(ModalPopupRevive.ReasonForRevive.LEVEL_TIME_OUT);
+        EngineLoop.RunFrames(1);
+        Assert.Equal(Game.State.SHOWING_ENDSCREEN, game.state);
+        Assert.Equal(450 + game.mealsEaten, Get<EventSystemService>().GetCurrentEvents().Single().score);
+        Assert.Contains("\"score\": " + (450 + game.mealsEaten), File.ReadAllText(Path.Combine(Application.persistentDataPath, "events.json")));
     }
 }
