@@ -208,8 +208,10 @@ public class EventTests
         Play.Wait(game.levelTimeLeft + 2f);
         // Hunger ran out: the revive offer; its countdown runs out unanswered.
         Assert.Equal(Game.State.WAITING_FOR_REVIVE, game.state);
-        Get<ReviveFailed>().Dispatch(ModalPopupRevive.ReasonForRevive.LEVEL_TIME_OUT);
-        EngineLoop.RunFrames(1);
+        for (int second = 0; second < 20 && game.state != Game.State.SHOWING_ENDSCREEN; second++)
+        {
+            Play.Wait(1f);
+        }
         Assert.Equal(Game.State.SHOWING_ENDSCREEN, game.state);
         Assert.Equal(450 + game.mealsEaten, Get<EventSystemService>().GetCurrentEvents().Single().score);
         Assert.Contains("\"score\": " + (450 + game.mealsEaten), File.ReadAllText(Path.Combine(Application.persistentDataPath, "events.json")));
