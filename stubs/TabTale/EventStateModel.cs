@@ -41,7 +41,7 @@ namespace TabTale
         {
             if (events == null)
             {
-                events = SocialDataFolder.Load<List<EventStateData>>(FileName);
+                events = StateFile.Load<List<EventStateData>>(FileName);
             }
             return events;
         }
@@ -73,7 +73,7 @@ namespace TabTale
 
         private void Save()
         {
-            SocialDataFolder.Save(FileName, events);
+            StateFile.Save(FileName, events);
         }
     }
 }

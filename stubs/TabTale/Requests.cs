@@ -72,7 +72,7 @@ namespace TabTale
         /// <summary>Reads the kept requests and adds those of social.json not seen yet, addressed to this player.</summary>
         internal void Refresh()
         {
-            requests = SocialDataFolder.Load<List<RequestStateData>>(FileName);
+            requests = StateFile.Load<List<RequestStateData>>(FileName);
             string playerId = SocialDataFolder.PlayerId;
             bool added = false;
             foreach (RequestStateData request in SocialDataFolder.ReadSocialFile().requests)
@@ -120,7 +120,7 @@ namespace TabTale
 
         private void Save()
         {
-            SocialDataFolder.Save(FileName, requests);
+            StateFile.Save(FileName, requests);
         }
     }
 

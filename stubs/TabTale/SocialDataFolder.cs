@@ -1,11 +1,7 @@
-// Replacement for the publisher SDK's local storage of social and game-server state: JSON files in the data
-// folder (Application.persistentDataPath), plus the optional social.json that stands in for the social network.
+// Replacement for the publisher SDK's social network data: the local player's id and the optional social.json in
+// the data folder that stands in for the social network (friends, requests sent to the player, event players).
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json;
-using System.Text.Json.Serialization;
-using UnityEngine;
 
 namespace TabTale
 {
@@ -21,16 +17,6 @@ namespace TabTale
     {
         public const string SocialFile = "social.json";
 
-        private static readonly JsonSerializerOptions options = new JsonSerializerOptions
-        {
-            IncludeFields = true,
-            PropertyNameCaseInsensitive = true,
-            ReadCommentHandling = JsonCommentHandling.Skip,
-            AllowTrailingCommas = true,
-            WriteIndented = true,
-            Converters = { new JsonStringEnumConverter() }
-        };
-
         public static string PlayerId
         {
             get
@@ -40,24 +26,9 @@ namespace TabTale
             }
         }
 
-        public static T Load<T>(string fileName) where T : class, new()
-        {
-            string path = Path.Combine(Application.persistentDataPath, fileName);
-            if (!File.Exists(path))
-            {
-                return new T();
-            }
-            return JsonSerializer.Deserialize<T>(File.ReadAllText(path), options) ?? new T();
-        }
-
-        public static void Save<T>(string fileName, T value)
-        {
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, fileName), JsonSerializer.Serialize(value, options));
-        }
-
         public static SocialFileData ReadSocialFile()
         {
-            SocialFileData data = Load<SocialFileData>(SocialFile);
+            SocialFileData data = StateFile.Load<SocialFileData>(SocialFile);
             data.friends = data.friends ?? new List<RelationshipStateData>();
             data.requests = data.requests ?? new List<RequestStateData>();
             data.eventPlayers = data.eventPlayers ?? new Dictionary<string, List<LeaderboardPlayerData>>();

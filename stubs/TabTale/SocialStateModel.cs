@@ -22,7 +22,7 @@ namespace TabTale
         {
             if (state == null)
             {
-                state = SocialDataFolder.Load<SocialStateData>(FileName);
+                state = StateFile.Load<SocialStateData>(FileName);
             }
             return state;
         }
@@ -65,7 +65,7 @@ namespace TabTale
 
         private void Save()
         {
-            SocialDataFolder.Save(FileName, GetState());
+            StateFile.Save(FileName, GetState());
         }
     }
 }
