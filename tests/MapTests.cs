@@ -331,9 +331,10 @@ public class MapTests
             Play.Wait(0.5f);
         }
 
+        // The log-in syncs the new account; after the sync the map reloads.
         Play.Call("FacebookButtonLogin", "Login");
         Assert.Equal(0, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
-        LevelLoader.LoadMap();
+        Assert.NotNull(GameObject.Find("UpdatingGameProgress(Clone)"));
         Play.Wait(4f);
         Assert.Equal("Map", Play.Scene);
         Assert.Equal(100, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));

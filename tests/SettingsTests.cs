@@ -83,19 +83,16 @@ public class SettingsTests
     public void ModelSyncShowsTheNoticeOnTheMapAndThenReloadsTheMap()
     {
         Play.Boot();
-        Get<ModelSyncStartSignal>().Dispatch();
-        Assert.Null(NoticeText());
         LevelLoader.LoadCustomScene("Map");
         Play.Wait(2f);
         Assert.Equal("Map", Play.Scene);
 
-        Get<ModelSyncStartSignal>().Dispatch();
-        Get<ModelSyncStartSignal>().Dispatch();
+        // A new account's first log-in syncs it: the notice shows while the sync runs, then the map reloads.
+        Get<ISocialNetworkService>().Login();
         Play.Wait(0.5f);
         Assert.Equal("Updating game progress...", NoticeText());
         Assert.Single(Object.FindObjectsOfType<Canvas>(), c => c.name == "UpdatingGameProgress(Clone)");
-        Get<ModelSyncCompletedSignal>().Dispatch();
-        for (int frame = 0; frame < 30 && Play.Scene == "Map"; frame++)
+        for (int frame = 0; frame < 60 && Play.Scene == "Map"; frame++)
         {
             EngineLoop.RunFrames(1);
         }

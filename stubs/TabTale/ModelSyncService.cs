@@ -1,6 +1,7 @@
 // Stand-in for the publisher SDK's game server sync: there is no game server here, so the state models
-// stay in the data folder and no sync ever starts (or times out); a data sync request goes to the log, and an
-// uploaded table row to the log and to server/config/<DataClass>/<id>.json in the data folder.
+// stay in the data folder; a sync (run when an account connects for the first time) finds nothing newer and
+// completes after a second, never timing out; a data sync request goes to the log, and an uploaded table
+// row to the log and to server/config/<DataClass>/<id>.json in the data folder.
 using System.Collections;
 using System.IO;
 using System.Text.Json;
@@ -33,6 +34,28 @@ namespace TabTale
     public class ModelSyncService
     {
         private static readonly JsonSerializerOptions RowOptions = new JsonSerializerOptions { IncludeFields = true, IgnoreReadOnlyProperties = true };
+
+        [Inject]
+        public IRoutineRunner routineRunner { get; set; }
+
+        [Inject]
+        public ModelSyncStartSignal modelSyncStartSignal { get; set; }
+
+        [Inject]
+        public ModelSyncCompletedSignal modelSyncCompletedSignal { get; set; }
+
+        /// <summary>Syncs the state models with the account's copy on the server.</summary>
+        public void Sync()
+        {
+            routineRunner.StartCoroutine(Syncing());
+        }
+
+        private IEnumerator Syncing()
+        {
+            modelSyncStartSignal.Dispatch();
+            yield return new WaitForSecondsRealtime(1f);
+            modelSyncCompletedSignal.Dispatch();
+        }
 
         /// <summary>True when the last sync gave up waiting for the server; no sync runs here.</summary>
         public bool IsTimeOut()

@@ -1,5 +1,6 @@
 // Replacement for the publisher SDK's social state model: the player's id (LASAGNA_PLAYER_ID, default
 // "local-player"), name, picture and connected network ids, kept in social_state.json in the data folder.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace TabTale
@@ -10,6 +11,7 @@ namespace TabTale
         public string playServicesId;
         public string playerName = "";
         public string photoUrl = "";
+        public List<string> syncedAccounts = new List<string>();
     }
 
     public class SocialStateModel
@@ -61,6 +63,18 @@ namespace TabTale
         {
             GetState().playServicesId = id;
             Save();
+        }
+
+        /// <summary>False when the account was synced before.</summary>
+        internal bool AddSyncedAccount(string account)
+        {
+            if (GetState().syncedAccounts.Contains(account))
+            {
+                return false;
+            }
+            GetState().syncedAccounts.Add(account);
+            Save();
+            return true;
         }
 
         private void Save()

@@ -1,5 +1,6 @@
 // Replacement for the publisher SDK's social sync: connecting a network stores its user id in the social state
-// and refreshes friends and requests from the data folder (the game server's stand-in), then reports the sync.
+// and refreshes friends and requests from the data folder (the game server's stand-in), then reports the sync;
+// an account's first connection also syncs the state models.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -36,6 +37,7 @@ namespace TabTale
         [Inject] public RelationshipsUpdateSignal relationshipsUpdateSignal { get; set; }
         [Inject] public RelationshipsScoresUpdateSignal relationshipsScoresUpdateSignal { get; set; }
         [Inject] public SocialSyncCompletedSignal socialSyncCompletedSignal { get; set; }
+        [Inject] public ModelSyncService modelSyncService { get; set; }
 
         public void ConnectToNetwork(SocialConnectData data)
         {
@@ -52,6 +54,10 @@ namespace TabTale
             requestStateModel.Refresh();
             RefreshRelationships();
             socialSyncCompletedSignal.Dispatch();
+            if (socialStateModel.AddSyncedAccount(data.network + ":" + userId))
+            {
+                modelSyncService.Sync();
+            }
         }
 
         public void RefreshRelationships()
