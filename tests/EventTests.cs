@@ -4,13 +4,10 @@ using System.Linq;
 using TabTale;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class EventTests
 {
-    private static T Get<T>()
-    {
-        return strange.extensions.context.impl.Context.firstContext.injectionBinder.GetInstance<T>();
-    }
 
     /// <summary>Boots to the start screen with the age gate answered; social.json (if given) stands in for the game server's other players.</summary>
     private static void Boot(string social = null)
@@ -34,11 +31,6 @@ public class EventTests
         view.GetComponent<EventRequestExtendedView>().mapTutorial = tutorial;
         EngineLoop.RunFrames(1);
         return view;
-    }
-
-    private static string TopPopup
-    {
-        get { return ModalityManager.OpenModals.Count == 0 ? null : ModalityManager.OpenModals.Last().Handle.Path; }
     }
 
     /// <summary>A tap on the button an SDK view listens to.</summary>

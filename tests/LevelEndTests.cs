@@ -3,6 +3,7 @@ using System.Linq;
 using TabTale;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class LevelEndTests
 {
@@ -16,11 +17,6 @@ public class LevelEndTests
         LevelLoader.LoadLevel();
         Until(() => Game.game != null && Game.game.state == Game.State.PLAYING, 10f);
         return Game.game;
-    }
-
-    private static T Get<T>()
-    {
-        return Context.firstContext.injectionBinder.GetInstance<T>();
     }
 
     private static void Until(System.Func<bool> done, float seconds)

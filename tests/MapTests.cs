@@ -2,13 +2,10 @@ using System.Linq;
 using TabTale;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class MapTests
 {
-    private static T Get<T>()
-    {
-        return strange.extensions.context.impl.Context.firstContext.injectionBinder.GetInstance<T>();
-    }
 
     // Reaches the map as tap-to-play does once level 1 has a star; stars[i] = stars on level i + 1.
     private static MapUI ToMap(params int[] stars)

@@ -49,4 +49,16 @@ public static class Play
     {
         get { return Application.loadedLevelName; }
     }
+
+    /// <summary>The game's shared instance of a model, service or signal.</summary>
+    public static T Get<T>()
+    {
+        return strange.extensions.context.impl.Context.firstContext.injectionBinder.GetInstance<T>();
+    }
+
+    /// <summary>The path of the popup on top, if any.</summary>
+    public static string TopPopup
+    {
+        get { return TabTale.ModalityManager.OpenModals.Count == 0 ? null : TabTale.ModalityManager.OpenModals[TabTale.ModalityManager.OpenModals.Count - 1].Handle.Path; }
+    }
 }

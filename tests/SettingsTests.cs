@@ -6,13 +6,10 @@ using strange.extensions.context.impl;
 using TabTale;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class SettingsTests
 {
-    private static T Get<T>()
-    {
-        return Context.firstContext.injectionBinder.GetInstance<T>();
-    }
 
     /// <summary>What the log (standard output) receives while the action runs.</summary>
     private static string Log(Action action)

@@ -2,13 +2,10 @@ using System.Linq;
 using TabTale;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class ShopTests
 {
-    static T Get<T>()
-    {
-        return strange.extensions.context.impl.Context.firstContext.injectionBinder.GetInstance<T>();
-    }
 
     static void Open(string popup)
     {

@@ -3,13 +3,10 @@ using System.Linq;
 using TabTale;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class SocialTests
 {
-    private static T Get<T>()
-    {
-        return strange.extensions.context.impl.Context.firstContext.injectionBinder.GetInstance<T>();
-    }
 
     /// <summary>Boots to the start screen with the age gate answered; social.json (if given) stands in for the network.</summary>
     private static void Boot(int socialAllowed = 1, string social = null)
@@ -30,11 +27,6 @@ public class SocialTests
         GameObject view = Object.Instantiate(Resources.Load<GameObject>(path));
         EngineLoop.RunFrames(1);
         return view;
-    }
-
-    private static string TopPopup
-    {
-        get { return ModalityManager.OpenModals.Count == 0 ? null : ModalityManager.OpenModals.Last().Handle.Path; }
     }
 
     private static void FinishLevel(int index)

@@ -50,7 +50,7 @@ public class StartTests
         Play.Boot();
         Play.Wait(2f);
         StartingLoader loader = Play.Find<StartingLoader>();
-        SoundManager sound = strange.extensions.context.impl.Context.firstContext.injectionBinder.GetInstance<SoundManager>();
+        SoundManager sound = Play.Get<SoundManager>();
         loader.soundButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Assert.True(sound.IsLayerMuted(SoundLayer.Main));
         Assert.True(sound.IsLayerMuted(SoundLayer.Music));
@@ -69,7 +69,7 @@ public class StartTests
     public void TapToPlayGoesThroughTheLoadSceneToTheFirstLevelUntilItHasAStar(int stars, string target)
     {
         Play.Boot();
-        LevelStateModel levels = strange.extensions.context.impl.Context.firstContext.injectionBinder.GetInstance<LevelStateModel>();
+        LevelStateModel levels = Play.Get<LevelStateModel>();
         LevelStateData first = levels.GetLevel("1");
         first.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), stars));
         levels.SetLevel(first);
