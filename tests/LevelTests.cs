@@ -21,7 +21,7 @@ public class LevelTests
         }
         else
         {
-            Context.firstContext.injectionBinder.GetInstance<MatchStateModel>().StartMatchInLevel(level);
+            Play.Get<MatchStateModel>().StartMatchInLevel(level);
             LevelLoader.LoadLevel();
         }
         for (int frame = 0; frame < 90 && (Play.Scene != "Game" || Game.game == null || Game.game.state != Game.State.BRIEFING); frame++)
@@ -99,7 +99,7 @@ public class LevelTests
         Game game = Start("1");
         Play.Wait(3f);
         List<int> drops = new List<int>();
-        Context.firstContext.injectionBinder.GetInstance<LevelDropSoftCurrency>().AddListener((patron, amount) => drops.Add(amount));
+        Play.Get<LevelDropSoftCurrency>().AddListener((patron, amount) => drops.Add(amount));
         Input.Press(new Vector2(-3, 0));
         Play.Wait(1.5f);
         Assert.True(game.feedBar.gameObject.activeSelf);
@@ -135,8 +135,8 @@ public class LevelTests
         Game game = Start("1");
         List<Game.LevelEndCause> failures = new List<Game.LevelEndCause>();
         int saved = 0;
-        Context.firstContext.injectionBinder.GetInstance<LevelFailed>().AddListener(failures.Add);
-        Context.firstContext.injectionBinder.GetInstance<HeroSavedFromBeam>().AddListener(() => saved++);
+        Play.Get<LevelFailed>().AddListener(failures.Add);
+        Play.Get<HeroSavedFromBeam>().AddListener(() => saved++);
         Play.Wait(27f);
         if (where != "home")
         {
@@ -147,7 +147,7 @@ public class LevelTests
             Powerup ghost = new GameObject("Ghost").AddComponent<Powerup>();
             ghost.powerType = PowerupConfigData.Type.INVISIBILITY;
             ghost.duration = 30;
-            Context.firstContext.injectionBinder.GetInstance<PowerUpStarted>().Dispatch(ghost);
+            Play.Get<PowerUpStarted>().Dispatch(ghost);
         }
         WaitUntil(() => game.watcherBeam.normalBeam.cone.beamActive, 8f);
         Assert.True(game.watcherBeam.GetComponentInParent<Watcher>().isWatching());
@@ -170,10 +170,10 @@ public class LevelTests
         Game game = Start(level);
         List<string> ends = new List<string>();
         int handedOn = 0;
-        Context.firstContext.injectionBinder.GetInstance<LevelWon>().AddListener(big => ends.Add(big ? "WIN_BIG" : "WIN_SMALL"));
-        Context.firstContext.injectionBinder.GetInstance<LevelFailed>().AddListener(cause => ends.Add(cause.ToString()));
-        Context.firstContext.injectionBinder.GetInstance<ShowEndScreen>().AddListener(cause => handedOn++);
-        Context.firstContext.injectionBinder.GetInstance<ReviveStart>().AddListener((reason, time, cache) => handedOn++);
+        Play.Get<LevelWon>().AddListener(big => ends.Add(big ? "WIN_BIG" : "WIN_SMALL"));
+        Play.Get<LevelFailed>().AddListener(cause => ends.Add(cause.ToString()));
+        Play.Get<ShowEndScreen>().AddListener(cause => handedOn++);
+        Play.Get<ReviveStart>().AddListener((reason, time, cache) => handedOn++);
         Play.Wait(3f);
         if (play != "")
         {
