@@ -154,4 +154,36 @@ public class LevelExtrasTests
         // Effects that name no power count for the first type, LASAGNA, as GetModedPowerDuration reads them.
         Assert.Equal(8f + bonus, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.LASAGNA).duration);
     }
+
+    [Fact]
+    public void SpecialPatronsSleepVanishCryToAlertTheWatcherAndTeleportAfterAMeal()
+    {
+        Game game = Start("50");
+        Play.Wait(3f);
+        System.Func<string, Patron> patron = id => Object.FindObjectsOfType<Patron>().First(p => p.config.id == id);
+        Patron alien = patron("Alien"), baby = patron("Baby"), sleeper = patron("Sleeper"), wizard = patron("Wizard");
+        Seat alienSeat = alien.seat, free = game.allSeats.Single(s => s.patron == null);
+        Input.Press(alienSeat.transform.position);
+
+        Play.Wait(2f);
+        Assert.True(sleeper.animator.GetCurrentAnimatorStateInfo(0).IsName("Sleeping"));
+        Assert.False(sleeper.specific.CanFeed());
+        Assert.False(wizard.visual.gameObject.activeSelf);
+        Assert.False(wizard.specific.CanFeed());
+        Assert.True(baby.animator.GetCurrentAnimatorStateInfo(0).IsName("Announcing"));
+        Play.Wait(1.5f);
+        Assert.True(baby.animator.GetCurrentAnimatorStateInfo(0).IsName("Crying"));
+        Assert.True(baby.cryingFX.gameObject.activeSelf);
+        Assert.Same(baby, game.watcherBeam.lastTargetedPatron);
+        Assert.Same(free, alien.seat);
+        Assert.Same(alien, free.patron);
+        Assert.Null(alienSeat.patron);
+        Assert.Equal(free.transform.position, alien.transform.position);
+
+        Play.Wait(2f);
+        Assert.True(sleeper.specific.CanFeed());
+        Assert.True(wizard.visual.gameObject.activeSelf);
+        Assert.True(baby.animator.GetCurrentAnimatorStateInfo(0).IsName("Sitting"));
+        Assert.False(baby.cryingFX.gameObject.activeSelf);
+    }
 }
