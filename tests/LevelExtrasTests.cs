@@ -186,4 +186,34 @@ public class LevelExtrasTests
         Assert.True(baby.animator.GetCurrentAnimatorStateInfo(0).IsName("Sitting"));
         Assert.False(baby.cryingFX.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void TheNoFoodTutorialPointsAtTheBlockingPatronPausesTillTheOverlayIsTappedThenResumes()
+    {
+        Game game = Start("51");
+        Play.Wait(3f);
+        TutorialLevel tutorial = Object.FindObjectOfType<TutorialLevel>();
+        Patron kid = game.allSeats.First(s => s.transform.position.x == -3f).patron;
+        Input.Press(kid.seat.transform.position);
+        WaitUntil(() => tutorial.overlayMask.gameObject.activeSelf, 8f);
+        Assert.True(kid.isBlocking());
+        Assert.Equal("This icon means that the patrons gave you all their food!", tutorial.baloonText.text);
+
+        Play.Wait(1.5f);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(tutorial.TutorialGameAnimator.GetCurrentAnimatorStateInfo(0).IsName("Shown"));
+        Assert.Equal(0.4f, tutorial.overlayMask.color.a, 3);
+        Assert.True(tutorial.tutorialArrow.gameObject.activeSelf);
+        Assert.Equal(kid.transform.position.x + 0.08f, tutorial.tutorialArrow.position.x, 3);
+        Play.Wait(0.5f);
+        Assert.NotEqual(1f, tutorial.tutorialArrow.localScale.x);
+
+        Play.Call("TutorialLevel", "OnClickHandlerOverlay");
+        Play.Wait(1f);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(tutorial.overlayMask.gameObject.activeSelf);
+        Assert.False(tutorial.tutorialArrow.gameObject.activeSelf);
+        Assert.True(tutorial.TutorialGameAnimator.GetCurrentAnimatorStateInfo(0).IsName("Hidden"));
+        Assert.Equal(-50f, tutorial.tomHead.transform.position.z);
+    }
 }
