@@ -15,7 +15,7 @@ public class LevelExtrasTests
         Random.InitState(5);
         Play.Wait(2f);
         setup?.Invoke();
-        Context.firstContext.injectionBinder.GetInstance<MatchStateModel>().StartMatchInLevel(level);
+        Play.Get<MatchStateModel>().StartMatchInLevel(level);
         LevelLoader.LoadLevel();
         WaitUntil(() => Play.Scene == "Game" && Game.game != null && Game.game.state == Game.State.BRIEFING, 3f);
         return Game.game;
@@ -27,11 +27,6 @@ public class LevelExtrasTests
         {
             EngineLoop.RunFrames(1);
         }
-    }
-
-    private static T Signal<T>()
-    {
-        return Context.firstContext.injectionBinder.GetInstance<T>();
     }
 
     private static string Text(string name)
@@ -53,7 +48,7 @@ public class LevelExtrasTests
         Assert.NotEqual(game.hero.data.seat, seat);
         power.powerType = type;
         int blinks = 0;
-        Signal<PowerUpBlink>().AddListener(p => blinks++);
+        Play.Get<PowerUpBlink>().AddListener(p => blinks++);
         GameObject bar = Play.Find<LevelUI>().powerUpBarFill.transform.parent.gameObject;
 
         Input.Press(seat.transform.position);
@@ -80,8 +75,8 @@ public class LevelExtrasTests
     {
         Game game = Start("1", () =>
         {
-            Signal<GeneralParameterConfigModel>().GetConfig("mysteryBoxDropChance").value = "100";
-            Signal<GeneralParameterConfigModel>().GetConfig("mysteryBoxPremiumWeight").value = "0";
+            Play.Get<GeneralParameterConfigModel>().GetConfig("mysteryBoxDropChance").value = "100";
+            Play.Get<GeneralParameterConfigModel>().GetConfig("mysteryBoxPremiumWeight").value = "0";
         });
         Play.Wait(3f);
         WaitUntil(() => game.allSeats.Any(s => s.pickup is PickupPoolObject), 16f);
@@ -94,13 +89,13 @@ public class LevelExtrasTests
         WaitUntil(() => seat.pickup == null, 3f);
         Assert.False(box.gameObject.activeSelf);
         Assert.Equal(1, game.mysteryBoxesCollectedInLevel);
-        Assert.Equal(1, Signal<InventoryStateModel>().GetQuantity("MysteryBox"));
+        Assert.Equal(1, Play.Get<InventoryStateModel>().GetQuantity("MysteryBox"));
     }
 
     [Fact]
     public void SummonTomSpendsATokenTomDancesWithTheDiscoBarAndOdieDistractsTheWatcher()
     {
-        Game game = Start("6", () => Signal<InventoryStateModel>().SetQuantity("SummonTom", 1));
+        Game game = Start("6", () => Play.Get<InventoryStateModel>().SetQuantity("SummonTom", 1));
         Play.Wait(3f);
         LevelUI ui = Play.Find<LevelUI>();
         Assert.True(ui.tomButton.activeSelf);
@@ -109,7 +104,7 @@ public class LevelExtrasTests
         Tom tom = Object.FindObjectOfType<Tom>();
 
         Play.Call("LevelUI", "OnClickHandlerPowerUp");
-        Assert.Equal(0, Signal<InventoryStateModel>().GetQuantity("SummonTom"));
+        Assert.Equal(0, Play.Get<InventoryStateModel>().GetQuantity("SummonTom"));
         Assert.True(ui.discoBar.gameObject.activeSelf);
         Assert.False(ui.tomButton.activeSelf);
         Play.Wait(4f);
@@ -122,8 +117,8 @@ public class LevelExtrasTests
         Assert.Equal("0", ui.powerUpCounter.text);
 
         int arrived = 0;
-        Signal<OdieArrived>().AddListener(() => arrived++);
-        Signal<PowerUpStarted>().Dispatch(game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.ODIE));
+        Play.Get<OdieArrived>().AddListener(() => arrived++);
+        Play.Get<PowerUpStarted>().Dispatch(game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.ODIE));
         Play.Wait(3f);
         Assert.Equal(1, arrived);
         Assert.True(jon.GetCurrentAnimatorStateInfo(0).IsName("Distracted"));
@@ -139,8 +134,8 @@ public class LevelExtrasTests
     {
         Game game = Start("1", () =>
         {
-            Signal<ItemServices>();
-            InventoryStateModel inventory = Signal<InventoryStateModel>();
+            Play.Get<ItemServices>();
+            InventoryStateModel inventory = Play.Get<InventoryStateModel>();
             inventory.SetItemUnUsed("CostumeClassic");
             inventory.IncreaseQuantity(costume, 1);
             inventory.SetItemInUse(costume);
