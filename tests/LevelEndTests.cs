@@ -15,16 +15,8 @@ public class LevelEndTests
         Play.Wait(2f);
         Get<MatchStateModel>().StartMatchInLevel(level);
         LevelLoader.LoadLevel();
-        Until(() => Game.game != null && Game.game.state == Game.State.PLAYING, 10f);
+        Play.WaitUntil(() => Game.game != null && Game.game.state == Game.State.PLAYING, 10f);
         return Game.game;
-    }
-
-    private static void Until(System.Func<bool> done, float seconds)
-    {
-        for (float t = 0; t < seconds && !done(); t += EngineLoop.FrameStep)
-        {
-            EngineLoop.RunFrames(1);
-        }
     }
 
     private static string[] Popups()
@@ -57,7 +49,7 @@ public class LevelEndTests
         Assert.True(sound.IsLayerMuted(SoundLayer.Music));
         int lives = Get<EnergySystemService>().EnergyAmount;
         Play.Call("ModalPopupPausePanel", "OnClickHandlerQuit");
-        Until(() => Play.Scene == "Map", 5f);
+        Play.WaitUntil(() => Play.Scene == "Map", 5f);
         Assert.Equal("Map", Play.Scene);
         Assert.Equal(lives - 1, Get<EnergySystemService>().EnergyAmount);
         Assert.Equal(MatchStatus.Lost, Get<LevelStateModel>().GetLevel("3").status);
@@ -68,9 +60,9 @@ public class LevelEndTests
     {
         Patron kid = game.allPatrons.Select(t => t.GetComponent<Patron>()).First(p => p.config.id == "Kid");
         Input.Press(kid.seat.transform.position);
-        Until(() => game.mealsEaten == 2, 6f);
+        Play.WaitUntil(() => game.mealsEaten == 2, 6f);
         Input.Release();
-        Until(() => ModalityManager.OpenModals.Count > 0, 70f);
+        Play.WaitUntil(() => ModalityManager.OpenModals.Count > 0, 70f);
     }
 
     [Fact]
@@ -111,7 +103,7 @@ public class LevelEndTests
         Assert.NotEqual(end.starOn, end.winStar2.sprite);
         Assert.Equal("+" + (game.softCurrencyCollectedInLevel + game.CalculateEarnedSoftCurrency(1)), end.earnedCoinsText.text);
         Play.Call("ModalPopupEndScreen", "OnClickHandlerNextLevel");
-        Until(() => Play.Scene == "Map", 5f);
+        Play.WaitUntil(() => Play.Scene == "Map", 5f);
         Assert.Equal("Map", Play.Scene);
         LevelStateData saved = Get<LevelStateModel>().GetLevel("1");
         Assert.Equal(MatchStatus.Won, saved.status);
@@ -126,7 +118,7 @@ public class LevelEndTests
         Game game = Start("1");
         WinLevel(game);
         Play.Call("ModalPopupEndScreen", "OnClickHandlerRestart");
-        Until(() => Game.game != null && Game.game != game && Game.game.state == Game.State.BRIEFING, 5f);
+        Play.WaitUntil(() => Game.game != null && Game.game != game && Game.game.state == Game.State.BRIEFING, 5f);
         Assert.Equal("Game", Play.Scene);
         Assert.NotSame(game, Game.game);
         Assert.Equal(MatchStatus.Won, Get<LevelStateModel>().GetLevel("1").status);
@@ -147,7 +139,7 @@ public class LevelEndTests
             Get<InventoryStateModel>().SetItemInUse("CostumeKing");
         }
         int lives = Get<EnergySystemService>().EnergyAmount;
-        Until(() => ModalityManager.OpenModals.Count > 0, 70f);
+        Play.WaitUntil(() => ModalityManager.OpenModals.Count > 0, 70f);
         Play.Wait(0.6f);
         Assert.Equal(new[] { "ReviveScreen" }, Popups());
         Assert.Equal(GameLocalization.Get("commonLevelEndCauseObjectiveUnfulfilled"), Play.Find<ModalPopupRevive>().reviveTitle.text);
@@ -175,7 +167,7 @@ public class LevelEndTests
         Assert.True(Play.Find<ModalPopupEndScreen>().loseTopPart.activeSelf);
         Assert.Equal(lives - 1, Get<EnergySystemService>().EnergyAmount);
         Play.Call("ModalPopupEndScreen", choice == "decline" ? "OnClickHandlerRetry" : "OnClickHandlerExit");
-        Until(() => Play.Scene == "Map" || Game.game != game, 5f);
+        Play.WaitUntil(() => Play.Scene == "Map" || Game.game != game, 5f);
         Assert.Equal(choice == "decline" ? "Game" : "Map", Play.Scene);
         Assert.Equal(MatchStatus.Lost, Get<LevelStateModel>().GetLevel("3").status);
     }
@@ -208,7 +200,7 @@ public class LevelEndTests
         Assert.True(Play.Find<LevelUI>().outroImage.gameObject.activeSelf);
         Assert.Equal(MatchStatus.Won, Get<LevelStateModel>().GetLevel("200").status);
         Play.Call("LevelUI", "OnClickOutro");
-        Until(() => Play.Scene == "Map", 5f);
+        Play.WaitUntil(() => Play.Scene == "Map", 5f);
         Assert.Equal("Map", Play.Scene);
     }
 }

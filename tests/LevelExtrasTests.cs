@@ -17,21 +17,8 @@ public class LevelExtrasTests
         setup?.Invoke();
         Play.Get<MatchStateModel>().StartMatchInLevel(level);
         LevelLoader.LoadLevel();
-        WaitUntil(() => Play.Scene == "Game" && Game.game != null && Game.game.state == Game.State.BRIEFING, 3f);
+        Play.WaitUntil(() => Play.Scene == "Game" && Game.game != null && Game.game.state == Game.State.BRIEFING, 3f);
         return Game.game;
-    }
-
-    private static void WaitUntil(System.Func<bool> done, float seconds)
-    {
-        for (float t = 0; t < seconds && !done(); t += EngineLoop.FrameStep)
-        {
-            EngineLoop.RunFrames(1);
-        }
-    }
-
-    private static string Text(string name)
-    {
-        return GameObject.Find(name).GetComponent<Text>().text;
     }
 
     [Theory]
@@ -41,7 +28,7 @@ public class LevelExtrasTests
     {
         Game game = Start("1");
         Play.Wait(3f);
-        WaitUntil(() => game.allSeats.Any(s => s.pickup is Powerup), 13f);
+        Play.WaitUntil(() => game.allSeats.Any(s => s.pickup is Powerup), 13f);
         Seat seat = game.allSeats.First(s => s.pickup is Powerup);
         Powerup power = (Powerup)seat.pickup;
         Assert.True(power.gameObject.activeSelf);
@@ -52,20 +39,20 @@ public class LevelExtrasTests
         GameObject bar = Play.Find<LevelUI>().powerUpBarFill.transform.parent.gameObject;
 
         Input.Press(seat.transform.position);
-        WaitUntil(() => game.powerupManager.activePower != null, 3f);
+        Play.WaitUntil(() => game.powerupManager.activePower != null, 3f);
         Assert.Same(power, game.powerupManager.activePower);
         Assert.False(power.gameObject.activeSelf);
         Assert.Null(seat.pickup);
         Assert.True(bar.activeSelf);
         Assert.Equal(type == PowerupConfigData.Type.LASAGNA ? 2f : 1f, game.hero.feedingSpeedupFactor());
         Input.Release();
-        string clock = Text("TimerText");
+        string clock = Play.Text("TimerText");
         Play.Wait(3f);
-        Assert.Equal(type == PowerupConfigData.Type.TIMEFREEZE, clock == Text("TimerText"));
+        Assert.Equal(type == PowerupConfigData.Type.TIMEFREEZE, clock == Play.Text("TimerText"));
         Assert.Equal(0, blinks);
-        WaitUntil(() => blinks > 0, power.duration);
+        Play.WaitUntil(() => blinks > 0, power.duration);
         Assert.NotNull(game.powerupManager.activePower);
-        WaitUntil(() => game.powerupManager.activePower == null, 3f);
+        Play.WaitUntil(() => game.powerupManager.activePower == null, 3f);
         Assert.Null(game.powerupManager.activePower);
         Assert.False(bar.activeSelf);
     }
@@ -79,14 +66,14 @@ public class LevelExtrasTests
             Play.Get<GeneralParameterConfigModel>().GetConfig("mysteryBoxPremiumWeight").value = "0";
         });
         Play.Wait(3f);
-        WaitUntil(() => game.allSeats.Any(s => s.pickup is PickupPoolObject), 16f);
+        Play.WaitUntil(() => game.allSeats.Any(s => s.pickup is PickupPoolObject), 16f);
         Seat seat = game.allSeats.First(s => s.pickup is PickupPoolObject);
         Pickup box = seat.pickup;
         Assert.Equal("mystery", box.pickupType);
         Assert.True(box.gameObject.activeSelf);
 
         Input.Press(seat.transform.position);
-        WaitUntil(() => seat.pickup == null, 3f);
+        Play.WaitUntil(() => seat.pickup == null, 3f);
         Assert.False(box.gameObject.activeSelf);
         Assert.Equal(1, game.mysteryBoxesCollectedInLevel);
         Assert.Equal(1, Play.Get<InventoryStateModel>().GetQuantity("MysteryBox"));
@@ -143,7 +130,7 @@ public class LevelExtrasTests
         Play.Wait(3f);
         Assert.Equal(costume, game.activeOutfit.itemConfigId);
         Assert.Equal(60 + bonus, game.levelTotalTime);
-        Assert.Equal(bonus == 0 ? "00:59" : "01:09", Text("TimerText"));
+        Assert.Equal(bonus == 0 ? "00:59" : "01:09", Play.Text("TimerText"));
         Assert.Equal(odieWeight, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.ODIE).weight);
         Assert.Equal(5f, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.POOKIE).weight);
         // Effects that name no power count for the first type, LASAGNA, as GetModedPowerDuration reads them.
@@ -190,7 +177,7 @@ public class LevelExtrasTests
         TutorialLevel tutorial = Object.FindObjectOfType<TutorialLevel>();
         Patron kid = game.allSeats.First(s => s.transform.position.x == -3f).patron;
         Input.Press(kid.seat.transform.position);
-        WaitUntil(() => tutorial.overlayMask.gameObject.activeSelf, 8f);
+        Play.WaitUntil(() => tutorial.overlayMask.gameObject.activeSelf, 8f);
         Assert.True(kid.isBlocking());
         Assert.Equal("This icon means that the patrons gave you all their food!", tutorial.baloonText.text);
 

@@ -31,19 +31,6 @@ public class LevelTests
         return Game.game;
     }
 
-    private static void WaitUntil(System.Func<bool> done, float seconds)
-    {
-        for (float t = 0; t < seconds && !done(); t += EngineLoop.FrameStep)
-        {
-            EngineLoop.RunFrames(1);
-        }
-    }
-
-    private static string Text(string name)
-    {
-        return GameObject.Find(name).GetComponent<Text>().text;
-    }
-
     [Fact]
     public void LevelIsBuiltFromItsConfigAndTheBriefingStartsTheTimer()
     {
@@ -53,7 +40,7 @@ public class LevelTests
         Assert.Equal(3, game.allPatrons.Count);
         Assert.Equal(2, Object.FindObjectsOfType<Watcher>().Length);
         Assert.Equal(game.hero.data.startSeat.sittingSpot.position, game.hero.transform.position);
-        Assert.Equal(GameLocalization.Get("objectivesBasic"), Text("ObjectiveText"));
+        Assert.Equal(GameLocalization.Get("objectivesBasic"), Play.Text("ObjectiveText"));
         Transform stars = GameObject.Find("Stars").transform;
         Assert.Equal(new[] { 100f, 200f, 400f }, new[] { stars.GetChild(0).localPosition.x, stars.GetChild(1).localPosition.x, stars.GetChild(2).localPosition.x });
         Assert.True(Play.Find<LevelUI>().objectiveMsgAnimator.GetCurrentAnimatorStateInfo(0).IsName("SlideIn"));
@@ -61,8 +48,8 @@ public class LevelTests
         Play.Wait(3f);
         Assert.True(Play.Find<LevelUI>().objectiveMsgAnimator.GetCurrentAnimatorStateInfo(0).IsName("Hidden"));
         Assert.Equal(Game.State.PLAYING, game.state);
-        Assert.Equal("00:59", Text("TimerText"));
-        Assert.Equal("0", Text("ScoreText"));
+        Assert.Equal("00:59", Play.Text("TimerText"));
+        Assert.Equal("0", Play.Text("ScoreText"));
     }
 
     [Fact]
@@ -106,14 +93,14 @@ public class LevelTests
         Assert.InRange(game.feedBar.fillCircle.fillAmount, 0.2f, 0.5f);
         Play.Wait(0.6f);
         Assert.NotNull(Object.FindObjectOfType<Food>());
-        WaitUntil(() => game.mealsEaten == 2, 3f);
+        Play.WaitUntil(() => game.mealsEaten == 2, 3f);
         Assert.Equal(100, game.score);
         Assert.Equal(1, game.levelData.starsEarned);
-        Assert.Equal("2", Text("ScoreText"));
+        Assert.Equal("2", Play.Text("ScoreText"));
 
         Patron grumpy = game.allSeats[2].patron;
         Input.Press(new Vector2(0, 3));
-        WaitUntil(() => grumpy.isAngry(), 6f);
+        Play.WaitUntil(() => grumpy.isAngry(), 6f);
         Assert.True(grumpy.isAngry());
         Input.Release();
         Assert.Equal(6, game.mealsEaten);
@@ -121,7 +108,7 @@ public class LevelTests
         Assert.Equal(game.softCurrencyCollectedInLevel, drops.Sum());
         Assert.All(drops, amount => Assert.Contains(amount, new[] { 5, 25 }));
 
-        WaitUntil(() => !grumpy.gameObject.activeSelf, 40f);
+        Play.WaitUntil(() => !grumpy.gameObject.activeSelf, 40f);
         Assert.Equal(2, game.allPatrons.Count);
         Assert.Equal(Game.State.PLAYING, game.state);
     }
@@ -149,7 +136,7 @@ public class LevelTests
             ghost.duration = 30;
             Play.Get<PowerUpStarted>().Dispatch(ghost);
         }
-        WaitUntil(() => game.watcherBeam.normalBeam.cone.beamActive, 8f);
+        Play.WaitUntil(() => game.watcherBeam.normalBeam.cone.beamActive, 8f);
         Assert.True(game.watcherBeam.GetComponentInParent<Watcher>().isWatching());
         Play.Wait(6f);
         Assert.Equal(after, game.state);
@@ -182,10 +169,10 @@ public class LevelTests
         }
         if (play == "kid")
         {
-            WaitUntil(() => game.mealsEaten == 2, 6f);
+            Play.WaitUntil(() => game.mealsEaten == 2, 6f);
             Input.Release();
         }
-        WaitUntil(() => ends.Count > 0, 70f);
+        Play.WaitUntil(() => ends.Count > 0, 70f);
         Assert.Equal(new[] { end }, ends);
         Assert.Equal(Game.State.PLAYING_END_ANIMATIONS, game.state);
         Play.Wait(Game.levelEndAnimationDuration + 0.2f);

@@ -29,6 +29,19 @@ public static class Play
         EngineLoop.RunSeconds(seconds);
     }
 
+    public static void WaitUntil(Func<bool> done, float seconds)
+    {
+        for (float t = 0; t < seconds && !done(); t += EngineLoop.FrameStep)
+        {
+            EngineLoop.RunFrames(1);
+        }
+    }
+
+    public static string Text(string name)
+    {
+        return GameObject.Find(name).GetComponent<UnityEngine.UI.Text>().text;
+    }
+
     public static void Call(string type, string method, params string[] args)
     {
         EngineLoop.CallHandler(type, method, args);
