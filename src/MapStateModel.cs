@@ -1,8 +1,6 @@
 // The player's map state: unlocked item groups, the levels where prompts were shown, tutorials seen, daily
 // videos and promotions, free revives used; kept in MapState.json in the data folder.
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json;
 using UnityEngine;
 using TabTale;
 
@@ -27,8 +25,6 @@ public class MapStateModel
         public bool tutorialLivesInGameShown;
     }
 
-    private static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
-
     [Inject]
     public MapConfigModel mapConfigModel { get; set; }
 
@@ -40,29 +36,16 @@ public class MapStateModel
 
     private State state;
 
-    private static string FilePath
-    {
-        get { return Path.Combine(Application.persistentDataPath, "MapState.json"); }
-    }
+    private const string FileName = "MapState.json";
 
     private State Current
     {
-        get
-        {
-            if (state == null)
-            {
-                state = File.Exists(FilePath)
-                    ? JsonSerializer.Deserialize<State>(File.ReadAllText(FilePath), Options)
-                    : new State();
-            }
-            return state;
-        }
+        get { return state ?? (state = StateFile.Load<State>(FileName)); }
     }
 
     private void Save()
     {
-        Directory.CreateDirectory(Application.persistentDataPath);
-        File.WriteAllText(FilePath, JsonSerializer.Serialize(Current, Options));
+        StateFile.Save(FileName, Current);
     }
 
     /// <summary>
