@@ -53,7 +53,17 @@ public static class Player
                 break;
             case "call":
                 string[] handler = words[1].Split('.');
-                EngineLoop.CallHandler(handler[0], handler[1], words.Skip(2).ToArray());
+                string[] args = words.Skip(2).Where(w => !w.StartsWith("@")).Select(w => w == "\"\"" ? "" : w).ToArray();
+                string named = words.Skip(2).FirstOrDefault(w => w.StartsWith("@"));
+                EngineLoop.CallHandler(handler[0] + named, handler[1], args);
+                EngineLoop.RunFrames(1);
+                break;
+            case "tap":
+                EngineLoop.Tap(words[1]);
+                EngineLoop.RunFrames(1);
+                break;
+            case "focus":
+                EngineLoop.Focus(words[1] == "on");
                 EngineLoop.RunFrames(1);
                 break;
             case "press":

@@ -5,6 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -571,12 +573,13 @@ namespace UnityEngine
 
         // ---- host commands ----
 
+        /// <summary>A component on an active object, enabled or not (a button calls its handler either way); the last one found.</summary>
         public static T FindActive<T>(string typeName) where T : Component
         {
             T found = null;
             foreach (Component c in behaviours.ToArray())
             {
-                if (c is T t && c.GetType().Name == typeName && ((c as Behaviour)?.isActiveAndEnabled ?? c.gameObject.activeInHierarchy))
+                if (c is T t && c.GetType().Name == typeName && !c.destroyed && c.gameObject.activeInHierarchy)
                 {
                     found = t;
                 }
@@ -584,18 +587,62 @@ namespace UnityEngine
             return found;
         }
 
+        /// <summary>
+        /// The active object that a host names and that holds what it looks for: its name, or a path ending
+        /// "Parent/Child", with "#N" for the N-th of several in creation order (e.g. "Level1#2").
+        /// </summary>
+        public static GameObject FindNamed(string name, Func<GameObject, bool> holds)
+        {
+            int n = 0;
+            int hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n))
+            {
+                name = name.Substring(0, hash);
+            }
+            GameObject[] found = LiveObjects().Where(o => o.activeInHierarchy && holds(o) && ("/" + PathOf(o.transform)).EndsWith("/" + name)).ToArray();
+            if (found.Length == 0 || n > found.Length)
+            {
+                throw new InvalidOperationException("No active " + name + (n > 0 ? "#" + n : ""));
+            }
+            if (n == 0 && found.Length > 1)
+            {
+                throw new InvalidOperationException(found.Length + " objects are named " + name + ": give a path or #N");
+            }
+            return found[Math.Max(n, 1) - 1];
+        }
+
+        private static string PathOf(Transform t)
+        {
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        }
+
+        /// <summary>A tap refused on a Button or Toggle that is not interactable, as the engine's button does.</summary>
+        private static void CheckInteractable(GameObject go)
+        {
+            Selectable button = go.GetComponent<Button>() ?? (Selectable)go.GetComponent<Toggle>();
+            if (button != null && !button.IsInteractable())
+            {
+                throw new InvalidOperationException("refused: " + go.name + " is not interactable");
+            }
+        }
+
+        /// <summary>typeName may name the object: "Type@NAME" (see FindNamed).</summary>
         public static object CallHandler(string typeName, string method, params string[] args)
         {
-            Component target = FindActive<Component>(typeName);
+            string[] parts = typeName.Split('@');
+            Component target = parts.Length > 1
+                ? FindNamed(parts[1], o => o.components.Any(c => c.GetType().Name == parts[0])).components.First(c => c.GetType().Name == parts[0])
+                : FindActive<Component>(parts[0]);
             if (target == null)
             {
                 throw new InvalidOperationException("No active " + typeName);
             }
+            CheckInteractable(target.gameObject);
             MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
                 .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
             if (m == null)
             {
-                throw new InvalidOperationException("No public " + typeName + "." + method + " with " + args.Length + " argument(s)");
+                throw new InvalidOperationException("No public " + parts[0] + "." + method + " with " + args.Length + " argument(s)");
             }
             object[] values = m.GetParameters().Select((p, i) => Views.Convert(args[i], p.ParameterType)).ToArray();
             try
@@ -606,6 +653,29 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException ?? e);
                 return null;
+            }
+        }
+
+        /// <summary>A user's tap on the named Button or Toggle, through the engine's pointer click.</summary>
+        public static void Tap(string name)
+        {
+            GameObject go = FindNamed(name, o => o.GetComponent<Button>() != null || o.GetComponent<Toggle>() != null);
+            CheckInteractable(go);
+            ((IPointerClickHandler)go.GetComponent<Button>() ?? go.GetComponent<Toggle>()).OnPointerClick(new PointerEventData(EventSystem.current));
+        }
+
+        /// <summary>The app goes to the background (false) or comes back (true), as the engine tells the live behaviours.</summary>
+        public static void Focus(bool inFocus)
+        {
+            if (inFocus)
+            {
+                CallAllLive("OnApplicationPause", false);
+                CallAllLive("OnApplicationFocus", true);
+            }
+            else
+            {
+                CallAllLive("OnApplicationFocus", false);
+                CallAllLive("OnApplicationPause", true);
             }
         }
     }
