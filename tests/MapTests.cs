@@ -145,9 +145,9 @@ public class MapTests
         {
             Get<EnergySystemService>().ConsumeEnergy(1);
         }
-        EngineLoop.CallAllLive("OnApplicationFocus", false);
+        EngineLoop.Focus(false);
         Get<EnergySystemService>().ChargeEnergy(1);
-        EngineLoop.CallAllLive("OnApplicationFocus", true);
+        EngineLoop.Focus(true);
         Assert.Equal(notices, Object.FindObjectsOfType<ModalPopupEnergyRestored>().Length);
     }
 
@@ -161,11 +161,11 @@ public class MapTests
         Assert.True(station.unlockGiftBox.GetComponent<UnityEngine.UI.Button>().interactable);
         if (tapTheStation)
         {
-            station.OnClickHandlerShowPreLevelPopup();
+            Play.Call("LevelStation@Level3#1", "OnClickHandlerShowPreLevelPopup");
         }
         else
         {
-            station.unlockGiftBox.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            EngineLoop.Tap("Level3/GiftBoxSpawnPoint/UnlockGiftBox(Clone)");
         }
         ModalUnlockPopup popup = Play.Find<ModalUnlockPopup>();
         Play.Wait(0.7f);

@@ -45,18 +45,23 @@ public class StartTests
     }
 
     [Fact]
-    public void SoundButtonTogglesMusicAndSoundAndTheBackKeyQuits()
+    public void SoundButtonTogglesMusicAndSoundTheMuteHoldsOnTheNextStartAndTheBackKeyQuits()
     {
         Play.Boot();
         Play.Wait(2f);
         StartingLoader loader = Play.Find<StartingLoader>();
         SoundManager sound = Play.Get<SoundManager>();
-        loader.soundButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        EngineLoop.Tap("SoundButton");
         Assert.True(sound.IsLayerMuted(SoundLayer.Main));
         Assert.True(sound.IsLayerMuted(SoundLayer.Music));
         Assert.Equal(Play.Find<TapToPlayController>().musicOff, loader.soundButton.transform.GetChild(0).GetComponent<UnityEngine.UI.Image>().sprite);
-        loader.soundButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        EngineLoop.Tap("SoundButton");
         Assert.False(sound.IsLayerMuted(SoundLayer.Music));
+        EngineLoop.Tap("SoundButton");
+
+        EngineLoop.Boot();
+        Play.Wait(2f);
+        Assert.True(Play.Get<SoundManager>().IsLayerMuted(SoundLayer.Music));
 
         Input.PressKey(KeyCode.Escape);
         EngineLoop.RunFrames(1);
