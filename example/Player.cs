@@ -55,7 +55,15 @@ public static class Player
                 string[] handler = words[1].Split('.');
                 string[] args = words.Skip(2).Where(w => !w.StartsWith("@")).Select(w => w == "\"\"" ? "" : w).ToArray();
                 string named = words.Skip(2).FirstOrDefault(w => w.StartsWith("@"));
-                EngineLoop.CallHandler(handler[0] + named, handler[1], args);
+                object result = EngineLoop.CallHandler(handler[0] + named, handler[1], args);
+                if (result != null)
+                {
+                    Console.WriteLine("= " + result);
+                }
+                EngineLoop.RunFrames(1);
+                break;
+            case "scene":
+                EngineLoop.LoadSceneNow(Views.SceneIndex(words[1]));
                 EngineLoop.RunFrames(1);
                 break;
             case "tap":

@@ -58,6 +58,13 @@ public static class Play
         return EngineLoop.FindActive<T>(typeof(T).Name);
     }
 
+    /// <summary>Opens the scene as the host's scene command does.</summary>
+    public static void Open(string scene)
+    {
+        EngineLoop.LoadSceneNow(Views.SceneIndex(scene));
+        EngineLoop.RunFrames(1);
+    }
+
     public static string Scene
     {
         get { return Application.loadedLevelName; }

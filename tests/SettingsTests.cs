@@ -103,8 +103,7 @@ public class SettingsTests
     public void ConfigUploadSendsEveryRowOfEveryTableToTheServerStandIn()
     {
         Play.Boot();
-        new GameObject("Upload").AddComponent<GarfieldUploadConfig>();
-        EngineLoop.RunFrames(1);
+        Play.Open("Tools");
         foreach (string table in Directory.GetFiles(Path.Combine(Views.Folder, "Config"), "*.json"))
         {
             string folder = Path.Combine(Application.persistentDataPath, "server", "config", Path.GetFileNameWithoutExtension(table));
@@ -118,13 +117,7 @@ public class SettingsTests
     public void TemplateControllersStartWinAndLoseMatchesAndChangeScenes()
     {
         Play.Boot();
-        GameObject controllers = new GameObject("Controllers");
-        controllers.AddComponent<UIStartMatch>();
-        controllers.AddComponent<GameController>();
-        UIChangeScene change = controllers.AddComponent<UIChangeScene>();
-        Object.DontDestroyOnLoad(controllers);
-        EngineLoop.RunFrames(1);
-
+        Play.Open("Tools");
         Play.Call("UIStartMatch", "StartMatch", "2");
         Play.Call("GameController", "Win");
         MatchStateData match = StateFile.Load<MatchStateData>("MatchState.json");
@@ -138,68 +131,45 @@ public class SettingsTests
 
         Play.Call("UIChangeScene", "LoadLevel", "Map");
         Assert.Equal("Map", Play.Scene);
-        change.LoadLevel(4);
-        EngineLoop.RunFrames(1);
+        Play.Open("Tools");
+        Play.Call("UIChangeScene", "LoadLevel", "4");
         Assert.Equal("Game", Play.Scene);
     }
 
-    private static GameObject Box(string layer, float x, float y)
-    {
-        GameObject box = new GameObject(layer);
-        box.layer = LayerMask.NameToLayer(layer);
-        box.transform.position = new Vector3(x, y, 0);
-        box.AddComponent<BoxCollider2D>().size = Vector2.one;
-        return box;
-    }
-
     [Fact]
-    public void LayoutDesignerPlacesRotatesMovesAndPicksAsTheEditorDrivesIt()
+    public void LayoutDesignerPicksPlacesRotatesAndClearsAndKeepsATableInsideItsLimits()
     {
         Play.Boot();
-        LayoutDesignerRoot layout = new GameObject("Layout").AddComponent<LayoutDesignerRoot>();
-        LevelDesignerRoot level = layout.gameObject.AddComponent<LevelDesignerRoot>();
-        GameObject table = Box("Obstacles", 2, 5);
-        GameObject seat = Box("TouchAreas", -2, 5);
-        EngineLoop.RunFrames(1);
+        Play.Open("Tools");
+        Assert.Equal(3, Object.FindObjectsOfType<Transform>().Count(t => t.name == "Obstacle(Clone)"));
+        GameObject table = GameObject.Find("Table");
+        GameObject seat = GameObject.Find("Seat");
+        Play.Call("LevelDesignerRoot", "SetMousePositionFromPosition", "2,5");
+        Assert.Null(EngineLoop.CallHandler("LevelDesignerRoot", "PickObjectUnderMouse"));
+        Play.Call("LevelDesignerRoot", "SetMousePositionFromPosition", "-2,5");
+        Assert.Same(seat, EngineLoop.CallHandler("LevelDesignerRoot", "PickObjectUnderMouse"));
+        Play.Call("LayoutDesignerRoot", "SetBrushPositionFromPosition", "2,5");
+        Assert.Same(table, EngineLoop.CallHandler("LayoutDesignerRoot", "PickObjectUnderMouse"));
 
-        GameObject brush = Box("Obstacles", 0, 0);
-        layout.SetBrush(brush, "Table", "Blue", null, LayoutDesignerRoot.BrushMode.OBSTACLE);
-        Assert.False(brush.GetComponent<Collider2D>().enabled);
-        layout.SetBrushPositionFromPosition(new Vector3(1.37f, 20f, 3f));
-        Assert.Equal(new Vector3(1.25f, 10.25f, 0f), brush.transform.position);
-        layout.RotateBrushClockwise();
-        layout.RotateBrushClockwise();
-        layout.RotateBrushAntiClockwise();
-        Assert.Equal(5f, brush.transform.localEulerAngles.z, 3);
-        Assert.Equal(new Vector3(1.25f, 10.25f, 51.25f), layout.GetPlacementPosition());
-        layout.ClearBrush();
-        EngineLoop.RunFrames(1);
-        Assert.True(brush == null);
-        Assert.Equal("", layout.itemName);
+        // A touch area brushed over a table sits three grid steps below it; elsewhere it snaps to the grid inside the limits.
+        Play.Call("LayoutDesignerRoot", "SetMoveMode", "Seat");
+        Assert.False(seat.GetComponent<Collider2D>().enabled);
+        Play.Call("LayoutDesignerRoot", "SetBrushPositionFromPosition", "2.1,4.6");
+        Assert.Equal(new Vector3(2f, 4.25f, 0f), seat.transform.position);
+        Play.Call("LayoutDesignerRoot", "SetBrushPositionFromPosition", "1.37,20,3");
+        Assert.Equal(new Vector3(1.25f, 10.25f, 51.25f), EngineLoop.CallHandler("LayoutDesignerRoot", "GetPlacementPosition"));
+        Play.Call("LayoutDesignerRoot", "RotateBrushClockwise");
+        Play.Call("LayoutDesignerRoot", "RotateBrushClockwise");
+        Play.Call("LayoutDesignerRoot", "RotateBrushAntiClockwise");
+        Assert.Equal(5f, seat.transform.localEulerAngles.z, 3);
+        Play.Call("LayoutDesignerRoot", "ClearBrush");
+        Assert.True(seat == null);
 
-        layout.SetBrush(Box("TouchAreas", 0, 0), "Seat", "", null, LayoutDesignerRoot.BrushMode.TOUCH_AREA);
-        layout.SetBrushPositionFromPosition(new Vector3(2.1f, 4.6f, 0f));
-        Assert.Equal(new Vector3(2f, 4.25f, 0f), layout.brushPos);
-        layout.ClearBrush();
-
-        layout.mousePos = new Vector3(2, 5, 0);
-        Assert.Same(table, layout.PickObjectUnderMouse());
-        layout.SetMoveMode(table);
-        Assert.Null(layout.PickObjectUnderMouse());
-        layout.SetBrushPositionFromPosition(new Vector3(-4f, 3f, 0f));
-        layout.SetNormalMode();
-        Assert.Same(table, layout.PickObjectUnderMouse());
-        Assert.Equal(new Vector3(-4f, 3f, 0f), table.transform.position);
-
-        level.SetMousePositionFromPosition(new Vector3(-4, 3, 0));
-        Assert.Null(level.PickObjectUnderMouse());
-        level.SetMousePositionFromPosition(new Vector3(-2, 5, 0));
-        Assert.Same(seat, level.PickObjectUnderMouse());
-
-        LevelCreator creator = new GameObject("Creator").AddComponent<LevelCreator>();
-        creator.obstacles.Add(seat);
-        EngineLoop.RunFrames(1);
-        Assert.Equal(4, Object.FindObjectsOfType<BoxCollider2D>().Count(c => c.name.StartsWith("TouchAreas")));
+        Play.Call("LayoutDesignerRoot", "SetMoveMode", "Table");
+        Play.Call("LayoutDesignerRoot", "SetBrushPositionFromPosition", "9,5.1");
+        Assert.Equal(new Vector3(3.75f, 5f, 0f), table.transform.position);
+        Play.Call("LayoutDesignerRoot", "SetNormalMode");
+        Assert.True(table.GetComponent<Collider2D>().enabled);
     }
 
     private static bool IsOpen(string path)

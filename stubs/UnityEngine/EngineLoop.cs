@@ -638,13 +638,27 @@ namespace UnityEngine
                 throw new InvalidOperationException("No active " + typeName);
             }
             CheckInteractable(target.gameObject);
-            MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
-            if (m == null)
+            // Of overloads, the first whose arguments convert, strings last: "4" calls LoadLevel(int), "Map" LoadLevel(string).
+            MethodInfo[] found = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                .Where(x => x.Name == method && x.GetParameters().Length == args.Length)
+                .OrderBy(x => x.GetParameters().Count(p => p.ParameterType == typeof(string))).ToArray();
+            if (found.Length == 0)
             {
                 throw new InvalidOperationException("No public " + parts[0] + "." + method + " with " + args.Length + " argument(s)");
             }
-            object[] values = m.GetParameters().Select((p, i) => Views.Convert(args[i], p.ParameterType)).ToArray();
+            MethodInfo m = null;
+            object[] values = null;
+            for (int k = 0; m == null; k++)
+            {
+                try
+                {
+                    values = found[k].GetParameters().Select((p, i) => Argument(args[i], p.ParameterType)).ToArray();
+                    m = found[k];
+                }
+                catch (FormatException) when (k + 1 < found.Length)
+                {
+                }
+            }
             try
             {
                 return m.Invoke(target, values);
@@ -654,6 +668,12 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException ?? e);
                 return null;
             }
+        }
+
+        /// <summary>A GameObject argument that no prefab path names is the active object so named (see FindNamed).</summary>
+        private static object Argument(string text, Type type)
+        {
+            return type == typeof(GameObject) && Views.Prefab(text) == null ? FindNamed(text, o => true) : Views.Convert(text, type);
         }
 
         /// <summary>A user's tap on the named Button or Toggle, through the engine's pointer click.</summary>
