@@ -50,7 +50,7 @@ public class FaceBoookPermissionManager : GameView {
         dailyRewardModalStarted.AddListener(DailyRewardOnScreen);
         dailyRewardAnimationOutFinished.AddListener(DailyRewardOffScreen);
 
-        // Defaults to 0 when unset, so the check matches a last finished level index of 0.
+        // Defaults to 0 when unset, so the check matches while no level is won.
         numberOfLevel = generalParametersConfigModel.GetInt("ShowFaceBookRequestForPermissionAfterLevel", 0);
         levelFinish = mapStateModel.IndexOfLastLevelFinish();
         waitToNextLevel = PlayerPrefs.GetInt("waitToNextLevel", 0);

@@ -42,8 +42,8 @@ public class InterstitialChecker
 
         DevDebug.Log("LAST LEVEL : " + lastFinishdLevelIndex.ToString() + ". Play Interstitial if last level > " + _levelRequirements);
 
-        // Shows an ad once the last finished level index reaches the threshold; with the default
-        // threshold 0, index 0 already qualifies.
+        // Shows an ad once the last finished level number reaches the threshold; with the default
+        // threshold 0, no level won already qualifies.
         if (lastFinishdLevelIndex >= _levelRequirements)
         {
             return true;

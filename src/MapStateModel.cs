@@ -49,7 +49,8 @@ public class MapStateModel
     }
 
     /// <summary>
-    /// The map index of the furthest level won (with at least one star) on the Default map; -1 when none.
+    /// The number, counted from 1, of the furthest level won (with at least one star) on the Default map; 0 when
+    /// none.
     /// </summary>
     public int IndexOfLastLevelFinish()
     {
@@ -58,10 +59,10 @@ public class MapStateModel
         {
             if (levelStateModel.GetLevelProgress(levelNames[i], Game.LevelProgress.LEVEL_STARS).value > 0)
             {
-                return i;
+                return i + 1;
             }
         }
-        return -1;
+        return 0;
     }
 
     /// <summary>

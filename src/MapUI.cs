@@ -659,9 +659,9 @@ public class MapUI : GameView {
     }
 
     private void UpdateGarfieledPositionOnMap() {
-        // The character stands next to the last finished level; the index is capped at 200, so
-        // allLevels must hold at least 200 stations and at least one level must be counted as
-        // finished for the index to be valid.
+        // The character stands at the first level not yet won (the one after the last finished
+        // level, level 1 when none); the index is capped at 200, so allLevels must hold at least
+        // 200 stations.
         int firstLockLevelIndex = mapStateModel.IndexOfLastLevelFinish() + 1;
         if (firstLockLevelIndex > 200) {
             firstLockLevelIndex = 200;
@@ -691,8 +691,8 @@ public class MapUI : GameView {
 
     /// <summary>
     /// Returns the level the player just came from: the loaded level's index when LevelLoader has a
-    /// name, otherwise the one before the last finished level. IndexOf gives -1 for an unknown
-    /// name.
+    /// name, otherwise the last finished level's index (-1 when none). IndexOf gives -1 for an
+    /// unknown name.
     /// </summary>
     private int GetReturnLevelIndex() {
         int reverseLevelIndex = -1;

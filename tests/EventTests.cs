@@ -113,7 +113,7 @@ public class EventTests
         Assert.Equal("lasagnaCup", Get<EventSystemService>().GetCurrentEvents().Single().id);
         Assert.Contains("\"lasagnaCup\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "events.json")));
         Assert.True(EventModeGlobalVars.isLevelEventMode);
-        Assert.Equal("100", Get<MatchStateModel>().GetLevel());
+        Assert.Equal("201", Get<MatchStateModel>().GetLevel());
         Play.Wait(3f);
         Assert.Equal("Game", Play.Scene);
     }

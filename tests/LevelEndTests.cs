@@ -123,6 +123,12 @@ public class LevelEndTests
         Assert.NotSame(game, Game.game);
         Assert.Equal(MatchStatus.Won, Get<LevelStateModel>().GetLevel("1").status);
         Assert.Equal(game.softCurrencyCollectedInLevel + game.CalculateEarnedSoftCurrency(1), Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+
+        // With level 1 won, the back key on it pauses instead of offering to quit.
+        Play.WaitUntil(() => Game.game.state == Game.State.PLAYING, 5f);
+        Input.PressKey(KeyCode.Escape);
+        Play.Wait(0.6f);
+        Assert.Equal(new[] { "PausePanel" }, Popups());
     }
 
     [Theory]
@@ -170,6 +176,13 @@ public class LevelEndTests
         Play.WaitUntil(() => Play.Scene == "Map" || Game.game != game, 5f);
         Assert.Equal(choice == "decline" ? "Game" : "Map", Play.Scene);
         Assert.Equal(MatchStatus.Lost, Get<LevelStateModel>().GetLevel("3").status);
+        if (choice == "timeout")
+        {
+            // No level won yet: the map stands the hero at station 1.
+            MapUI map = Play.Find<MapUI>();
+            Vector3 station = map.instancedHills[0].GetComponent<MapPrefabElement>().levels[0].transform.position;
+            Assert.True(Vector3.Distance(station + new Vector3(0.4f, -0.3f, 0), map.garfiled.transform.position) < 0.01f);
+        }
     }
 
     [Theory]

@@ -62,14 +62,15 @@ public class LevelExtrasTests
     {
         Game game = Start("1", () =>
         {
-            Play.Get<GeneralParameterConfigModel>().GetConfig("mysteryBoxDropChance").value = "100";
+            Play.Get<GeneralParameterConfigModel>().GetConfig("mysteryBoxCampaignDropChance").value = "100";
             Play.Get<GeneralParameterConfigModel>().GetConfig("mysteryBoxPremiumWeight").value = "0";
         });
         Play.Wait(3f);
         Play.WaitUntil(() => game.allSeats.Any(s => s.pickup is PickupPoolObject), 16f);
         Seat seat = game.allSeats.First(s => s.pickup is PickupPoolObject);
         Pickup box = seat.pickup;
-        Assert.Equal("mystery", box.pickupType);
+        // The Christmas campaign runs (GeneralParameterConfigData): its drop chance and its kind of box.
+        Assert.Equal("mysteryChristmas", box.pickupType);
         Assert.True(box.gameObject.activeSelf);
 
         Input.Press(seat.transform.position);

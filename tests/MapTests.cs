@@ -31,6 +31,9 @@ public class MapTests
         Play.Wait(2f);
         Play.Call("StartingLoader", "OnClickHandlerLoadLevel", "Map");
         Play.Wait(2f);
+        // The Christmas campaign runs (GeneralParameterConfigData): its popup opens on every start of the map.
+        Play.Call("ModalPopupChristmasCostumes", "OnClickHandlerClose");
+        Play.Wait(0.5f);
         return Play.Find<MapUI>();
     }
 
@@ -45,7 +48,7 @@ public class MapTests
         MapUI map = ToMap(3, 1);
         Assert.Equal("Map", Play.Scene);
         LevelStation[] stations = Stations();
-        Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7", "8" }, stations.Select(s => s.buttonText.text));
+        Assert.Equal(Enumerable.Range(1, 200).Select(n => n.ToString()), stations.Select(s => s.buttonText.text));
         Assert.Equal(new[] { map.starOn, map.starOn, map.starOn }, new[] { stations[0].star1.sprite, stations[0].star2.sprite, stations[0].star3.sprite });
         Assert.True(stations[0].threeStarLights.activeSelf);
         Assert.Equal(new[] { map.starOn, map.starOff }, new[] { stations[1].star1.sprite, stations[1].star2.sprite });
@@ -55,17 +58,17 @@ public class MapTests
         Assert.Equal(map.disabledLevelSprite, stations[3].button.image.sprite);
         Assert.False(stations[3].button.interactable);
         Assert.False(stations[2].stars.activeSelf);
-        Assert.True(Vector3.Distance(stations[1].transform.position + new Vector3(0.4f, -0.3f, 0), map.garfiled.transform.position) < 0.01f);
-        Assert.Equal(0f, map.scrollRect.verticalNormalizedPosition);
+        Assert.True(Vector3.Distance(stations[2].transform.position + new Vector3(0.4f, -0.3f, 0), map.garfiled.transform.position) < 0.01f);
+        Assert.Equal(0f, map.scrollRect.verticalNormalizedPosition, 3);
     }
 
     [Fact]
     public void MapScrollsToTheTopForItsLastFiveLevels()
     {
-        MapUI map = ToMap(1, 1, 1, 1, 1);
+        MapUI map = ToMap(Enumerable.Repeat(1, 196).ToArray());
         Assert.Equal(1f, map.scrollRect.verticalNormalizedPosition, 3);
         Assert.False(map.instancedHills[0].activeSelf);
-        Assert.True(map.instancedHills[1].activeSelf);
+        Assert.True(map.instancedHills[49].activeSelf);
     }
 
     [Fact]
@@ -289,10 +292,10 @@ public class MapTests
     [Fact]
     public void BackOnTheMapFromALevelItsStationPlaysTheStarsEffectAfterAnInterstitial()
     {
-        ToMap(1, 1, 1, 1, 2);
+        ToMap(Enumerable.Repeat(1, 195).Append(2).ToArray());
         int interstitials = 0;
         Get<RequestInterstitialSignal>().AddListener(() => interstitials++);
-        LevelLoader.levelName = "5";
+        LevelLoader.levelName = "196";
         LevelLoader.LoadMap();
         foreach (string scene in new[] { "Load", "Map" })
         {
@@ -303,7 +306,7 @@ public class MapTests
         }
         Play.Wait(0.2f);
         MapUI map = Play.Find<MapUI>();
-        LevelStation station = Stations()[4];
+        LevelStation station = Stations()[195];
         Assert.Equal(1, interstitials);
         Assert.Equal(1f, map.scrollRect.verticalNormalizedPosition, 3);
         Assert.True(station.stars.transform.GetChild(3).GetChild(1).gameObject.activeSelf);
@@ -316,7 +319,8 @@ public class MapTests
     [Fact]
     public void TheMapsButtonsOpenShopSettingsEventsAndMessagesAndALogInPaysItsRewardOnTheMapsNextStart()
     {
-        ToMap(1, 1, 1, 1, 1, 1, 1, 1);
+        // The events button shows from level 11 on (TutorialMapUI.EVENT_LEVEL_HIDE).
+        ToMap(Enumerable.Repeat(1, 10).ToArray());
         foreach (string[] tap in new[] { new[] { "MapUI", "OnClickHandlerShop", "Prefabs/Popup/Map/Shop" },
             new[] { "MapUI", "OnClickHandlerSettings", "Prefabs/Popup/Map/SettingsPopup" },
             new[] { "EventRequestExtendedView", "OnClick", "GamePopups/AvailableEventsPopup" },

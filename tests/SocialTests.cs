@@ -29,10 +29,10 @@ public class SocialTests
         return view;
     }
 
-    private static void FinishLevel(int index)
+    private static void FinishLevel(int number)
     {
         LevelStateModel levels = Get<LevelStateModel>();
-        LevelStateData level = levels.GetLevel(Get<MapConfigModel>().GetMapConfigById("Default").levelNames[index]);
+        LevelStateData level = levels.GetLevel(number.ToString());
         level.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), 1));
         levels.SetLevel(level);
     }
