@@ -25,8 +25,8 @@ public class StartTests
     }
 
     [Theory]
-    [InlineData(700, 15, 1)]
-    [InlineData(500, 10, 0)]
+    [InlineData(700, 39, 1)]
+    [InlineData(-700, 12, 0)]
     public void AgeGateStoresTheAnswerAndTurnsSocialOffUnderThirteen(float drag, int age, int socialAllowed)
     {
         Play.Boot();
@@ -34,6 +34,11 @@ public class StartTests
         Play.Call("StartingLoader", "OnClickHandlerLoadLevel", "Game");
         Play.Wait(1f);
         Assert.Equal("TapToPlay", Play.Scene);
+        // The wheel starts on "--", where OK is refused.
+        Assert.Equal(0, ModalUnderAgeScrollControl._control.SelectedYear());
+        Assert.False(GameObject.Find("OkButton").GetComponent<UnityEngine.UI.Button>().interactable);
+        Play.Call("ModalUnderAgeScreenPopup", "OnClickAgeOkButton");
+        Assert.False(PlayerPrefs.HasKey("isAgePromptAnswered"));
 
         Play.Drag("ModalUnderAgeScrollControl", 0, drag);
         Play.Wait(3f);
