@@ -96,6 +96,7 @@ public class LevelExtrasTests
         Assert.False(ui.tomButton.activeSelf);
         Play.Wait(4f);
         Assert.Equal(-2.4f, tom.transform.position.x, 2);
+        Assert.True(tom.animator.GetCurrentAnimatorStateInfo(0).IsName("DanceClassic"));
         Assert.True(jon.GetCurrentAnimatorStateInfo(0).IsName("Dancing"));
         Assert.InRange(Object.FindObjectOfType<DiscoBar>().fillCircle.fillAmount, 0.3f, 0.7f);
         Play.Wait(5f);
