@@ -8,11 +8,12 @@ using static Play;
 public class LevelEndTests
 {
     // Starts a level the way LevelTests does and waits until its play begins.
-    private static Game Start(string level)
+    private static Game Start(string level, System.Action setup = null)
     {
         Play.Boot();
         PlayerPrefs.SetInt("isAgePromptAnswered", 1);
         Play.Wait(2f);
+        setup?.Invoke();
         Get<MatchStateModel>().StartMatchInLevel(level);
         LevelLoader.LoadLevel();
         Play.WaitUntil(() => Game.game != null && Game.game.state == Game.State.PLAYING, 10f);
@@ -132,12 +133,14 @@ public class LevelEndTests
     [InlineData("timeout")]
     public void TheReviveScreenAddsTimeOrTheLevelEndsWithALifeLostAndTheLoseScreen(string choice)
     {
-        Game game = Start("3");
-        if (choice == "king")
+        // The king costume, bought with gems and worn as the costume popup does, is worn into the level.
+        Game game = Start("3", choice != "king" ? null : () =>
         {
-            Get<InventoryStateModel>().IncreaseQuantity("CostumeKing", 1);
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.HARD, 100);
+            Get<IStoreManager>().BuyItem("CostumeKing");
             Get<InventoryStateModel>().SetItemInUse("CostumeKing");
-        }
+        });
+        Assert.Equal(choice == "king", Get<InventoryStateModel>().ItemInUse("CostumeKing"));
         int lives = Get<EnergySystemService>().EnergyAmount;
         Play.WaitUntil(() => ModalityManager.OpenModals.Count > 0, 70f);
         Play.Wait(0.6f);

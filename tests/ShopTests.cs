@@ -188,7 +188,7 @@ public class ShopTests
         Get<CharacterSelectionModalStarted>().Dispatch();
         EngineLoop.RunFrames(2);
         ModalPopupCharacterSelection popup = Play.Find<ModalPopupCharacterSelection>();
-        Assert.Equal(new[] { "CostumeClassic", "CostumeChef", "CostumeWizard" }, popup.charactersContent.GetChildren().Select(c => c.name));
+        Assert.Equal(new[] { "CostumeClassic", "CostumeChef", "CostumeWizard", "CostumeKing" }, popup.charactersContent.GetChildren().Select(c => c.name));
         Assert.True(inventory.ItemInUse("CostumeClassic"));
         Assert.False(popup.buyPartStandardBuy.activeSelf);
         popup.charactersContent.Find("CostumeWizard").GetComponent<ItemCharacter>().OnClickHandlerCharacterSelect();
