@@ -197,6 +197,10 @@ public class EventTests
         }
         Assert.Equal(System.Math.Min(hunger + 5f, game.levelTotalTime), game.levelTimeLeft, 1);
         Input.Release();
+        // Low on hunger, the hunger bar blinks red.
+        UnityEngine.UI.Image bar = Play.Find<LevelUI>().hungerBar.GetComponent<UnityEngine.UI.Image>();
+        Play.WaitUntil(() => bar.color == Color.red, game.levelTimeLeft);
+        Assert.Equal(Color.red, bar.color);
         Play.Wait(game.levelTimeLeft + 2f);
         // Hunger ran out: the revive offer; its countdown runs out unanswered.
         Assert.Equal(Game.State.WAITING_FOR_REVIVE, game.state);
