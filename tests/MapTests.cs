@@ -8,7 +8,7 @@ public class MapTests
 {
 
     // Reaches the map as tap-to-play does once level 1 has a star; stars[i] = stars on level i + 1.
-    private static MapUI ToMap(params int[] stars)
+    internal static MapUI ToMap(params int[] stars)
     {
         return ToMap(null, stars);
     }

@@ -53,9 +53,12 @@ public class ShopTests
     [Fact]
     public void ShopSwitchesTabsSellsForCoinsRefusesTooFewAndUnpaidMoneyAndOpensABoughtMysteryBox()
     {
-        Play.Boot();
-        ModalPopupShop shop = OpenShop(250);
+        MapTests.ToMap(1, 1, 1);
         CurrencyStateModel currency = Get<CurrencyStateModel>();
+        currency.IncreaseCurrency(Currency.SOFT, 250);
+        Play.Call("MapUI", "OnClickHandlerShop");
+        EngineLoop.RunFrames(1);
+        ModalPopupShop shop = Play.Find<ModalPopupShop>();
         InventoryStateModel inventory = Get<InventoryStateModel>();
         Assert.True(shop.contentUpgrades.gameObject.activeSelf);
         Play.Call("ModalPopupShop", "OnClickHandlerStore");
@@ -84,6 +87,10 @@ public class ShopTests
         Assert.Equal(0, inventory.GetQuantity("MysteryBox"));
         Assert.True(currency.GetCurrencyAmount(Currency.SOFT) >= 50);
         Assert.Equal(new[] { "Shop", "MysteryBoxRewardView" }, Popups());
+        // A tap opens the box on the map's coins picture and shows its prize.
+        Play.Call("ModalMysteryBoxRewardView", "OnDiplayTapClicked");
+        Play.Wait(3f);
+        Assert.Matches("^[0-9]+ Coins$", Play.Find<ModalMysteryBoxRewardView>().prizeAmount.text);
     }
 
     [Fact]
