@@ -103,6 +103,10 @@ public class LevelEndTests
         Assert.Equal(end.starOn, end.winStar1.sprite);
         Assert.NotEqual(end.starOn, end.winStar2.sprite);
         Assert.Equal("+" + (game.softCurrencyCollectedInLevel + game.CalculateEarnedSoftCurrency(1)), end.earnedCoinsText.text);
+        // A log-in fills the friends part: my row with this run's score.
+        Get<ISocialNetworkService>().Login();
+        EngineLoop.RunFrames(1);
+        Assert.Equal(game.score.ToString(), end.levelFriendsLeaderboardView.parent.GetComponentsInChildren<FBFriendListElement>().Single().score.text);
         Play.Call("ModalPopupEndScreen", "OnClickHandlerNextLevel");
         Play.WaitUntil(() => Play.Scene == "Map", 5f);
         Assert.Equal("Map", Play.Scene);

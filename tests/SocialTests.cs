@@ -152,6 +152,12 @@ public class SocialTests
         view.CheckLoginAndShowleaderboard(1);
         EngineLoop.RunFrames(1);
         Assert.Equal(new[] { "Me" }, view.parent.GetComponentsInChildren<FBFriendListElement>().Select(r => r.name.text).ToArray());
+
+        // The pre-level popup's friends part lists the same rows.
+        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/PreLevelPopup"));
+        Get<PreLevelPopupModalStarted>().Dispatch(0);
+        Play.Wait(0.5f);
+        Assert.Equal(new[] { "Ann", "Me", "Bob" }, Play.Find<ModalPopupPreLevel>().levelFriendsLeaderboardView.parent.GetComponentsInChildren<FBFriendListElement>().Select(r => r.name.text));
     }
 
     [Fact]
