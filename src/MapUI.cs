@@ -539,12 +539,12 @@ public class MapUI : GameView {
             showPromptPanel.Dispatch(maxLevelIndex);
         }
 
-        if (!mapStateModel.RateUsShowedAtLevel(maxLevelIndex)) {
+        if (!mapStateModel.PromotingPurchasingShowedAtLevel(maxLevelIndex)) {
             DevDebug.Log(">>>  RateUsShowedAtLevel.....");
             showPromotingPurchesPanel.Dispatch(maxLevelIndex);
         }
 
-        if (!mapStateModel.PromotingPurchasingShowedAtLevel(maxLevelIndex)) {
+        if (!mapStateModel.RateUsShowedAtLevel(maxLevelIndex)) {
             DevDebug.Log(">>>  PromotingPurchasingShowedAtLevel.....");
             showRateUsPanel.Dispatch(maxLevelIndex);
         }

@@ -13,7 +13,7 @@ public class MapTests
         return ToMap(null, stars);
     }
 
-    private static MapUI ToMap(System.Action<string> before, params int[] stars)
+    internal static MapUI ToMap(System.Action<string> before, params int[] stars)
     {
         LevelLoader.levelName = string.Empty;
         Play.Boot(before);

@@ -249,29 +249,36 @@ public class SettingsTests
     }
 
     [Theory]
-    [InlineData("OnClickHandlerClose", "Close")]
-    [InlineData("OnLaterClicked", "Later")]
-    [InlineData("OnRateUsClicked", "Rate")]
-    public void RateUsOpensAtTheConfiguredLevelsAndNeverAgainOnceAskedSo(string handler, string result)
+    [InlineData("OnClickHandlerClose", "Close", false)]
+    [InlineData("OnLaterClicked", "Later", true)]
+    [InlineData("OnRateUsClicked", "Rate", true)]
+    public void RateUsOpensAtTheConfiguredLevelsAndNeverAgainOnceAskedSo(string handler, string result, bool never)
     {
-        Play.Boot();
-        new GameObject("RateUs").AddComponent<RateUsManager>();
-        Get<ShowRateUsPanel>().Dispatch(5);
-        Assert.False(IsOpen("Prefabs/Popup/Map/RateUsPopUp"));
-        Get<ShowRateUsPanel>().Dispatch(6);
+        // The map asks for it at my highest level won: 6, then after restarts 6 again and 15.
+        MapTests.ToMap(folder => File.WriteAllText(Path.Combine(folder, "ProgressState.json"), "{ \"maxLevel\": 6 }"), 1, 1, 1, 1, 1, 1);
         Play.Wait(1f);
-        Play.Find<ModalPopupRateUs>().NeverShowToggle.isOn = true;
+        Assert.True(IsOpen("Prefabs/Popup/Map/RateUsPopUp"));
+        if (never)
+        {
+            EngineLoop.Tap("NeverShow");
+        }
         string log = Log(() => Play.Call("ModalPopupRateUs", handler));
-        Assert.Contains("Rate us: " + result + ", never ask again", log);
+        Assert.Contains("Rate us: " + result, log);
+        Assert.Equal(never, log.Contains("never ask again"));
         Assert.Equal(result == "Rate", log.Contains("OpenURL market://"));
         Play.Wait(1f);
         Assert.False(IsOpen("Prefabs/Popup/Map/RateUsPopUp"));
 
-        EngineLoop.Boot();
-        Assert.True(Get<MapStateModel>().RateUsShowedAtLevel(6));
-        new GameObject("RateUs").AddComponent<RateUsManager>();
-        Get<ShowRateUsPanel>().Dispatch(15);
-        Assert.False(IsOpen("Prefabs/Popup/Map/RateUsPopUp"));
+        foreach (int level in new[] { 6, 15 })
+        {
+            EngineLoop.Boot();
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "ProgressState.json"), "{ \"maxLevel\": " + level + " }");
+            Play.Wait(2f);
+            Play.Call("StartingLoader", "OnClickHandlerLoadLevel", "Map");
+            Play.Wait(3f);
+            Assert.Equal("Map", Play.Scene);
+            Assert.Equal(level == 15 && !never, IsOpen("Prefabs/Popup/Map/RateUsPopUp"));
+        }
     }
 
     [Fact]
