@@ -203,6 +203,7 @@ public class ShopTests
         Assert.Equal("50", popup.priceStandard.text);
         popup.charactersContent.Find("CostumeChef").GetComponent<ItemCharacter>().OnClickHandlerCharacterSelect();
         Assert.Equal(1000.ToString("N0"), popup.priceStandard.text);
+        Assert.Equal("Chef", popup.title.text);
 
         Play.Call("ModalPopupCharacterSelection", "OnclickHandlerBuy");
         Notice("Success");
