@@ -173,7 +173,7 @@ public class EventTests
     }
 
     [Fact]
-    public void GoOnTheCurrentEventPlaysAnEventLevelOnHungerThatMealsRefillAndAddsItsMealsToMyEventScore()
+    public void GoOnTheCurrentEventPlaysAnEventLevelOnHungerThatMealsRefillAddsItsMealsToMyEventScoreAndTheMapReopensThePopup()
     {
         Boot();
         Get<EventSystemService>().UpdateEventScore("lasagnaCup", 450);
@@ -211,5 +211,11 @@ public class EventTests
         Assert.Equal(Game.State.SHOWING_ENDSCREEN, game.state);
         Assert.Equal(450 + game.mealsEaten, Get<EventSystemService>().GetCurrentEvents().Single().score);
         Assert.Contains("\"score\": " + (450 + game.mealsEaten), File.ReadAllText(Path.Combine(Application.persistentDataPath, "events.json")));
+
+        // Back on the map, the event popup opens again.
+        Play.Call("ModalPopupEndScreen", "OnClickHandlerExit");
+        Play.WaitUntil(() => Play.Scene == "Map" && TopPopup != null, 5f);
+        Assert.Equal("GamePopups/AvailableEventsPopup", TopPopup);
+        Assert.False(EventModeGlobalVars.isLevelEventMode);
     }
 }

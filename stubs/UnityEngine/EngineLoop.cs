@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine's player loop: life cycle by reflection, frames, time, coroutines,
-// Invoke, Destroy at the end of the frame and scene loading. Hosts and tests drive it.
+// Stand-in for the Unity engine's player loop: life cycle by reflection (Start in the script execution
+// order), frames, time, coroutines, Invoke, Destroy at the end of the frame and scene loading. Hosts and
+// tests drive it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -248,7 +249,8 @@ namespace UnityEngine
         {
             for (int guard = 0; pendingStarts.Count > 0 && guard < 100; guard++)
             {
-                foreach (Component c in pendingStarts.ToArray())
+                // Scripts later in the script execution order start after the others that start in the same frame.
+                foreach (Component c in pendingStarts.OrderBy(c => Views.ExecutionOrder(c.GetType())).ToArray())
                 {
                     if (c.destroyed)
                     {
