@@ -9,7 +9,8 @@ public class OutfitEffect
     }
 
     public Effect type;
-    public PowerupConfigData.Type power;
+    /// <summary>The power-up an effect names; null (none named) matches no power-up.</summary>
+    public PowerupConfigData.Type? power;
     public float value;
     public string visualStyle;
 }

@@ -134,8 +134,8 @@ public class LevelExtrasTests
         Assert.Equal(bonus == 0 ? "00:59" : "01:09", Play.Text("TimerText"));
         Assert.Equal(odieWeight, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.ODIE).weight);
         Assert.Equal(5f, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.POOKIE).weight);
-        // Effects that name no power count for the first type, LASAGNA, as GetModedPowerDuration reads them.
-        Assert.Equal(8f + bonus, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.LASAGNA).duration);
+        // The game-time effect names no power, so LASAGNA keeps its own duration.
+        Assert.Equal(8f, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.LASAGNA).duration);
     }
 
     [Fact]
