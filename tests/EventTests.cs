@@ -173,7 +173,7 @@ public class EventTests
     }
 
     [Fact]
-    public void GoOnTheCurrentEventPlaysAnEventLevelOnHungerThatMealsRefillAndAddsItsMealsToMyEventScore()
+    public void GoOnTheCurrentEventPlaysAnEventLevelOnHungerThatMealsRefillAddsItsMealsToMyEventScoreAndTheMapReopensThePopup()
     {
         Boot();
         Get<EventSystemService>().UpdateEventScore("lasagnaCup", 450);
@@ -197,6 +197,10 @@ public class EventTests
         }
         Assert.Equal(System.Math.Min(hunger + 5f, game.levelTotalTime), game.levelTimeLeft, 1);
         Input.Release();
+        // Low on hunger, the hunger bar blinks red.
+        UnityEngine.UI.Image bar = Play.Find<LevelUI>().hungerBar.GetComponent<UnityEngine.UI.Image>();
+        Play.WaitUntil(() => bar.color == Color.red, game.levelTimeLeft);
+        Assert.Equal(Color.red, bar.color);
         Play.Wait(game.levelTimeLeft + 2f);
         // Hunger ran out: the revive offer; its countdown runs out unanswered.
         Assert.Equal(Game.State.WAITING_FOR_REVIVE, game.state);
@@ -207,5 +211,11 @@ public class EventTests
         Assert.Equal(Game.State.SHOWING_ENDSCREEN, game.state);
         Assert.Equal(450 + game.mealsEaten, Get<EventSystemService>().GetCurrentEvents().Single().score);
         Assert.Contains("\"score\": " + (450 + game.mealsEaten), File.ReadAllText(Path.Combine(Application.persistentDataPath, "events.json")));
+
+        // Back on the map, the event popup opens again.
+        Play.Call("ModalPopupEndScreen", "OnClickHandlerExit");
+        Play.WaitUntil(() => Play.Scene == "Map" && TopPopup != null, 5f);
+        Assert.Equal("GamePopups/AvailableEventsPopup", TopPopup);
+        Assert.False(EventModeGlobalVars.isLevelEventMode);
     }
 }

@@ -97,6 +97,7 @@ public class LevelExtrasTests
         Assert.False(ui.tomButton.activeSelf);
         Play.Wait(4f);
         Assert.Equal(-2.4f, tom.transform.position.x, 2);
+        Assert.True(tom.animator.GetCurrentAnimatorStateInfo(0).IsName("DanceClassic"));
         Assert.True(jon.GetCurrentAnimatorStateInfo(0).IsName("Dancing"));
         Assert.InRange(Object.FindObjectOfType<DiscoBar>().fillCircle.fillAmount, 0.3f, 0.7f);
         Play.Wait(5f);
@@ -134,8 +135,8 @@ public class LevelExtrasTests
         Assert.Equal(bonus == 0 ? "00:59" : "01:09", Play.Text("TimerText"));
         Assert.Equal(odieWeight, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.ODIE).weight);
         Assert.Equal(5f, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.POOKIE).weight);
-        // Effects that name no power count for the first type, LASAGNA, as GetModedPowerDuration reads them.
-        Assert.Equal(8f + bonus, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.LASAGNA).duration);
+        // The game-time effect names no power, so LASAGNA keeps its own duration.
+        Assert.Equal(8f, game.powerupManager.powers.First(p => p.powerType == PowerupConfigData.Type.LASAGNA).duration);
     }
 
     [Fact]

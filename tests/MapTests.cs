@@ -8,12 +8,12 @@ public class MapTests
 {
 
     // Reaches the map as tap-to-play does once level 1 has a star; stars[i] = stars on level i + 1.
-    private static MapUI ToMap(params int[] stars)
+    internal static MapUI ToMap(params int[] stars)
     {
         return ToMap(null, stars);
     }
 
-    private static MapUI ToMap(System.Action<string> before, params int[] stars)
+    internal static MapUI ToMap(System.Action<string> before, params int[] stars)
     {
         LevelLoader.levelName = string.Empty;
         Play.Boot(before);
