@@ -20,6 +20,8 @@ public static class Play
             Directory.CreateDirectory(folder);
             before(folder);
         }
+        // The same random draws each run, so a test's outcome does not change between runs.
+        UnityEngine.Random.InitState(1);
         EngineLoop.Boot();
         EngineLoop.RunFrames(1);
     }
