@@ -581,7 +581,7 @@ namespace UnityEngine
             T found = null;
             foreach (Component c in behaviours.ToArray())
             {
-                if (c is T t && c.GetType().Name == typeName && !c.destroyed && c.gameObject.activeInHierarchy)
+                if (c is T t && c.GetType().Name == typeName && c.gameObject.activeInHierarchy)
                 {
                     found = t;
                 }
@@ -618,14 +618,15 @@ namespace UnityEngine
             return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
         }
 
-        /// <summary>A tap refused on a Button or Toggle that is not interactable, as the engine's button does.</summary>
-        private static void CheckInteractable(GameObject go)
+        /// <summary>The object's Button or Toggle, if any; a tap is refused on one that is not interactable, as the engine's button does.</summary>
+        private static Selectable CheckInteractable(GameObject go)
         {
             Selectable button = go.GetComponent<Button>() ?? (Selectable)go.GetComponent<Toggle>();
             if (button != null && !button.IsInteractable())
             {
                 throw new InvalidOperationException("refused: " + go.name + " is not interactable");
             }
+            return button;
         }
 
         /// <summary>typeName may name the object: "Type@NAME" (see FindNamed).</summary>
@@ -633,7 +634,7 @@ namespace UnityEngine
         {
             string[] parts = typeName.Split('@');
             Component target = parts.Length > 1
-                ? FindNamed(parts[1], o => o.components.Any(c => c.GetType().Name == parts[0])).components.First(c => c.GetType().Name == parts[0])
+                ? FindNamed(parts[1], o => o.GetComponent(parts[0]) != null).GetComponent(parts[0])
                 : FindActive<Component>(parts[0]);
             if (target == null)
             {
@@ -682,8 +683,7 @@ namespace UnityEngine
         public static void Tap(string name)
         {
             GameObject go = FindNamed(name, o => o.GetComponent<Button>() != null || o.GetComponent<Toggle>() != null);
-            CheckInteractable(go);
-            ((IPointerClickHandler)go.GetComponent<Button>() ?? go.GetComponent<Toggle>()).OnPointerClick(new PointerEventData(EventSystem.current));
+            ((IPointerClickHandler)CheckInteractable(go)).OnPointerClick(new PointerEventData(EventSystem.current));
         }
 
         /// <summary>The app goes to the background (false) or comes back (true), as the engine tells the live behaviours.</summary>
