@@ -321,6 +321,10 @@ public class MapTests
     {
         // The events button shows from level 11 on (TutorialMapUI.EVENT_LEVEL_HIDE).
         ToMap(Enumerable.Repeat(1, 10).ToArray());
+        // The sale runs (GeneralParameterConfigData): its buttons count down from the map's start.
+        PromotingPurchasingManager sale = Play.Find<PromotingPurchasingManager>();
+        Assert.True(sale.starterPackButton.activeSelf);
+        Assert.Matches("^\\d+:\\d\\d:\\d\\d$", sale.starterPackButton.GetComponentInChildren<PromotionPopupTimerView>().timerCounter.text);
         foreach (string[] tap in new[] { new[] { "MapUI", "OnClickHandlerShop", "Prefabs/Popup/Map/Shop" },
             new[] { "MapUI", "OnClickHandlerSettings", "Prefabs/Popup/Map/SettingsPopup" },
             new[] { "EventRequestExtendedView", "OnClick", "GamePopups/AvailableEventsPopup" },
