@@ -81,6 +81,13 @@ public class ShopTests
         Play.Call("ModalPopupShop", "OnClickHandlerBuyInStore", "StackOfCoins", "StackOfCoins", "false");
         Notice("InAppPurchaseFailed");
         Assert.Equal(50, currency.GetCurrencyAmount(Currency.SOFT));
+        // The purchase promotion runs and no costume is owned: the upgrades list its costume pack, for money.
+        Play.Call("ModalPopupShop", "OnClickHandlerUpgrades");
+        ShopListItem pack = shop.contentUpgradesCostumes.GetComponentInChildren<ShopListItem>();
+        Assert.Equal("PromotionCostumeAvalanche", pack.name);
+        pack.buyButton.onClick.Invoke();
+        EngineLoop.RunFrames(1);
+        Notice("InAppPurchaseFailed");
 
         currency.IncreaseCurrency(Currency.SOFT, 250);
         Play.Call("ModalPopupShop", "OnClickHandlerBuyInStore", "MysteryBox", "MysteryBox", "false");
