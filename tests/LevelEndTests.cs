@@ -103,9 +103,11 @@ public class LevelEndTests
         Assert.Equal(end.starOn, end.winStar1.sprite);
         Assert.NotEqual(end.starOn, end.winStar2.sprite);
         Assert.Equal("+" + (game.softCurrencyCollectedInLevel + game.CalculateEarnedSoftCurrency(1)), end.earnedCoinsText.text);
-        // A log-in fills the friends part: my row with this run's score.
+        // A log-in swaps the connect offer for the friends part: my row with this run's score.
+        Assert.True(end.notConnectedPart.gameObject.activeInHierarchy);
         Get<ISocialNetworkService>().Login();
         EngineLoop.RunFrames(1);
+        Assert.False(end.notConnectedPart.gameObject.activeInHierarchy);
         Assert.Equal(game.score.ToString(), end.levelFriendsLeaderboardView.parent.GetComponentsInChildren<FBFriendListElement>().Single().score.text);
         Play.Call("ModalPopupEndScreen", "OnClickHandlerNextLevel");
         Play.WaitUntil(() => Play.Scene == "Map", 5f);
