@@ -195,7 +195,8 @@ public class EventTests
             hunger = game.levelTimeLeft;
             EngineLoop.RunFrames(1);
         }
-        Assert.Equal(System.Math.Min(hunger + 5f, game.levelTotalTime), game.levelTimeLeft, 1);
+        // Within the frame's own tick.
+        Assert.Equal(System.Math.Min(hunger + 5f, game.levelTotalTime), game.levelTimeLeft, EngineLoop.FrameStep);
         Input.Release();
         // Low on hunger, the hunger bar blinks red.
         UnityEngine.UI.Image bar = Play.Find<LevelUI>().hungerBar.GetComponent<UnityEngine.UI.Image>();

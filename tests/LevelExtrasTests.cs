@@ -50,6 +50,16 @@ public class LevelExtrasTests
         Play.Wait(3f);
         Assert.Equal(type == PowerupConfigData.Type.TIMEFREEZE, clock == Play.Text("TimerText"));
         Assert.Equal(0, blinks);
+        // A meal while it runs: the begging time, halved under LASAGNA, still holds the hero's eating clip.
+        System.IO.TextWriter console = System.Console.Out;
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
+        Input.Press(new Vector2(-3, 0));
+        Play.WaitUntil(() => game.mealsEaten > 0, power.duration);
+        Input.Release();
+        System.Console.SetOut(console);
+        Assert.Equal(1, game.mealsEaten);
+        Assert.DoesNotContain("Begging time", log.ToString());
         Play.WaitUntil(() => blinks > 0, power.duration);
         Assert.NotNull(game.powerupManager.activePower);
         Play.WaitUntil(() => game.powerupManager.activePower == null, 3f);

@@ -91,7 +91,7 @@ public class LevelTests
         Play.Wait(1.5f);
         Assert.True(game.feedBar.gameObject.activeSelf);
         Assert.InRange(game.feedBar.fillCircle.fillAmount, 0.2f, 0.5f);
-        Play.Wait(0.6f);
+        Play.WaitUntil(() => Object.FindObjectOfType<Food>() != null, 1f);
         Assert.NotNull(Object.FindObjectOfType<Food>());
         Play.WaitUntil(() => game.mealsEaten == 2, 3f);
         Assert.Equal(100, game.score);
