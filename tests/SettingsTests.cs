@@ -132,6 +132,10 @@ public class SettingsTests
         Play.Call("UIChangeScene", "LoadLevel", "Map");
         Assert.Equal("Map", Play.Scene);
         Play.Open("Tools");
+        // A number past the last scene is refused at once, as a name not in the build is, and the scene stays.
+        Play.Call("UIChangeScene", "LoadLevel", "9");
+        Assert.Equal("Tools", Play.Scene);
+        Assert.NotNull(Play.Find<UIChangeScene>());
         Play.Call("UIChangeScene", "LoadLevel", "4");
         Assert.Equal("Game", Play.Scene);
     }

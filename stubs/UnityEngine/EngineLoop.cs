@@ -520,12 +520,12 @@ namespace UnityEngine
 
         internal static void RequestScene(int index)
         {
-            pendingScene = index;
+            pendingScene = Views.SceneIndex(index);
         }
 
         internal static AsyncOperation RequestSceneAsync(int index)
         {
-            AsyncOperation op = new AsyncOperation { sceneIndex = index };
+            AsyncOperation op = new AsyncOperation { sceneIndex = Views.SceneIndex(index) };
             sceneLoads.Add(op);
             return op;
         }
