@@ -145,14 +145,14 @@ public class LevelTests
     }
 
     [Theory]
-    [InlineData("1", "", "FAIL_TIME_OUT")]
-    [InlineData("1", "kid", "WIN_SMALL")]
-    [InlineData("6", "grumpy", "WIN_BIG")]
-    [InlineData("2", "grumpy", "FAIL_OBJECTIVE_UNFULFILLED")]
-    [InlineData("3", "", "FAIL_OBJECTIVE_UNFULFILLED")]
-    [InlineData("4", "", "FAIL_ALL_PATRONS_LEFT")]
-    [InlineData("5", "", "FAIL_TIME_OUT")]
-    public void EachModesRuleEndsTheLevelAndTheEndIsHandedOn(string level, string play, string end)
+    [InlineData("1", "", "FAIL_TIME_OUT", 0)]
+    [InlineData("1", "kid", "WIN_SMALL", 1)]
+    [InlineData("6", "grumpy", "WIN_BIG", 3)]
+    [InlineData("2", "grumpy", "FAIL_OBJECTIVE_UNFULFILLED", 2)]
+    [InlineData("3", "", "FAIL_OBJECTIVE_UNFULFILLED", 0)]
+    [InlineData("4", "", "FAIL_ALL_PATRONS_LEFT", 0)]
+    [InlineData("5", "", "FAIL_TIME_OUT", 0)]
+    public void EachModesRuleEndsTheLevelWithItsStarsAndTheEndIsHandedOn(string level, string play, string end, int stars)
     {
         Game game = Start(level);
         List<string> ends = new List<string>();
@@ -174,6 +174,7 @@ public class LevelTests
         }
         Play.WaitUntil(() => ends.Count > 0, 70f);
         Assert.Equal(new[] { end }, ends);
+        Assert.Equal(stars, game.levelData.currentStarIndex);
         Assert.Equal(Game.State.PLAYING_END_ANIMATIONS, game.state);
         Play.Wait(Game.levelEndAnimationDuration + 0.2f);
         Assert.Equal(1, handedOn);
