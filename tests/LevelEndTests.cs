@@ -105,8 +105,7 @@ public class LevelEndTests
         Assert.Equal("+" + (game.softCurrencyCollectedInLevel + game.CalculateEarnedSoftCurrency(1)), end.earnedCoinsText.text);
         // A log-in swaps the connect offer for the friends part: my row with this run's score.
         Assert.True(end.notConnectedPart.gameObject.activeInHierarchy);
-        Get<ISocialNetworkService>().Login();
-        EngineLoop.RunFrames(1);
+        Play.Call("FacebookButtonLogin", "Login");
         Assert.False(end.notConnectedPart.gameObject.activeInHierarchy);
         Assert.Equal(game.score.ToString(), end.levelFriendsLeaderboardView.parent.GetComponentsInChildren<FBFriendListElement>().Single().score.text);
         Play.Call("ModalPopupEndScreen", "OnClickHandlerNextLevel");
