@@ -183,11 +183,8 @@ public class MapTests
         Assert.True(Get<MapStateModel>().ItemIsUnlocked("SummonTom"));
         Assert.Equal(3, Get<ItemServices>().GetQuantityForItem("SummonTom"));
         Assert.Equal(preLevelPopups, Object.FindObjectsOfType<ModalPopupPreLevel>().Length);
-        // The shop lists the unlocked group once, as the map's shop button opens it.
-        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/Shop", IModalMaskType.Masked), true, true);
-        Get<ShopModalStarted>().Dispatch(ModalPopupShop.ShopTabs.NONE, "");
-        EngineLoop.RunFrames(2);
-        ShopListItem tomToken = Assert.Single(Play.Find<ModalPopupShop>().contentUpgrades.GetComponentsInChildren<ShopListItem>(true), item => item.name == "SummonTom");
+        // The shop lists the unlocked group once.
+        ShopListItem tomToken = Assert.Single(ShopTests.ShowShop().contentUpgrades.GetComponentsInChildren<ShopListItem>(true), item => item.name == "SummonTom");
         Assert.True(tomToken.buyButton.interactable);
     }
 

@@ -21,7 +21,12 @@ public class ShopTests
     static ModalPopupShop OpenShop(int coins)
     {
         Holders(coins);
-        // What the map's shop button does.
+        return ShowShop();
+    }
+
+    /// <summary>What the map's shop button does.</summary>
+    internal static ModalPopupShop ShowShop()
+    {
         Open("Shop");
         Get<ShopModalStarted>().Dispatch(ModalPopupShop.ShopTabs.NONE, "");
         EngineLoop.RunFrames(2);
