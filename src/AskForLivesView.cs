@@ -135,8 +135,8 @@ public class AskForLivesView: GameView
         elementsList = new List<AskForLivesElement>();
         if (socialNetwork.IsLoggedIn)
         {
-            // Rows come in pairs from one prefab; only even indices attach the pair's parent, odd
-            // ones fill its second slot.
+            // Rows come in pairs from one prefab; only the first row of each pair attaches the
+            // pair's parent, the second fills its second slot.
             for (int i = 0; i < IDs.Count; ++i)
             {
                 if (IDs[i] != playerId)
@@ -151,9 +151,9 @@ public class AskForLivesView: GameView
                     imageObjects.Add(element.avatar);
                     element.ID = IDs[i];
                     elementsList.Add(element);
-                    // The parity counts the player's own skipped ID too, so pairing assumes that
-                    // ID falls where it keeps the order.
-                    if (i % 2 == 0)
+                    // The parity counts only added rows, so the player's own skipped ID does not
+                    // shift the pairing.
+                    if (elementsList.Count % 2 == 1)
                     {
                         element.transform.parent.SetParent(parent.transform);
                         element.transform.parent.localEulerAngles = new Vector3(0, 0, 0);
@@ -168,7 +168,7 @@ public class AskForLivesView: GameView
 
             // Even count fills whole pairs, so a separate invite element is appended; odd count
             // puts the invite in the last pair's empty slot.
-            if (IDs.Count % 2 == 0)
+            if (elementsList.Count % 2 == 0)
             {
                 AddFBInviteElement();
             }

@@ -129,6 +129,20 @@ public class SocialTests
     }
 
     [Fact]
+    public void AskForLivesSkipsThePlayersOwnIdWithoutBreakingThePairs()
+    {
+        Boot(1, "{ \"friends\": [ { \"id\": \"ann\", \"name\": \"Ann\" }, { \"id\": \"local-player\", \"name\": \"Me\" }, { \"id\": \"bob\", \"name\": \"Bob\" } ] }");
+        Get<ISocialNetworkService>().Login();
+        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/AskForLivesPopup"), true, true);
+        Get<AskForLivesPopupModalStarted>().Dispatch();
+        Transform list = Play.Find<AskForLivesView>().parent.transform;
+        Assert.Equal(2, list.childCount);
+        TwoFriendsElementControl pair = list.GetChild(0).GetComponent<TwoFriendsElementControl>();
+        Assert.Equal("Ann Bob", pair.friend1.name.text + " " + pair.friend2.name.text);
+        Assert.StartsWith("FBInviteElement", list.GetChild(1).name);
+    }
+
+    [Fact]
     public void LevelLeaderboardListsFriendsWhoReachedTheLevelWithThePlayerAndGiftsALifeFromARow()
     {
         Boot(1, Friends);
