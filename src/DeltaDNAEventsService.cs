@@ -1326,8 +1326,8 @@ Debug.LogWarning("facebook DDNA params : facebookStatusconnected = "+facebookSta
     {
         eventParams.Clear();
 
-        // The argument is stored under noEventAvailable exactly as passed, with no inversion.
-        eventParams["noEventAvailable"] = haveEvent;
+        // The argument is inverted and stored under noEventAvailable.
+        eventParams["noEventAvailable"] = !haveEvent;
         eventParams["appVersion"] = Application.version;
         eventParams["cashBalance"] = currencystate.GetCurrency(Currency.HARD).value;
         eventParams["coinBalance"] = currencystate.GetCurrency(Currency.SOFT).value;
