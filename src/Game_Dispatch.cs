@@ -130,8 +130,8 @@ public partial class Game
         int prevStarsSoftReward = CalculateEarnedSoftCurrency(levelStateModel.GetLevelProgress(level.id, LevelProgress.LEVEL_STARS).value);
         int currentStarsSoftReward = CalculateEarnedSoftCurrency(levelData.currentStarIndex);
         // Pays only the star bonus not already paid on earlier attempts, plus coins dropped this
-        // level. The difference can go negative when fewer stars are earned this time.
-        int softRewardToApply = currentStarsSoftReward - prevStarsSoftReward + softCurrencyCollectedInLevel;
+        // level. The star difference is floored at 0 when fewer stars are earned this time.
+        int softRewardToApply = Mathf.Max(0, currentStarsSoftReward - prevStarsSoftReward) + softCurrencyCollectedInLevel;
         matchStateModel.SetProgress(LevelProgress.LEVEL_STARS, levelData.currentStarIndex, true);
 		currencyStateModel.IncreaseCurrency( TabTale.Currency.SOFT, softRewardToApply );
 		currencyStateChanged.Dispatch();
@@ -256,9 +256,8 @@ public partial class Game
 		if (levelTimeLeft > levelTotalTime) 
 		{
 			levelTimeLeft = levelTotalTime;
-			// Adds the total on top of currentTime instead of setting it, so the HUD value can end
-			// up above levelTimeLeft after this clamp.
-			levelData.currentTime += (int) levelTotalTime;
+			// Sets the HUD value to the total so it matches levelTimeLeft after this clamp.
+			levelData.currentTime = (int) levelTotalTime;
 		}
 
 		soundManager.PlaySound (CustomSoundMapping.Map.Revive, SoundLayer.Main, false);
@@ -374,7 +373,7 @@ public partial class Game
         int prevStarsSoftReward = CalculateEarnedSoftCurrency(levelProgress.value);
         int currentStarsSoftReward = CalculateEarnedSoftCurrency(levelData.currentStarIndex);
         int softRewardToApply = currentStarsSoftReward - prevStarsSoftReward;
-        // Unlike UpdateMatchScoreAndProgerss, the star difference here is floored at 0 and the
+        // Like UpdateMatchScoreAndProgerss, the star difference is floored at 0; unlike it, the
         // doubler is applied to the whole total.
         if (softRewardToApply < 0)
         {

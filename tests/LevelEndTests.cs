@@ -118,17 +118,25 @@ public class LevelEndTests
         Assert.Equal(coins + game.softCurrencyCollectedInLevel + game.CalculateEarnedSoftCurrency(1), currency.GetCurrencyAmount(Currency.SOFT));
     }
 
-    [Fact]
-    public void RestartAfterAWinSavesTheWinAndReplaysTheLevel()
+    // An earlier 3-star win makes this 1-star replay earn no star coins, and take none.
+    [Theory]
+    [InlineData(0)]
+    [InlineData(3)]
+    public void RestartAfterAWinSavesTheWinAndReplaysTheLevel(int earlierStars)
     {
-        Game game = Start("1");
+        Game game = Start("1", () =>
+        {
+            LevelStateData level = Get<LevelStateModel>().GetLevel("1");
+            level.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), earlierStars));
+            Get<LevelStateModel>().SetLevel(level);
+        });
         WinLevel(game);
         Play.Call("ModalPopupEndScreen", "OnClickHandlerRestart");
         Play.WaitUntil(() => Game.game != null && Game.game != game && Game.game.state == Game.State.BRIEFING, 5f);
         Assert.Equal("Game", Play.Scene);
         Assert.NotSame(game, Game.game);
         Assert.Equal(MatchStatus.Won, Get<LevelStateModel>().GetLevel("1").status);
-        Assert.Equal(game.softCurrencyCollectedInLevel + game.CalculateEarnedSoftCurrency(1), Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.Equal(game.softCurrencyCollectedInLevel + (earlierStars == 0 ? game.CalculateEarnedSoftCurrency(1) : 0), Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
 
         // With level 1 won, the back key on it pauses instead of offering to quit.
         Play.WaitUntil(() => Game.game.state == Game.State.PLAYING, 5f);
