@@ -252,7 +252,7 @@ public partial class Game : GameView
             chair.sittingSpot.position = new Vector3(chair.sittingSpot.position.x, chair.sittingSpot.position.y, 1.0f + chair.sittingSpot.position.y * 5.0f);
 
 
-            // The safe zone is aligned against the nearest obstacle, which is assumed to have a
+            // The safe zone is aligned against the nearest obstacle when that obstacle has a
             // Table component.
             float distance = float.PositiveInfinity;
             Transform target = null;
@@ -265,7 +265,7 @@ public partial class Game : GameView
                     target = obst;
                 }
             }
-            if (target != null)
+            if (target != null && target.GetComponent<Table>() != null)
             {
                 target.gameObject.name = "TARGET";
                 Table tb = target.GetComponent<Table>();
