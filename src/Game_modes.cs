@@ -85,6 +85,8 @@ public partial class Game : TabTale.GameView
     {
         if (level.gameMode == GameDefinitions.GameModes.ANGER_MANAGEMENT)
         {
+            patronAngeredSignal.RemoveListener(OnPatronAngeredInAngerManagementMode);
+            patronAngeredSignal.AddListener(OnPatronAngeredInAngerManagementMode);
             angerManagementModeObjectiveMet = true;
             patronLeftXMark.gameObject.SetActive(false);
         }
@@ -189,7 +191,7 @@ public partial class Game : TabTale.GameView
         {
             patron.xMark.gameObject.SetActive(true);
             // The first angry patron fails the mode; later ones are ignored until the listener is
-            // added again at level initialization.
+            // added again at level initialization or when the objective is reset.
             patronAngeredSignal.RemoveListener(OnPatronAngeredInAngerManagementMode);
             angerManagementModeObjectiveMet = false;
 
