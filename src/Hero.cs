@@ -1504,6 +1504,7 @@ public class Hero : GameView {
 
     void OnLevelWon(bool massive)
     {
+        bool wasFeeding = data.state == HeroData.State.FEEDING;
 		DevDebug.Log("Hero RECEIVED OnLevelWon");
 		
 		if (massive)
@@ -1520,7 +1521,7 @@ public class Hero : GameView {
         visual.localScale = new Vector3(visual.localScale.x, 1f, visual.localScale.z);
 
 
-        if (data.state == HeroData.State.FEEDING)
+        if (wasFeeding)
         {
             StopFeeding(false);
         }
@@ -1541,6 +1542,7 @@ public class Hero : GameView {
 
     void OnLevelFailed(Game.LevelEndCause cause)
     {
+        bool wasFeeding = data.state == HeroData.State.FEEDING;
         switch (cause)
         {
             case Game.LevelEndCause.FAIL_CAUGHT:
@@ -1559,7 +1561,7 @@ public class Hero : GameView {
 
         visual.localScale = new Vector3(visual.localScale.x, 1f, visual.localScale.z);
 
-        if (data.state == HeroData.State.FEEDING)
+        if (wasFeeding)
         {
             StopFeeding(false);
         }
