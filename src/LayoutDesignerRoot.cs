@@ -102,8 +102,9 @@ public class LayoutDesignerRoot : MonoBehaviour
     /// </summary>
     public void SetMoveMode(GameObject brush)
     {
-        // ClearBrush runs first and destroys whatever brush was held before this object is
-        // assigned.
+        // A brush held in move mode is released first; ClearBrush then destroys any other brush
+        // held before this object is assigned.
+        SetNormalMode();
         ClearBrush();
         _brush = brush;
         isMoveMode = true;
