@@ -41,8 +41,8 @@ public class LevelImagesHolder : MonoBehaviour
     {
         foreach (Image img in levelImages)
         {
-            // An Image with no sprite throws here; the first match wins.
-            if (img.sprite.name == name)
+            // An Image with no sprite is skipped; the first match wins.
+            if (img.sprite != null && img.sprite.name == name)
                 return img;
         }
         return null;

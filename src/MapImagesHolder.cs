@@ -46,7 +46,7 @@ public class MapImagesHolder : MonoBehaviour {
 	public Image FindShopImageBySpriteName(string name)
 	{
 		foreach (Image image in shopImages) {
-			if(image.sprite.name == name)
+			if(image.sprite != null && image.sprite.name == name)
 				return image;
 		}
 		return null;
