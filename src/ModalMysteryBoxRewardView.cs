@@ -248,6 +248,7 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
     string typeOfrevard = string.Empty;
     bool isDoubled;
     bool isSomethingUnlocked;
+    bool unlockBlocksDouble;
     private List<VirtualCurrencyData> virtualCurencyRewardList = new List<VirtualCurrencyData>();
     private List<TransactionItemData> transactionItemRewardList = new List<TransactionItemData>();
     string unlockGroupId = string.Empty;
@@ -600,6 +601,7 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
         {
             doubleUpckick.interactable = false;
         }
+        unlockBlocksDouble = isSomethingUnlocked;
         isSomethingUnlocked = false;
 
         descriptionTiteGObj = secondSreen.transform.FindChild("MaskImage/THERESTFORITEM").gameObject;
@@ -682,8 +684,9 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
 
     void OnAdIsReady(bool active)
     {
-        btnGreenDouble.GetComponent<Button>().interactable = active;
-        btnGreenDouble.SetActive(active);
+        bool show = active && !isDoubled && !isSomethingUnlocked && !unlockBlocksDouble;
+        btnGreenDouble.GetComponent<Button>().interactable = show;
+        btnGreenDouble.SetActive(show);
     }
 
     /// <summary>

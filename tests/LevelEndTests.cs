@@ -82,6 +82,8 @@ public class LevelEndTests
         Play.Wait(3.5f);
         Play.Call("ModalMysteryBoxRewardView", "OnDoubleButtonCliced");
         Assert.Equal(2 * coins, currency.GetCurrencyAmount(Currency.SOFT));
+        // The next video that gets ready does not offer the double again.
+        Assert.Null(GameObject.Find("DOUBLEREWARD_BTN(GREEN)"));
         Play.Call("ModalMysteryBoxRewardView", "OnPrizesButtonCliced");
         Assert.Equal(new[] { "MysteryBoxRewardView", "MysteryBoxPrizeListView" }, Popups());
         Play.Call("ModalMysteryBoxPrizeListView", "OnCloseButtomCliced");
