@@ -1042,11 +1042,10 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 										tempOffset.x -= 500;
 										charactersContent.GetChild (i).localPosition = tempOffset;
 										//Get charachter item in use
-										if (inventoryStateModel.ItemInUse (charachterIdInUse)) {
+										if (inventoryStateModel.ItemInUse (charactersContent.GetChild (i).gameObject.name)) {
 												charachterIdInUse = charactersContent.GetChild (i).gameObject.name;
 												ItemConfigData cost = itemConfigModel.GetConfig (charachterIdInUse);
 												characterSelectionShowBig.Dispatch (cost, charachterIdInUse);
-												break;
 										}
 								}
 								UnityEngine.Object.Destroy (allCostumesGameObjects [groupID]);
@@ -1073,8 +1072,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 				storeManager.BuyItem (currentItemID).Done (result => {
 						// handle buy coplete
 						if (result.resultCode == BuyItemResultCode.Success) {
-								// The overlay is hidden only on success or insufficient currency;
-								// other result codes leave it showing.
+								// The overlay is hidden for every result code.
 								contactingStoreOverlay.SetActive (false);
 								buyPartStandardBuy.SetActive (false);
 								buyPartStandardBuyWithDiscount.SetActive (false);
@@ -1083,7 +1081,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 								// Reported after SwitchItem; both read currentItemID, which may
 								// change if another item is centred before the purchase completes.
 								AnalyticsTransactionReport (currentGroupItemID, currentItemID);
-						} else if (result.resultCode == BuyItemResultCode.InsufficientCurrency) {
+						} else {
 								contactingStoreOverlay.SetActive (false);
 						}
 						ShowNotificationPopup (result.resultCode, currentGroupItemID, currentItemID);
@@ -1210,8 +1208,8 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 		private void OnPromptAnimationOutFinished ()
 		{
 				foreach (ItemConfigData itemData in itemServices.GetAllItemsWithFbConnectedRestriction()) {
-						if (itemData.category == "Costumes") {
-								SetBuyPart (itemData);
+						if (itemData.category == "Costumes" && itemData.id == currentItemID) {
+								SetBuyPart (itemData, currentGroupItemID);
 						}
 				}
 		}
