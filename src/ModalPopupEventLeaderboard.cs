@@ -95,9 +95,9 @@ public class ModalPopupEventLeaderboard : BaseModalView, IBackButtonListener
 	
 		Translate ();
 
-		// Read once at Start, so GoEvent registers to the first available event as it was then.
-		// First() throws when none is available.
-		eventDataExe =  eventSystemService.GetAvailableEvents ().First();
+		// Read once at Start, so GoEvent registers to the first available event as it was then;
+		// null when none is available.
+		eventDataExe =  eventSystemService.GetAvailableEvents ().FirstOrDefault();
 	}
 	
 	protected override void AddListeners()
@@ -117,7 +117,7 @@ public class ModalPopupEventLeaderboard : BaseModalView, IBackButtonListener
 	private void ShowLeaderboard(bool top)
 	{
 		availableEventData = eventSystemService.GetAvailableEvents ();
-		_availableEventData = availableEventData [0];
+		_availableEventData = availableEventData.FirstOrDefault ();
 
 		int childCount = parent.transform.childCount;
 		
@@ -155,7 +155,8 @@ public class ModalPopupEventLeaderboard : BaseModalView, IBackButtonListener
 
 		// Reached only when the player has a current event. The id and name are joined with an
 		// underscore.
-		ddnaEventsService.LeaderboardEvent (_availableEventData.id+"_"+_availableEventData.name);
+		if (_availableEventData != null)
+			ddnaEventsService.LeaderboardEvent (_availableEventData.id+"_"+_availableEventData.name);
 
 	}
 
