@@ -116,6 +116,10 @@ public class ModalPopupPausePanel : BaseModalView,IBackButtonListener {
 
     public void OnClickHandlerResume()
     {
+        if(reasonForClose != ReasonForClose.NONE)
+        {
+            return;
+        }
         animator.SetTrigger("AnimationOut");
         reasonForClose = ReasonForClose.RESUME;
         soundManager.PlaySound(CustomSoundMapping.Map.MenuTap, SoundLayer.Main, false);
@@ -127,6 +131,10 @@ public class ModalPopupPausePanel : BaseModalView,IBackButtonListener {
     /// </summary>
     public void OnClickHandlerQuit()
     {
+        if(reasonForClose != ReasonForClose.NONE)
+        {
+            return;
+        }
         animator.SetTrigger("AnimationOut");
         reasonForClose = ReasonForClose.QUIT;
         soundManager.PlaySound(CustomSoundMapping.Map.MenuTap, SoundLayer.Main, false);
@@ -205,6 +213,7 @@ public class ModalPopupPausePanel : BaseModalView,IBackButtonListener {
 
     private void OnPausePanelModalStarted()
     {
+        reasonForClose = ReasonForClose.NONE;
         if(animator == null)
         {
             animator = gameObject.GetComponent<Animator>();

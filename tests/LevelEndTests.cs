@@ -50,6 +50,9 @@ public class LevelEndTests
         Assert.True(sound.IsLayerMuted(SoundLayer.Music));
         int lives = Get<EnergySystemService>().EnergyAmount;
         Play.Call("ModalPopupPausePanel", "OnClickHandlerQuit");
+        // A second tap and the back key while the panel animates out change nothing.
+        Play.Call("ModalPopupPausePanel", "OnClickHandlerQuit");
+        Input.PressKey(KeyCode.Escape);
         Play.WaitUntil(() => Play.Scene == "Map", 5f);
         Assert.Equal("Map", Play.Scene);
         Assert.Equal(lives - 1, Get<EnergySystemService>().EnergyAmount);
