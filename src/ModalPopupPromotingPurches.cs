@@ -247,7 +247,7 @@ public class ModalPopupPromotingPurches : BaseModalView, IBackButtonListener
 
             searchItems.Clear();
             // When the old-group property is missing, itemGroupOldData is null here.
-            searchItems = GetAndSortAllItemsFromGroup(itemGroupOldData);
+            searchItems = (itemGroupOldData != null) ? GetAndSortAllItemsFromGroup(itemGroupOldData) : new List<ItemConfigData>();
             for (int i = 0; i < searchItems.Count; i++)
             {
                 if (searchItems[i].category == "Single Use")
@@ -286,7 +286,7 @@ public class ModalPopupPromotingPurches : BaseModalView, IBackButtonListener
             }
     
             // itemOldConfigData stays null if the group has no oldItemIDForPromotion property.
-            if(itemOldConfigData.iapConfigId != string.Empty)
+            if(itemOldConfigData != null && itemOldConfigData.iapConfigId != string.Empty)
             {
                 iapConfigIdForOldPrice = itemOldConfigData.iapConfigId;
             }
