@@ -278,14 +278,15 @@ public class ModalPopupRevive : BaseModalView, IBackButtonListener
 
 	public void OnClickHandlerContinue()
 	{
-		// The countdown stops only when an ad can actually play. Otherwise it keeps running while
-		// the request is made.
+		// Unless a free revive is used, the countdown stops only when an ad can actually play.
+		// Otherwise it keeps running while the request is made.
 		if (iRewaredAds.IsAdReady())
 		{
 			updater -= TickingReviveTimer;
 		}
 		if(hasFreeRevive)
 		{
+			updater -= TickingReviveTimer;
 			mapStateModel.UseFreeReviveOnLevel(Game.game.level.id);
 			SkipAd ();
 		}
