@@ -347,11 +347,10 @@ public class ModalPopupSettings : BaseModalView, IBackButtonListener
 	
 	private void ShowGooglePanel()
 	{
-		// ShowGooglePanel flips visibility rather than setting it, so every call toggles the
-		// panel. The status refresh calls it whenever the account is authenticated, and it runs on
-		// open, on focus and on resume, so repeated refreshes alternate the panel between shown
-		// and hidden.
-		showGPPanel = !showGPPanel;
+		// ShowGooglePanel sets the panel visible on every call. The status refresh calls it
+		// whenever the account is authenticated, and it runs on open, on focus and on resume,
+		// so repeated refreshes keep the panel shown.
+		showGPPanel = true;
 		
 		googlePlayPanel.SetActive(showGPPanel);
 		
