@@ -588,6 +588,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 
                     if (!generalServices.FacebookIsLoggedInAndVerified()) {
                         current.FbConnectButton.gameObject.SetActive(true);
+                        current.FbConnectButton.onClick.RemoveListener(OnClickHandlerFbConnect);
                         current.FbConnectButton.onClick.AddListener(OnClickHandlerFbConnect);
                     } else {
                         current.claimedButton.gameObject.SetActive(true);
@@ -675,6 +676,8 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
             bool hasItem = inventoryStateModel.HasItem(data.id);
             current.buyButton.gameObject.SetActive(!hasItem);
             current.claimedButton.gameObject.SetActive(hasItem);
+            if(refresh)
+                current.claimedButton.onClick.RemoveAllListeners();
             current.claimedButton.onClick.AddListener(delegate { 
                 OnClickHandlerBuyInStore(groupData.id, data.id, false); 
             });
@@ -755,6 +758,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
         });
         if (data.id == "MysteryBox") {
             current.showPrizesButton.gameObject.SetActive(true);
+            current.showPrizesButton.onClick.RemoveListener(ShowprizeList);
             current.showPrizesButton.onClick.AddListener(ShowprizeList);
         }
         #endregion
@@ -1202,7 +1206,8 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
                 DecreaseHeightForContent(contentUpgrades, 338);
 
                 ItemGroupConfigData oldItemGroupData = itemGroupConfigModel.GetConfig(itemServices.GetPropertyFromItemGroupDataById(groupData, "oldItemGroupIDForPromotion"));
-                EnebleOrdinaryStartPack(oldItemGroupData);
+                if (oldItemGroupData != null)
+                    EnebleOrdinaryStartPack(oldItemGroupData);
             }
         }
     }
@@ -1238,7 +1243,8 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
             }
         }
         ItemGroupConfigData oldItemGroupData = itemGroupConfigModel.GetConfig(itemServices.GetPropertyFromItemGroupDataById(itemGroupDataForPlusSaleBagOfCoins, "oldItemIDForPromotion"));
-        LoadShopItem(oldItemGroupData, contentStore.gameObject, false);
+        if (oldItemGroupData != null && !allItems.ContainsKey(oldItemGroupData.id))
+            LoadShopItem(oldItemGroupData, contentStore.gameObject, false);
     }
 
     void RemoveBagOfCoins () {
@@ -1694,7 +1700,6 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
         if ((allItems.Count > 0) && modelUpdated) {
             RefreshAllItems();
             modelUpdated = false;
-            return;
         }
 
         AddNewUnlockedItemsIfExist();
