@@ -63,7 +63,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
     }
 
     /// <summary>
-    /// Disabling mid-story finishes it, so the next opening starts from a reset state instead of a
+    /// Disabling mid-story resets it, so the next opening starts from a reset state instead of a
     /// half-played frame.
     /// </summary>
     protected override void OnDisable()
@@ -71,7 +71,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
         base.OnDisable();
         if (isStartedStory)
         {
-            SkipAndFinishStory();
+            ResetParametars();
         }
     }
 
