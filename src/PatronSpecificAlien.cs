@@ -68,9 +68,9 @@ public class PatronSpecificAlien : IPatronSpecific {
 	}
 
 	private void IncreaseTimer(){
-		// This adds timeScale once per frame, not deltaTime, so the timer counts frames at normal
-		// speed: a 2 s effect lasts 2 frames, not 2 seconds.
-		timer += Time.timeScale;
+		// This adds the scaled frame time, so the timer counts seconds at normal speed: a 2 s
+		// effect lasts 2 seconds.
+		timer += Time.deltaTime;
 	}
 
 	public void ResetTimer(){
@@ -100,6 +100,7 @@ public class PatronSpecificAlien : IPatronSpecific {
 				patron.seat = PickEmptySeat();
 				if (patron.seat == null) {
 					Debug.LogError ("LEVEL DESIGN ERROR: No free seats for alien to teleport to!");
+					patron.seat = oldSeat;
 					return;
 				}
 			}

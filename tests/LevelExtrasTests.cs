@@ -169,16 +169,18 @@ public class LevelExtrasTests
         Assert.True(baby.animator.GetCurrentAnimatorStateInfo(0).IsName("Crying"));
         Assert.True(baby.cryingFX.gameObject.activeSelf);
         Assert.Same(baby, game.watcherBeam.lastTargetedPatron);
-        Assert.Same(free, alien.seat);
-        Assert.Same(alien, free.patron);
-        Assert.Null(alienSeat.patron);
-        Assert.Equal(free.transform.position, alien.transform.position);
+        // The teleport lasts as long as its effect, 1 s out and 1 s in: the alien has not moved yet.
+        Assert.Same(alienSeat, alien.seat);
 
         Play.Wait(2f);
         Assert.True(sleeper.specific.CanFeed());
         Assert.True(wizard.visual.gameObject.activeSelf);
         Assert.True(baby.animator.GetCurrentAnimatorStateInfo(0).IsName("Sitting"));
         Assert.False(baby.cryingFX.gameObject.activeSelf);
+        Assert.Same(free, alien.seat);
+        Assert.Same(alien, free.patron);
+        Assert.Null(alienSeat.patron);
+        Assert.Equal(free.transform.position, alien.transform.position);
     }
 
     [Fact]
