@@ -49,13 +49,16 @@ public class Pulsar : MonoBehaviour {
         
         this.gameObject.SetActive(true);
 
-        // Remove then add so repeated StartPulse calls never register FadeIn twice.
+        // A pending fade-out is dropped, and FadeIn is removed then added so repeated StartPulse
+        // calls never register it twice.
+        updater -= FadeOut;
         updater -= FadeIn;
         updater += FadeIn;
     }
 
     public void StopPulse()
     {
+        updater -= FadeIn;
         updater -= Pulse;
         updater -= FadeOut;
         updater += FadeOut;
