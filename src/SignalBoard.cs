@@ -101,9 +101,8 @@ public class SignalBoard
 
 	public void OnRewardedAdResultSignal(bool watched, GameElementData result)
 	{
-		// Sound comes back only when the video was watched; an unwatched result leaves all layers
-		// muted.
-		if (watched) soundManager.UnMuteAllLayers(true);
+		// Sound comes back once the video result arrives, whether or not it was watched.
+		soundManager.UnMuteAllLayers(true);
 	}
 
     public void OnFirstLevelWin(int level)

@@ -68,6 +68,12 @@ public class SettingsTests
         Assert.True(mutedWhileShown);
         Assert.False(sound.IsLayerMuted(SoundLayer.Music));
         Assert.Equal(SignalBoard.AdState.VIDEO_CLOSED, board.adState);
+
+        // A video closed before its end, as the ad network reports it, brings the sound back too.
+        Get<RewardedAdWillShowSignal>().Dispatch();
+        Get<RewardedAdClosedSignal>().Dispatch(false);
+        Get<RewardedAdResultSignal>().Dispatch(false, null);
+        Assert.False(sound.IsLayerMuted(SoundLayer.Main));
     }
 
     private static string NoticeText()
