@@ -320,6 +320,7 @@ public class TutorialLevel : GameView
 	public GameObject tomHead;
 
     IEnumerator currentStepCoroutine;
+    IEnumerator autoDismissCoroutine;
     float offsetX = 0, offsetY = 0;
 
     Transform patronPos;
@@ -609,7 +610,8 @@ public class TutorialLevel : GameView
 
         if (autoDismissTime > 0)
         {
-            StartCoroutine(AutoDismiss(autoDismissTime));
+            autoDismissCoroutine = AutoDismiss(autoDismissTime);
+            StartCoroutine(autoDismissCoroutine);
         }
 
         SetPointerWithOffset(targetTransform, pointer, offsetX, offsetY);
@@ -648,7 +650,8 @@ public class TutorialLevel : GameView
 
         if (autoDismissTime > 0)
         {
-            StartCoroutine(AutoDismiss(autoDismissTime));
+            autoDismissCoroutine = AutoDismiss(autoDismissTime);
+            StartCoroutine(autoDismissCoroutine);
         }
 
         SetPointerWithOffset(targetTransform, pointer, offsetX, offsetY);
@@ -989,6 +992,12 @@ public class TutorialLevel : GameView
         if (currentStepCoroutine != null)
         {
             StopCoroutine(currentStepCoroutine);
+        }
+
+        if (autoDismissCoroutine != null)
+        {
+            StopCoroutine(autoDismissCoroutine);
+            autoDismissCoroutine = null;
         }
 
         if (currentStep != TutorialStep.NONE)
