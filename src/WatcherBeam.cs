@@ -53,6 +53,7 @@ public class WatcherBeam : TabTale.GameView {
 	private float oneBlinkTime;
 	private float halfBlinkTime;
 	private int blinkCount;
+	private bool warningDecideHandled;
 	private float nextPrincipalAppearanceTime;
 	private int principalAppearanceCount;
 	private bool tomDanceActivated;
@@ -597,14 +598,16 @@ public class WatcherBeam : TabTale.GameView {
 		if (!isPrincipal) {
 			AnimatorStateInfo stateInfo = warningAnimator.GetCurrentAnimatorStateInfo(0);
 			if (stateInfo.shortNameHash == warningMarkShownHash) {
+				warningDecideHandled = false;
 				// Fires "disappear" early enough that the mark's disappear clip ends when the
 				// blink period ends. Example: blink 1 s and clip 0.25 s fires at 0.75 s.
 				if (timer >= oneBlinkTime - warningMarkDissapearDuration) {
 					WarningTrigger ("disappear");
 				}
-			} else if (stateInfo.shortNameHash == warningMarkDecideHash) {
-				// The Decide state can last several frames, so each frame spent there counts as
-				// another blink.
+			} else if (stateInfo.shortNameHash == warningMarkDecideHash && !warningDecideHandled) {
+				// The Decide state can last several frames, so each visit there counts as
+				// one blink.
+				warningDecideHandled = true;
 				blinkCount++;
 				if (blinkCount >= config.numberOfBlinks) {
 					WarningTrigger ("close");
@@ -622,6 +625,7 @@ public class WatcherBeam : TabTale.GameView {
         {
 			if (timer >= config.warningTime) {
 				watcher.EndWarning ();
+				soundManager.PlaySound (CustomSoundMapping.Map.NermalEnter);
 				SwitchState (State.WARNING_CLOSE);
 			}
 		}
@@ -633,7 +637,6 @@ public class WatcherBeam : TabTale.GameView {
 				SwitchState (State.WAITING_TURN_FORWARD);
 			}
 		} else {
-			soundManager.PlaySound (CustomSoundMapping.Map.NermalEnter);
 			if (watcher.animator.GetCurrentAnimatorStateInfo (0).shortNameHash == hashWatching) {
 				ResetTimer ();
 				SwitchState (State.SPREADING);
@@ -677,9 +680,9 @@ public class WatcherBeam : TabTale.GameView {
 	void Sweeping() {
 		currentAngle += direction * angularSpeed * Time.deltaTime;
 		var directionString = direction >= 0 ? "+" : "-";
-		if (Mathf.Abs(currentAngle) >= maxSwingHalfAngle) {
-			// Clamps onto the edge so an overshoot within one frame does not accumulate across
-			// passes.
+		if (Mathf.Abs(currentAngle) >= maxSwingHalfAngle && currentAngle * direction > 0f) {
+			// Clamps onto the edge the beam is moving toward, so an overshoot within one frame does
+			// not accumulate across passes; a beam aimed past an edge sweeps in toward the centre.
 			currentAngle = direction * maxSwingHalfAngle;
 			direction = -direction;
 			sweepCount++;
@@ -803,9 +806,9 @@ public class WatcherBeam : TabTale.GameView {
 
 			Game.game.room.CloseDoor ();
 			nextPrincipalAppearanceTime = Game.game.level.principalAppearInterval.GetRandom();
-			// The principal keeps returning while the appearance count is at most
+			// The principal keeps returning while the appearance count is below
 			// principalMaxAppearances; after that it stays gone.
-			if (principalAppearanceCount <= Game.game.level.principalMaxAppearances) {
+			if (principalAppearanceCount < Game.game.level.principalMaxAppearances) {
 				PickBeam ();
 				ResetTimer ();
 				SwitchState (State.IDLE);
@@ -946,9 +949,12 @@ public class WatcherBeam : TabTale.GameView {
 		if (timer > config.closeTime) {
 			ResetTimer ();
 			SwitchState (State.IDLE);
-			// Width is zeroed after the state switch, and the alert beam stays the current beam
-			// here.
+			// Width is zeroed after the state switch, then the normal beam becomes the current
+			// beam again.
 			SetWidth (0f);
+			if (currentBeam == alertBeam) {
+				ToggleBeamType (normalBeam, false);
+			}
 		} else {
 			Debug.Log( "param: "  + config.widthParam * (1 - timer / config.closeTime));
 			SetWidth (config.widthParam * (1 - timer / config.closeTime));

@@ -144,6 +144,20 @@ public class LevelTests
         Assert.Equal(where == "invisible", saved > 0);
     }
 
+    [Fact]
+    public void AnAlertAimedPastTheSweepEdgeSweepsInInsteadOfJumpingToTheFarSide()
+    {
+        Game game = Start("50");
+        // Level 50's free seat (3, 3) is about 31 degrees off the watcher, past the 30 degree half sweep.
+        Seat far = game.allSeats.Single(s => s.patron == null);
+        Patron baby = game.allPatrons.Select(t => t.GetComponent<Patron>()).First(p => p.config.id == "Baby");
+        baby.transform.position = far.transform.position;
+        Play.Get<AlertWatcher>().Dispatch(baby);
+        Play.WaitUntil(() => game.watcherBeam.alertBeam.cone.beamActive, 8f);
+        Play.Wait(1f);
+        Assert.InRange(game.watcherBeam.transform.localEulerAngles.z, 0.1f, 31f);
+    }
+
     [Theory]
     [InlineData("1", "", "FAIL_TIME_OUT", 0)]
     [InlineData("1", "kid", "WIN_SMALL", 1)]
