@@ -663,8 +663,7 @@ Debug.LogWarning("transaction DDNA params : idItem = "+idItem+" reciveItemAmount
         {
             // Currencies go into a List, while items go into an array. Both hold {
             // virtualCurrency: {...} } wrappers.
-            List<Dictionary<string, object>> thisItemList = new List<Dictionary<string, object>>();
-            int counter = 0;
+            List<Dictionary<string, object>> currencyList = new List<Dictionary<string, object>>();
             foreach(VirtualCurrencyData vCurrencyData in virtualCurrencies)
             {
                 Dictionary<string, object> tempParamsObject = new Dictionary<string, object>();
@@ -673,10 +672,9 @@ Debug.LogWarning("transaction DDNA params : idItem = "+idItem+" reciveItemAmount
                 virtualCurrencyParams.Add("virtualCurrencyName", vCurrencyData.virtualCurrencyName);
                 virtualCurrencyParams.Add("virtualCurrencyType", vCurrencyData.virtualCurrencyType);
                 tempParamsObject.Add("virtualCurrency", virtualCurrencyParams);
-                thisItemList.Add(tempParamsObject);
-                counter++;
+                currencyList.Add(tempParamsObject);
             }
-            rewardProductsParams["virtualCurrencies"] = thisItemList;
+            rewardProductsParams["virtualCurrencies"] = currencyList;
 
             Debug.LogWarning(virtualCurrencies.ToString());
         }

@@ -55,11 +55,11 @@ public class Food : GameView
 		endPos = destPos;
 		timeSinceLaunch = 0;
 		angularSpeed = new Quaternion();
-		float zOffset = UnityEngine.Random.Range(5f,8f);
+		float spinDegreesPerFrame = UnityEngine.Random.Range(5f,8f);
 		// Spins the opposite way to the horizontal direction of flight, at 5 to 8 degrees per
 		// frame.
 		float sign = destPos.x > startPos.x ? -1 : 1;
-		angularSpeed.eulerAngles = new Vector3(0, 0, sign*zOffset);
+		angularSpeed.eulerAngles = new Vector3(0, 0, sign*spinDegreesPerFrame);
 		missedMouth = false;
 		arcEnded = false;		
 	}

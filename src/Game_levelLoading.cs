@@ -165,9 +165,9 @@ public partial class Game : GameView
         }
 
         //###PATRONS
-        foreach (Transform grib in allPatrons)
+        foreach (Transform patronTransform in allPatrons)
         {
-            GameObject.Destroy(grib.gameObject);
+            GameObject.Destroy(patronTransform.gameObject);
         }
         allPatrons.Clear();
 		
@@ -349,7 +349,7 @@ public partial class Game : GameView
         }
         if (level.principalMaxAppearances > 0)
         {
-            WatcherConfigData pric = watcherModel.GetConfig( level.watcher );
+            WatcherConfigData principalConfig = watcherModel.GetConfig( level.watcher );
             var ch = visualConfig.principaChoices;
             string name = ch[UnityEngine.Random.Range(0, ch.Count)];
             prefab = Resources.Load("Prefabs/" + name) as GameObject;
@@ -361,14 +361,14 @@ public partial class Game : GameView
             WatcherBeam beam_principal = go.GetComponent<Watcher>().watcherBeam;
             beam_principal.originalPosition = beam_principal.transform.position;
             beam_principal.transform.position += new Vector3(0, 0, 1000);
-            foreach (WeightedItem description in pric.normalBeams)
+            foreach (WeightedItem description in principalConfig.normalBeams)
             {
                 WatcherBeamDescription new_principal_Description = new WatcherBeamDescription();
                 new_principal_Description.weight = description.weight;
                 new_principal_Description.config = watcherBeamModel.GetConfig(description.itemId);
                 beam_principal.beams.Add(new_principal_Description);
             }
-            foreach (WeightedItem description in pric.alertBeams)
+            foreach (WeightedItem description in principalConfig.alertBeams)
             {
                 WatcherBeamDescription new_principal_Description = new WatcherBeamDescription();
                 new_principal_Description.weight = description.weight;
@@ -388,8 +388,8 @@ public partial class Game : GameView
             Destroy(odie.gameObject);
         }
         prefab = Resources.Load("Prefabs/" + "Odie") as GameObject;
-        GameObject od = GameObject.Instantiate(prefab, new Vector3(-13, 0, 0), Quaternion.identity) as GameObject;
-        odie = od.transform.GetComponent<Odie>();
+        GameObject odieObject = GameObject.Instantiate(prefab, new Vector3(-13, 0, 0), Quaternion.identity) as GameObject;
+        odie = odieObject.transform.GetComponent<Odie>();
 
         // levelData is built only after the scene is set, and the tutorial setup runs once
         // levelData exists.

@@ -98,11 +98,11 @@ public class GeneralServices
             inventoryStateModel.IncreaseQuantity("FbConnect", 1);
             inventoryStateModel.SetItemInUse("FbConnect");
 
-            ItemConfigData ItemKeyofFbConnect = itemConfigModel.GetItem("FbConnect");
+            ItemConfigData fbConnectItem = itemConfigModel.GetItem("FbConnect");
 
             // The reward row is found through the item's type key, not the item's own id; a
             // missing item or row throws here.
-            RewardItemConfigData rewardOfFbConnected = rewardItemConfigModel.GetItemById(ItemKeyofFbConnect.itemTypeKey);
+            RewardItemConfigData rewardOfFbConnected = rewardItemConfigModel.GetItemById(fbConnectItem.itemTypeKey);
             foreach (GameElementData itemToGet in rewardOfFbConnected.rewards)
             {
                 if (itemToGet.type == GameElementType.Currency)
@@ -149,9 +149,9 @@ public class GeneralServices
     public void SetFbRewardsOnPromptScreen(Text rewardSoftCurrencyNumberText, GameObject rewardTokenImgHolder, Text rewardTokenNumberText 
         , GameObject rewardUnlockItemImageHolder, Text rewardUnlockItemText, string costumeImageName = "promptImage" , string singleUseImg = "image")
     {
-        ItemConfigData ItemKeyofFbConnect = itemConfigModel.GetItem("FbConnect");
+        ItemConfigData fbConnectItem = itemConfigModel.GetItem("FbConnect");
 
-        RewardItemConfigData rewardOfFbConnected = rewardItemConfigModel.GetItemById(ItemKeyofFbConnect.itemTypeKey);
+        RewardItemConfigData rewardOfFbConnected = rewardItemConfigModel.GetItemById(fbConnectItem.itemTypeKey);
         foreach (GameElementData itemToGet in rewardOfFbConnected.rewards)
         {
             if (itemToGet.type == GameElementType.Currency)

@@ -1311,10 +1311,10 @@ public class Hero : GameView {
         foodToChoices.TryGetValue(foodName, out foodchoices);
 
         // Only the first choice is ever used.
-        var prtfb = Resources.Load("Prefabs/Food/" + foodchoices[0]);
-        var f = Instantiate(prtfb) as GameObject;
+        var foodPrefab = Resources.Load("Prefabs/Food/" + foodchoices[0]);
+        var foodObject = Instantiate(foodPrefab) as GameObject;
 
-        activeFoodPiece = f.transform;
+        activeFoodPiece = foodObject.transform;
 
         Food food = activeFoodPiece.GetComponent<Food>();
         food.transform.position = patron.visual.transform.position;
@@ -1346,10 +1346,10 @@ public class Hero : GameView {
 
     void playCostumeChangeFX()
     {
-        GameObject gameObject = Instantiate(costumeChangeFX.gameObject).gameObject;
-        gameObject.transform.parent = null;
-        gameObject.transform.position = new Vector3(visual.transform.position.x, visual.transform.position.y, visual.transform.position.z - 1);
-        gameObject.SetActive(true);
+        GameObject changeFX = Instantiate(costumeChangeFX.gameObject);
+        changeFX.transform.parent = null;
+        changeFX.transform.position = new Vector3(visual.transform.position.x, visual.transform.position.y, visual.transform.position.z - 1);
+        changeFX.SetActive(true);
     }
 
     public void WearCostume(string costumeName)
@@ -1571,7 +1571,7 @@ public class Hero : GameView {
         DisableGameplayUpdater();
     }
 
-    void OnReviveStart(ModalPopupRevive.ReasonForRevive reason, float something1, bool something2)
+    void OnReviveStart(ModalPopupRevive.ReasonForRevive reason, float reviveTime, bool showCacheButtonRevive)
     {
         if (data.state == HeroData.State.FEEDING)
         {

@@ -175,10 +175,10 @@ public class LevelLoader : GameView
         }
     }
 
-    public void SetRateUsInt(int test)
+    public void SetRateUsInt(int neverShow)
     {
-        PlayerPrefs.SetInt("neverShowRateUs", test);
-        neverShowRateUs = test;
+        PlayerPrefs.SetInt("neverShowRateUs", neverShow);
+        neverShowRateUs = neverShow;
     }
 
     void Update()

@@ -88,8 +88,8 @@ public class LevelUI : TabTale.GameView
 	private float fadeInSpeed = 1f;
 	private float timePass;
 	private bool timeIsZERO;
-	private int s = 0;
-	private int pcounter;
+	private int completedBlinks = 0;
+	private int summonTomCount;
 	private Image frozenMeterVisual;
 	private int hungerIndex;
 	private float minAngle = 0f;
@@ -520,8 +520,8 @@ public class LevelUI : TabTale.GameView
 
 	private void RefreshSummonButton ()
 	{
-		pcounter = itemServices.GetQuantityForItem ("SummonTom");
-		powerUpCounter.text = pcounter.ToString ();
+		summonTomCount = itemServices.GetQuantityForItem ("SummonTom");
+		powerUpCounter.text = summonTomCount.ToString ();
 	}
 
 	private void WaitToStartAnimOutObjectiveMsg ()
@@ -680,8 +680,8 @@ public class LevelUI : TabTale.GameView
 
 	public void OnClickHandlerPowerUp ()
 	{
-		pcounter = itemServices.GetQuantityForItem ("SummonTom");
-		if (pcounter > 0) {
+		summonTomCount = itemServices.GetQuantityForItem ("SummonTom");
+		if (summonTomCount > 0) {
 			itemServices.SpendSummonTom ();
 			tomPowerupPicked.Dispatch ();
 		}
@@ -896,7 +896,7 @@ public class LevelUI : TabTale.GameView
 			updater -= TimerCounterBlinkingRed;
 			FadeToColor (blue);
 			numberOfBlinks = 2f;
-			s = 0;
+			completedBlinks = 0;
 			blinkingBackGround = null;
 			return;
 		}
@@ -910,12 +910,12 @@ public class LevelUI : TabTale.GameView
 			FadeToColor (blue);
 		else {
 			timePass = 0;
-			s += 1;
+			completedBlinks += 1;
 		}
 	
 		// When the blink count catches up, the target rises by one, so fadeTime shortens on the
 		// next timer update.
-		if (s == numberOfBlinks) {
+		if (completedBlinks == numberOfBlinks) {
 			numberOfBlinks += 1;
 		}
 
@@ -923,7 +923,7 @@ public class LevelUI : TabTale.GameView
 			updater -= TimerCounterBlinkingRed;
 			FadeToColor (blue);
 			numberOfBlinks = 2f;
-			s = 0;
+			completedBlinks = 0;
 			blinkingBackGround = null;
 		}
 	}
@@ -996,7 +996,7 @@ public class LevelUI : TabTale.GameView
 			updater -= HungerBlinkingRed;
 			FadeToColor (blue);
 			numberOfBlinks = 2f;
-			s = 0;
+			completedBlinks = 0;
 			blinkingBackGround = null;
 			return;
 		}
@@ -1012,13 +1012,13 @@ public class LevelUI : TabTale.GameView
 			timePass = 0;
 			// Blink counts go up at most once per second and stop after maxGear, which caps how
 			// fast the blink gets.
-			if (timeBetweenGear > 1f && maxGear >= s) { 
+			if (timeBetweenGear > 1f && maxGear >= completedBlinks) { 
 				timeBetweenGear = 0;
-				s += 1;     
+				completedBlinks += 1;     
 			}
 		}
 		
-		if (s == numberOfBlinks) {
+		if (completedBlinks == numberOfBlinks) {
 			numberOfBlinks += 1;
 		}
 		
@@ -1026,7 +1026,7 @@ public class LevelUI : TabTale.GameView
 			updater -= HungerBlinkingRed;
 			FadeToColor (blue);
 			numberOfBlinks = 2f;
-			s = 0;
+			completedBlinks = 0;
 			blinkingBackGround = null;
 		}
 	}

@@ -396,17 +396,17 @@ public class MessagesListView : GameView {
 			
 			if (null != messageElementsList && messageElementsList.Count > 0)
 			{
-				bool disableSelectAllToggle = true;
+				bool allChecked = true;
 				
 				foreach (MessageAndPrizeItem message in messageElementsList) 
 				{
 					if (!message.toggle.isOn)
 					{
-						disableSelectAllToggle = false;
+						allChecked = false;
 					}
 				}
 				
-				if (disableSelectAllToggle)
+				if (allChecked)
 				{
 					selectAllChanging = true;
 					selectAllToggle.isOn = true;
@@ -463,18 +463,18 @@ public class MessagesListView : GameView {
 	/// </summary>
 	private void RemoveElementFromMessageList(string id)
 	{
-		List<MessageAndPrizeItem> newMessageElementsList  = this.messageElementsList;
+		List<MessageAndPrizeItem> oldMessageElementsList  = this.messageElementsList;
 		this.messageElementsList  = new List<MessageAndPrizeItem>();
 		
-		for (int i = 0; i < newMessageElementsList.Count; i++) 
+		for (int i = 0; i < oldMessageElementsList.Count; i++) 
 		{
-			if (newMessageElementsList[i].id == id)
+			if (oldMessageElementsList[i].id == id)
 			{
-				Destroy(newMessageElementsList[i].gameObject);
+				Destroy(oldMessageElementsList[i].gameObject);
 			}
 			else
 			{
-				this.messageElementsList.Add(newMessageElementsList[i]);
+				this.messageElementsList.Add(oldMessageElementsList[i]);
 			}
 		}
 	}

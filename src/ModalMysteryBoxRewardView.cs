@@ -230,7 +230,7 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
     #region Opening Animation
     delegate void Updater();
     private Updater updater;
-    int i;
+    int fullSizeHits;
     float showingSpeed = 10f;
     Animator animator;
     bool closeAndCollec = false;
@@ -353,9 +353,9 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
         // This collectible uses a different asset id; First throws if the expected asset id is
         // absent.
         if (groupItemId == "SunglassesTokenCharselection")
-            assetImage = assets.First(ass => ass.id == "MysteryBoxIconBig");
+            assetImage = assets.First(asset => asset.id == "MysteryBoxIconBig");
         else
-            assetImage = assets.First(ass => ass.id == "rewardImage");
+            assetImage = assets.First(asset => asset.id == "rewardImage");
         value = assetImage.value;
         itemServices.SetImageOnItemHolder(rewardIconHolder, value);
 
@@ -575,7 +575,7 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
     void ResetState()
     {
         closeAndCollec = false;
-        i = 0;
+        fullSizeHits = 0;
         displayTap = GetComponent<Button>();
         displayTap.interactable = true;
         fxStarsNormalBox = firstSreen.transform.FindChild("LaunchboxFishImg/FX-MisteryBoxFix/glitter").gameObject.GetComponent<ParticleSystem>();
@@ -590,16 +590,16 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
         btnGreenDouble = secondSreen.transform.FindChild("DOUBLEREWARD_BTN(GREEN)").gameObject;
         btnGreenDouble.SetActive(true);
         btnGreenDouble.transform.localScale = Vector3.zero;
-        Button doubleUpckick = btnGreenDouble.GetComponent<Button>();
+        Button doubleUpButton = btnGreenDouble.GetComponent<Button>();
         // isSomethingUnlocked is read before it is cleared below; SetData already clears it before
         // the start signal, so here it is normally false.
         if (iRewaredAds.IsAdReady() && networkCheck.HasInternetConnection() && !isSomethingUnlocked)
         {
-            doubleUpckick.interactable = true;
+            doubleUpButton.interactable = true;
         }
         else
         {
-            doubleUpckick.interactable = false;
+            doubleUpButton.interactable = false;
         }
         unlockBlocksDouble = isSomethingUnlocked;
         isSomethingUnlocked = false;
@@ -620,13 +620,13 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
 
 
     /// <summary>
-    /// Grows each item's scale by deltaTime*showingSpeed, about 0.1 s to full size at speed 10. i
-    /// counts frames an item was already full, not distinct items, so the loop ends after
-    /// fadeInItems.Count such hits.
+    /// Grows each item's scale by deltaTime*showingSpeed, about 0.1 s to full size at speed 10.
+    /// fullSizeHits counts frames an item was already full, not distinct items, so the loop ends
+    /// after fadeInItems.Count such hits.
     /// </summary>
     void FadeInItesOnScreen()
     {
-        if (i < fadeInItems.Count)
+        if (fullSizeHits < fadeInItems.Count)
         {
             foreach (var item in fadeInItems)
             {
@@ -637,7 +637,7 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
                 else
                 {
                     item.transform.localScale = Vector3.one;
-                    i++;
+                    fullSizeHits++;
                 }
 
             }

@@ -1044,8 +1044,8 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 										//Get charachter item in use
 										if (inventoryStateModel.ItemInUse (charactersContent.GetChild (i).gameObject.name)) {
 												charachterIdInUse = charactersContent.GetChild (i).gameObject.name;
-												ItemConfigData cost = itemConfigModel.GetConfig (charachterIdInUse);
-												characterSelectionShowBig.Dispatch (cost, charachterIdInUse);
+												ItemConfigData itemInUseConfig = itemConfigModel.GetConfig (charachterIdInUse);
+												characterSelectionShowBig.Dispatch (itemInUseConfig, charachterIdInUse);
 										}
 								}
 								UnityEngine.Object.Destroy (allCostumesGameObjects [groupID]);

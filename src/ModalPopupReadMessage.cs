@@ -208,10 +208,10 @@ public class ModalPopupReadMessage : GameView
 	private bool isBetweenRanks(int playerRank, System.Collections.Generic.List<EventPrizeData> rankPrizes, int index)
 	{
 		int current = rankPrizes[index].value;
-		int next = rankPrizes[index-1].value;
-		if (next == current && index > 1)
-			next = rankPrizes[index-2].value;
-		return (playerRank <= current) && (playerRank > next);
+		int previous = rankPrizes[index-1].value;
+		if (previous == current && index > 1)
+			previous = rankPrizes[index-2].value;
+		return (playerRank <= current) && (playerRank > previous);
 	}
 
 	public void OnReadMessagePopupAnimationOutFinished()

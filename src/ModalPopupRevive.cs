@@ -233,10 +233,10 @@ public class ModalPopupRevive : BaseModalView, IBackButtonListener
 			this.reviveFillTwoButtons.fillAmount = timeFillImage;
 			// Rounded rather than floored. With reviveTime 5, the label changes to 4 once 4.5
 			// seconds remain.
-			int minimum = Mathf.RoundToInt(currentReviveTime);
-			if (minimum < currentReviveIntTime)
+			int roundedSecondsLeft = Mathf.RoundToInt(currentReviveTime);
+			if (roundedSecondsLeft < currentReviveIntTime)
 			{
-				currentReviveIntTime = minimum;
+				currentReviveIntTime = roundedSecondsLeft;
 				reviveCounter.text = currentReviveIntTime.ToString();
 			}
 		}

@@ -1733,26 +1733,26 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
             categoryScrollContents.Add("Store", contentStore.gameObject);
             categoryScrollContents.Add("Store For Promotion", contentStore.gameObject);
 
-            List<ItemGroupConfigData> allItems = itemGroupConfigModel.GetAllGroups();
-            itemServices.SortGroupListItems(allItems, ItemServices.SortOrder.ASC);
+            List<ItemGroupConfigData> allGroups = itemGroupConfigModel.GetAllGroups();
+            itemServices.SortGroupListItems(allGroups, ItemServices.SortOrder.ASC);
 #if UNITY_ANDROID
             if (generalServices.IsPurchasePromotionActive() && !itemServices.HasAllCostumesInInventory()) {
-                LoadByCategory(allItems, contentUpgradesCostumes, "PromotionCostumes", true);
+                LoadByCategory(allGroups, contentUpgradesCostumes, "PromotionCostumes", true);
             } else {
                 contentUpgradesCostumes.SetActive(false);
             }
 #else 
             contentUpgradesCostumes.SetActive(false);
 #endif
-            LoadByCategory(allItems, contentUpgradesBoosts, "Boost", true);
-            LoadByCategory(allItems, contentUpgradesSingleUse, "Single Use", true);
-            LoadByCategory(allItems, contentUpgradesPowerups, "Powerup", true);
+            LoadByCategory(allGroups, contentUpgradesBoosts, "Boost", true);
+            LoadByCategory(allGroups, contentUpgradesSingleUse, "Single Use", true);
+            LoadByCategory(allGroups, contentUpgradesPowerups, "Powerup", true);
             
-            LoadByCategory(allItems, contentFreeStuff.gameObject, "RewardVideo");
-            LoadByCategory(allItems, contentFreeStuff.gameObject, "Free");
-            LoadByCategory(allItems, contentStore.gameObject, "Store");
+            LoadByCategory(allGroups, contentFreeStuff.gameObject, "RewardVideo");
+            LoadByCategory(allGroups, contentFreeStuff.gameObject, "Free");
+            LoadByCategory(allGroups, contentStore.gameObject, "Store");
             if (!generalServices.IsPurchasePromotionActive() || !settingsStateModel.EligibleForPromotion()) {
-                LoadByCategory(allItems, contentStore.gameObject, "Store For Promotion"); 
+                LoadByCategory(allGroups, contentStore.gameObject, "Store For Promotion"); 
             }
         }
 

@@ -191,21 +191,21 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
         return animLocal;
     }
 
-    private float i;
+    private float waitTimer;
     /// <summary>
     /// Accumulates deltaTime; at 2.25 s it unsubscribes itself and resets the counter, so each
     /// frame triggers exactly one fade-out.
     /// </summary>
     private void WaitForNextScrean()
     {
-        if (i >= waitTime)
+        if (waitTimer >= waitTime)
         {
             updater -= WaitForNextScrean;
-            i = 0;
+            waitTimer = 0;
             if (isNextFrame())
                 FadeOutFrameImageScreen(0);
         }
-        i += Time.deltaTime;
+        waitTimer += Time.deltaTime;
     }
 
     private bool isNextFrame()
@@ -269,8 +269,8 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
 
     void FadeOutBlackScreen()
     {
-        Image botanistOcean = this.gameObject.GetComponent<Image>();
-        botanistOcean.CrossFadeAlpha(0f, 2.5f, ignoreTimeScale);
+        Image background = this.gameObject.GetComponent<Image>();
+        background.CrossFadeAlpha(0f, 2.5f, ignoreTimeScale);
         StartCoroutine("waitToFadeBlackOut");
 
     }
@@ -320,8 +320,8 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
 
         frameHolder[0].CrossFadeAlpha(1f, 0.01f, ignoreTimeScale);
         frameHolder[1].CrossFadeAlpha(1f, 0.01f, ignoreTimeScale);
-        Image botanistOcean = this.gameObject.GetComponent<Image>();
-        botanistOcean.CrossFadeAlpha(1f, 0.01f, ignoreTimeScale);
+        Image background = this.gameObject.GetComponent<Image>();
+        background.CrossFadeAlpha(1f, 0.01f, ignoreTimeScale);
     }
 
     private void IdleFun() { }

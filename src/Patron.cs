@@ -731,8 +731,8 @@ public class Patron : GameView
 		{
 			// The blend value is -1 when the hero is to the left and 1 otherwise, so the block
 			// pose faces the hero.
-			float heroPos = Game.game.hero.transform.position.x < transform.position.x ? -1 : 1;
-			animator.SetFloat("Blend", heroPos);
+			float heroSide = Game.game.hero.transform.position.x < transform.position.x ? -1 : 1;
+			animator.SetFloat("Blend", heroSide);
 			animator.SetTrigger("block");
 		}
 	}

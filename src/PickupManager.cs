@@ -98,9 +98,9 @@ public class PickupManager : TabTale.GameView {
 
 		freeSeats = new List<Seat>();
 
-		var clips = transform.GetComponents<ObjectPooler>();
+		var poolers = transform.GetComponents<ObjectPooler>();
 
-		foreach (var item in clips) {
+		foreach (var item in poolers) {
 			if(item.poolType == "mystery")
 				mysteryBoxPool = item;
 			else if(item.poolType == "currency")

@@ -287,7 +287,7 @@ public class PowerupManager : GameView
                     // Stays 0 unless the item has been upgraded and its in-use item has a
                     // "bonusDuration" property. If that property appears more than once, the last
                     // one wins.
-                    float powerStats = 0f; //bonusDuration
+                    float upgradeBonusDuration = 0f;
                     if(powerLevel>0)
                     {
                         ItemConfigData itemInUsePowers = itemServices.GetInUsePower(igCfg);
@@ -297,7 +297,7 @@ public class PowerupManager : GameView
                             {
                                 if (gpItem.id == "bonusDuration")
                                 {
-                                    powerStats = float.Parse(gpItem.value);
+                                    upgradeBonusDuration = float.Parse(gpItem.value);
                                 }
                             }
                         }
@@ -318,7 +318,7 @@ public class PowerupManager : GameView
                     }
                     // Final duration is the level base plus the upgrade bonus plus the outfit
                     // bonus. For example, 8 + 2 + 1 gives 11 seconds.
-                    power.duration = powerDuration  + powerStats + outfitPoweruptime;
+                    power.duration = powerDuration  + upgradeBonusDuration + outfitPoweruptime;
                     power.weight = 5f;
                     if (Game.game.level.gameMode != GameDefinitions.GameModes.EVENT_MODE)
                     {
@@ -327,7 +327,7 @@ public class PowerupManager : GameView
                         power.weight = powerConfg.weights[int.Parse(Game.game.level.id)-1];
                     }
                     DevDebug.Log("<color=aqua>Power : " + powerConfg.type + " with duration " + power.duration + " sec </color>  weight: " +power.weight);
-                    DevDebug.Log("<color=aqua>Power : " + powerConfg.type + " base duration = " + powerDuration + " || power upgraded duration = " + powerStats + " || outfitDuration = " +outfitPoweruptime + " sec </color>  weight: " +power.weight);
+                    DevDebug.Log("<color=aqua>Power : " + powerConfg.type + " base duration = " + powerDuration + " || power upgraded duration = " + upgradeBonusDuration + " || outfitDuration = " +outfitPoweruptime + " sec </color>  weight: " +power.weight);
                     outfitService.GetModedPowerupChance(power);
                     // powers holds only unlocked types, in powerPrefabs order. Indices into powers
                     // and weights depend on that order.

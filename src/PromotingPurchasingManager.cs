@@ -64,8 +64,8 @@ public class PromotingPurchasingManager : GameView
 	/// Static so the level that last triggered the sale popup survives this view being destroyed
 	/// and is readable through the getter below.
 	/// </summary>
-	private static int indexOfLevelFBShowed = 0;
-	public static int GetPromotingPurchesLevelIndex{ get {return indexOfLevelFBShowed;} }
+	private static int indexOfLevelPromotionShowed = 0;
+	public static int GetPromotingPurchesLevelIndex{ get {return indexOfLevelPromotionShowed;} }
 
 
 	private DateTime startTime, endTime;
@@ -171,8 +171,8 @@ public class PromotingPurchasingManager : GameView
 			return;
 		}
 
-		indexOfLevelFBShowed = 0;
-		indexOfLevelFBShowed = value;
+		indexOfLevelPromotionShowed = 0;
+		indexOfLevelPromotionShowed = value;
 		origins = Origin.GENERIC;
 
 		// ">=" not "==", so any level at or past the configured point can trigger it, limited only

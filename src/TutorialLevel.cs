@@ -1097,8 +1097,8 @@ public class TutorialLevel : GameView
         }
         // The warning reminder closes itself after 2.5 s. The sequenced BEAM_1 waits for a tap on
         // the overlay.
-        float delay = (reminder) ? 2.5f : 0;
-        currentStepCoroutine = StartTutorialStepWithUnscaledTime(0, delay, FindTutorialPointerLocator("BEAM_1_pointer_locator"), tutorialArrow.gameObject, 0f, 0f);
+        float autoDismissTime = (reminder) ? 2.5f : 0;
+        currentStepCoroutine = StartTutorialStepWithUnscaledTime(0, autoDismissTime, FindTutorialPointerLocator("BEAM_1_pointer_locator"), tutorialArrow.gameObject, 0f, 0f);
     }
 
     bool isUnsequencedStep(TutorialStep step)

@@ -666,9 +666,9 @@ public class WatcherBeam : TabTale.GameView {
 		} else {
 			// Width and length grow linearly with elapsed spread time, from 0 to their full values
 			// at spreadTime.
-			var newLength = (float)timer / (float)config.spreadTime;
-			SetWidth(config.widthParam * newLength);
-			SetLength(targetLength * newLength);
+			var spreadProgress = timer / config.spreadTime;
+			SetWidth(config.widthParam * spreadProgress);
+			SetLength(targetLength * spreadProgress);
 		}
 	}
 	void SpreadToSweepDelay() {
@@ -965,7 +965,7 @@ public class WatcherBeam : TabTale.GameView {
 		return Game.game.hero.isFeeding() && Game.game.hero.data.patron.data.mood == PatronConfigData.Mood.ANGRY;
 	}
 
-	void OnReviveStart(ModalPopupRevive.ReasonForRevive reason, float something1, bool something2)
+	void OnReviveStart(ModalPopupRevive.ReasonForRevive reason, float reviveTime, bool showCacheButtonRevive)
 	{}
 	void OnReviveSuccess(int additionalTimeRevive) {
 		// Revive restores gameplay ticking and re-picks a beam, which also re-rolls the appearance
