@@ -236,7 +236,7 @@ public class AskForLivesView: GameView
 
     private void AddFBInviteElement()
     {
-        GameObject element = Instantiate(prefabFBInviteElement) as GameObject;
+        GameObject element = Instantiate(prefabFBInviteElement);
         element.transform.SetParent(parent.transform);
         element.transform.localEulerAngles = new Vector3(0, 0, 0);
         element.transform.localPosition = new Vector3(element.transform.localPosition.x, element.transform.localPosition.y, 0);
@@ -247,7 +247,7 @@ public class AskForLivesView: GameView
     private void ReplaceFriend2WithFBInvite(GameObject friend1)
     {
         AskForLivesElement friend2 = friend1.transform.parent.GetComponent<TwoFriendsElementControl>().friend2;
-        GameObject fbInviteFriends = Instantiate(prefabFBInviteFriends) as GameObject;
+        GameObject fbInviteFriends = Instantiate(prefabFBInviteFriends);
         fbInviteFriends.transform.SetParent(friend1.transform.parent);
         fbInviteFriends.transform.localEulerAngles = new Vector3(0, 0, 0);
         fbInviteFriends.transform.localPosition = friend2.transform.localPosition;

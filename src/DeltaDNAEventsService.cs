@@ -274,9 +274,7 @@ public class DeltaDNAEventsService
         eventParams["levelStars"] = initialLevelNumberOfStars;
         eventParams["terminationReason"] = terminationReason;
         eventParams["userLevel"] = mapStateModel.IndexOfLastLevelFinish(); 
-        // The value is assigned to the same key twice in one expression. The result is identical
-        // to a single assignment.
-        eventParams["userScore"] = eventParams["userScore"] = progressState.GetProgress("LEVEL_SCORE") == null? 0 : progressState.GetProgress("LEVEL_SCORE").value;
+        eventParams["userScore"] = progressState.GetProgress("LEVEL_SCORE") == null? 0 : progressState.GetProgress("LEVEL_SCORE").value;
         eventParams["userXP"] = 0;
 
         DevDebug.Log("<color=yellow>missionAbandoned DDNA params =========== </color>");

@@ -99,8 +99,7 @@ public class Food : GameView
 					currentY += currentSpeed;
 					gameObject.transform.position = endPos + new Vector3 (0, currentY, 0);
 				}
-				Quaternion deltaRotation = gameObject.transform.localRotation * angularSpeed;
-				gameObject.transform.localRotation = deltaRotation;
+				gameObject.transform.localRotation *= angularSpeed;
 				if (gameObject.transform.position.y < floorY) {
 					DevDebug.Log("SPLAT!");
 					Splat ();
@@ -134,7 +133,7 @@ public class Food : GameView
 		//SPLAT SOUND FILE FOR THIS GAME
 		soundManager.PlaySound( CustomSoundMapping.Map.FoodSplat , SoundLayer.Main, false);
 		Transform splatFXPrefabs = Game.game.foodSplatFXPrefabs [UnityEngine.Random.Range (0, Game.game.foodSplatFXPrefabs.Count)];
-		Transform splatFX = ((Transform)Instantiate (splatFXPrefabs)).transform;
+		Transform splatFX = Instantiate (splatFXPrefabs);
 		splatParticleSystem = splatFX.GetComponent<ParticleSystem>();
 		splatFX.parent = gameObject.transform;
 		splatFX.position = new Vector3(gameObject.transform.position.x, gameObject.transform.position.y, destZ - 0.1f);

@@ -27,7 +27,7 @@ public class ForcePressCircle : GameView
 		// goes past the end of the lists.
 		for(int i = 0; i < numRings; i++)
 		{
-			rings.Add((Instantiate(forcePressCircle) as Image).gameObject.GetComponent<Image>());
+			rings.Add(Instantiate(forcePressCircle).gameObject.GetComponent<Image>());
 			rings[i].transform.parent = forcePressCircle.transform.parent;
 			rings[i].transform.position = forcePressCircle.transform.position;
 			rings[i].transform.localScale = forcePressCircle.transform.localScale;
@@ -59,14 +59,14 @@ public class ForcePressCircle : GameView
 		
 		// Rings start one after another, for example duration 1 and 4 rings gives starts 0.25
 		// seconds apart.
-		float delay = duration / (float)numRings;
+		float delay = duration / numRings;
 		float timeNow = Time.time;
 		for(int i = 0; i < numRings; i++)
 		{
 			//if not already active, activate this one
 			if(startTimes[i] < 0)
 			{
-				startTimes[i] = timeNow + (float)i*delay;
+				startTimes[i] = timeNow + i*delay;
 				rings[i].rectTransform.position = forcePressCircle.rectTransform.position;
 				rings[i].enabled = false;
 			}
@@ -83,7 +83,6 @@ public class ForcePressCircle : GameView
 			{
 				float start = startTimes[i];
 				float now = Time.time;
-				bool enabled = rings[i].enabled;
 				if(start > -1 && now >= start)
 				{
 					if(!rings[i].enabled)

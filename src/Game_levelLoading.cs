@@ -63,7 +63,7 @@ public partial class Game : GameView
         {
             prefab = Resources.Load("Prefabs/" + visualConfig.background) as GameObject;
             // Placed at z 100, behind the gameplay objects.
-            go = GameObject.Instantiate(prefab, new Vector3(0, 0, 100), Quaternion.identity) as GameObject;
+            go = GameObject.Instantiate(prefab, new Vector3(0, 0, 100), Quaternion.identity);
 		    tr = go.transform;
             room = go.GetComponent<Room>();
             if (room == null)
@@ -81,7 +81,7 @@ public partial class Game : GameView
                 var variants = visualConfig.obstaclesToChoices[description.itemName];
                 string choicename = variants[UnityEngine.Random.Range(0, variants.Count)];
                 prefab = Resources.Load("Prefabs/" + choicename) as GameObject;
-                go = GameObject.Instantiate(prefab, description.localPosition, Quaternion.identity) as GameObject;
+                go = GameObject.Instantiate(prefab, description.localPosition, Quaternion.identity);
                 tr = go.transform;
 
                 // Depth is derived from the position, so objects lower on screen are drawn in
@@ -126,7 +126,7 @@ public partial class Game : GameView
                 var variants = visualConfig.touchPositionsToChoices[description.itemName];
                 string choicename = variants[UnityEngine.Random.Range(0, variants.Count)];
                 prefab = Resources.Load("Prefabs/" + choicename) as GameObject;
-                go = GameObject.Instantiate(prefab, description.localPosition, Quaternion.identity) as GameObject;
+                go = GameObject.Instantiate(prefab, description.localPosition, Quaternion.identity);
                 tr = go.transform;
                 tr.localRotation = description.localRotation;
                 var seat = go.GetComponent<Seat>();
@@ -155,7 +155,7 @@ public partial class Game : GameView
                 var variants = visualConfig.decorationToChoices[description.itemName];
                 string choicename = variants[UnityEngine.Random.Range(0, variants.Count)];
                 prefab = Resources.Load("Prefabs/" + choicename) as GameObject;
-                go = GameObject.Instantiate(prefab, description.localPosition, Quaternion.identity) as GameObject;
+                go = GameObject.Instantiate(prefab, description.localPosition, Quaternion.identity);
                 tr = go.transform;
                 Vector3 offsetedPosition = description.localPosition.GameZOffset();
                 tr.GetChild(0).transform.localPosition = offsetedPosition;
@@ -195,7 +195,7 @@ public partial class Game : GameView
 			 var variants = visualConfig.patronToChoices[patronData.visual];
 			 string choicename = variants[UnityEngine.Random.Range(0, variants.Count)];
 			 prefab = Resources.Load("Prefabs/"+choicename) as GameObject;
-			 go = GameObject.Instantiate(prefab, auxDescription.localPosition, Quaternion.identity) as GameObject;
+			 go = GameObject.Instantiate(prefab, auxDescription.localPosition, Quaternion.identity);
 			 tr = go.transform;
 
 			 Patron patron = go.GetComponent<Patron>();
@@ -207,14 +207,14 @@ public partial class Game : GameView
 			 allPatrons.Add(tr);
 			
 			 prefab = Resources.Load("Prefabs/"+"Checkmark") as GameObject;
-			 go = GameObject.Instantiate(prefab, patron.transform.position, Quaternion.identity) as GameObject;
+			 go = GameObject.Instantiate(prefab, patron.transform.position, Quaternion.identity);
 			 go.transform.parent = patron.visual;
 			 go.transform.position = patron.visual.transform.position;
 			 patron.checkMark = go.transform;
 			 patron.checkMark.gameObject.SetActive(false);
 			
 			 prefab = Resources.Load("Prefabs/"+"XMark") as GameObject;
-			 go = GameObject.Instantiate(prefab, patron.transform.position, Quaternion.identity) as GameObject;
+			 go = GameObject.Instantiate(prefab, patron.transform.position, Quaternion.identity);
 			 go.transform.parent = patron.visual;
 			 go.transform.position = patron.visual.transform.position;
 			 patron.xMark = go.transform;
@@ -222,7 +222,7 @@ public partial class Game : GameView
 			
 			
 			 prefab = Resources.Load("Prefabs/"+"glow_red_patron_leaving") as GameObject;
-			 go = GameObject.Instantiate(prefab, patron.transform.position, Quaternion.identity) as GameObject;
+			 go = GameObject.Instantiate(prefab, patron.transform.position, Quaternion.identity);
 			 go.transform.parent = patron.visual;
 			 go.transform.position = patron.visual.transform.position;
 			 patron.redGlowWhenLeaving = go.transform;
@@ -237,7 +237,7 @@ public partial class Game : GameView
         {
             string variant = visualConfig.safeZoneChoices[UnityEngine.Random.Range(0, visualConfig.safeZoneChoices.Count)];
             prefab = Resources.Load("Prefabs/" + variant) as GameObject;
-            go = GameObject.Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+            go = GameObject.Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);
             go.name = "SafeZone";
             chair = go.GetComponent<Seat>();
 
@@ -287,7 +287,7 @@ public partial class Game : GameView
         }
         prefab = Resources.Load("Prefabs/" + "Garfield") as GameObject;
         // Spawned off-screen at y 1000, then moved onto the safe-zone sitting spot.
-        go = GameObject.Instantiate(prefab, new Vector3(0, 1000, 0), Quaternion.identity) as GameObject;
+        go = GameObject.Instantiate(prefab, new Vector3(0, 1000, 0), Quaternion.identity);
         hero = go.GetComponent<Hero>();
         hero.startMarker = safeZoneTransform.gameObject;
         hero.gameObject.transform.position = chair.sittingSpot.position;
@@ -299,7 +299,7 @@ public partial class Game : GameView
         
         if (disgustingFood == null)
         {
-            go = GameObject.Instantiate(room.disgustingFood, new Vector3(0, 1000, 0), Quaternion.identity) as GameObject;
+            go = GameObject.Instantiate(room.disgustingFood, new Vector3(0, 1000, 0), Quaternion.identity);
             disgustingFood = go.transform;
             disgustingFood.transform.position = chair.sittingSpot.position + new Vector3(0, yOffsetFromTheSittingSpot, -1.0f);
         }
@@ -315,7 +315,7 @@ public partial class Game : GameView
         var choic = visualConfig.watcherToChoices[watcherConfig.visualName];
         string choic_name = choic[UnityEngine.Random.Range(0, choic.Count)];
         prefab = Resources.Load("Prefabs/" + choic_name) as GameObject;
-        go = GameObject.Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+        go = GameObject.Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);
         watcherTransform = go.transform;
         watcherTransform.parent = room.watcherPosition;
         watcherTransform.localPosition = Vector3.zero;
@@ -353,7 +353,7 @@ public partial class Game : GameView
             var ch = visualConfig.principaChoices;
             string name = ch[UnityEngine.Random.Range(0, ch.Count)];
             prefab = Resources.Load("Prefabs/" + name) as GameObject;
-            go = GameObject.Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+            go = GameObject.Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);
             principalTransform = go.transform;
             principalTransform.parent = room.transform;
             principalTransform.position = room.principalPosition.transform.position;
@@ -388,7 +388,7 @@ public partial class Game : GameView
             Destroy(odie.gameObject);
         }
         prefab = Resources.Load("Prefabs/" + "Odie") as GameObject;
-        GameObject odieObject = GameObject.Instantiate(prefab, new Vector3(-13, 0, 0), Quaternion.identity) as GameObject;
+        GameObject odieObject = GameObject.Instantiate(prefab, new Vector3(-13, 0, 0), Quaternion.identity);
         odie = odieObject.transform.GetComponent<Odie>();
 
         // levelData is built only after the scene is set, and the tutorial setup runs once

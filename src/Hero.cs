@@ -858,8 +858,7 @@ public class Hero : GameView {
 
     void adjustZAtStartSeat(Vector3 seatPos)
     {
-        Vector3 v3 = new Vector3(seatPos.x, seatPos.y, seatPos.y * 5f - zOffsetTowardsCameraWhenSitting);
-        visual.transform.position = v3;
+        visual.transform.position = new Vector3(seatPos.x, seatPos.y, seatPos.y * 5f - zOffsetTowardsCameraWhenSitting);
     }
 
     public void StandUp()
@@ -985,13 +984,6 @@ public class Hero : GameView {
 
     public bool insidePlayArea(Vector2 position)
     {
-        int mask = LayerMask.GetMask("PlayArea");
-
-        var offset = new Vector3(position.x, position.y, -100);
-
-        var playAreaBounds = this.playAreaBounds;
-        
-       
         // The bounds test is strict, so points exactly on the edge count as outside. The bounds
         // are captured in OnGameObjectReferencesValid; before that they are all zero and every
         // point fails.
@@ -1326,12 +1318,12 @@ public class Hero : GameView {
             if (food.transform.childCount > 0)
             {
                 var child = food.transform.GetChild(0);
-                var prefab = Instantiate(child.gameObject, child.transform.position, Quaternion.identity) as GameObject;
+                var foodCopy = Instantiate(child.gameObject, child.transform.position, Quaternion.identity);
                 float pixel = 0.2f;
                 child.transform.position += new Vector3(-pixel, 0, 0);
-                prefab.transform.rotation = Quaternion.Euler(0f, 180f, 60f);
-                prefab.transform.parent = food.transform;
-                prefab.transform.position += new Vector3(pixel, 0, 0);
+                foodCopy.transform.rotation = Quaternion.Euler(0f, 180f, 60f);
+                foodCopy.transform.parent = food.transform;
+                foodCopy.transform.position += new Vector3(pixel, 0, 0);
             }
         }
 
@@ -1424,8 +1416,7 @@ public class Hero : GameView {
     /// </summary>
     public void ToggleVisibility(Animator costumeOrHero)
     {
-        var distance = -100000f;
-        distance = costumeOrHero.transform.position.z < 0f ? 0f : distance;
+        var distance = costumeOrHero.transform.position.z < 0f ? 0f : -100000f;
         costumeOrHero.transform.position = new Vector3(visual.transform.position.x, visual.transform.position.y, visual.transform.position.z + distance);
     }
 

@@ -230,7 +230,7 @@ public class ItemServices
     /// </summary>
     public void SetImageDuplicateOnItemHolder(GameObject holder, GameObject prefab, float scale = 1)
     {
-        GameObject duplicateObj = GameObject.Instantiate(prefab) as GameObject;
+        GameObject duplicateObj = GameObject.Instantiate(prefab);
         duplicateObj.transform.parent = holder.transform;
         duplicateObj.transform.localPosition = Vector3.zero;
         duplicateObj.transform.localScale = new Vector3(scale, scale, 1);

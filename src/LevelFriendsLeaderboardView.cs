@@ -281,7 +281,7 @@ public class LevelFriendsLeaderboardView : GameView
 
 	private FBFriendListElement GetLeaderboardElement()
 	{
-		GameObject view = GameObject.Instantiate (prefab) as GameObject;
+		GameObject view = GameObject.Instantiate (prefab);
 		view.GetComponent<FBFriendListElement> ().leaderboardView = this;
 		return view.GetComponent<FBFriendListElement>();
 	}

@@ -280,7 +280,7 @@ public class MessagesListView : GameView {
 
 	private MessageAndPrizeItem GetMessageAsksElement()
 	{
-		GameObject listElementObject = Instantiate(prefabMessageAsks) as GameObject;
+		GameObject listElementObject = Instantiate(prefabMessageAsks);
 		
 		MessageAndPrizeItem messageElement = listElementObject.GetComponent<MessageAndPrizeItem>();
 		messageElement.messagesListView = this;
@@ -290,7 +290,7 @@ public class MessagesListView : GameView {
 	
 	private MessageAndPrizeItem GetMessageSentElement()
 	{
-		GameObject listElementObject = Instantiate(prefabMessageSent) as GameObject;
+		GameObject listElementObject = Instantiate(prefabMessageSent);
 		
 		MessageAndPrizeItem messageElement = listElementObject.GetComponent<MessageAndPrizeItem>();
 		messageElement.messagesListView = this;
@@ -302,7 +302,7 @@ public class MessagesListView : GameView {
 
 	private MessageAndPrizeItem GetPrizeEventEndElement()
 	{
-		GameObject listElementObject = Instantiate(prefabPrizeEventEnd) as GameObject;
+		GameObject listElementObject = Instantiate(prefabPrizeEventEnd);
 		
 		MessageAndPrizeItem prizeElement = listElementObject.GetComponent<MessageAndPrizeItem>();
 		prizeElement.messagesListView = this;
@@ -313,7 +313,7 @@ public class MessagesListView : GameView {
 
 	private MessageAndPrizeItem GetPrizeGiftElement()
 	{
-		GameObject listElementObject = Instantiate(prefabPrizeGift) as GameObject;
+		GameObject listElementObject = Instantiate(prefabPrizeGift);
 		
 		MessageAndPrizeItem prizeElement = listElementObject.GetComponent<MessageAndPrizeItem>();
 		prizeElement.messagesListView = this;

@@ -272,7 +272,7 @@ public class ModalMysteryBoxPrizeListView : BaseModalView,IBackButtonListener
         {
             if(i > 0)
             {
-                GameObject item = Instantiate(firstCloneItem) as GameObject;
+                GameObject item = Instantiate(firstCloneItem);
                 // The new name differs from "item", so RemoveChildrenFromPanel destroys this clone
                 // on the next fill.
                 item.name="item"+i;

@@ -274,7 +274,7 @@ public class ModalPopupEventLeaderboard : BaseModalView, IBackButtonListener
 
 	private EventLeaderboardItem GetLeaderboardElement()
 	{
-		GameObject item = Instantiate(prefab) as GameObject;
+		GameObject item = Instantiate(prefab);
 	
 		return item.GetComponent<EventLeaderboardItem>();
 	}

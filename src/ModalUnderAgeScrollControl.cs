@@ -221,7 +221,7 @@ public class ModalUnderAgeScrollControl : MonoBehaviour, IDragHandler, IBeginDra
         // "--", and indices above 25 show i (26 to 100).
         for (int i = 0; i <= 100; i++)
         {
-            GameObject addItem = Instantiate(ItemTamplateYear) as GameObject;
+            GameObject addItem = Instantiate(ItemTamplateYear);
             addItem.name = "item_" + i;
             addItem.transform.parent = ParentAnch.transform;
             newAgeNumPos = addItem.transform.position;

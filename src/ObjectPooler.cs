@@ -21,7 +21,7 @@ public class ObjectPooler : MonoBehaviour {
 	void Start () {
 		pooledObjects = new List<GameObject>();
 		for (int i=0;i < pooledAmount;i++){
-			GameObject obj = (GameObject)Instantiate(pooledObject);
+			GameObject obj = Instantiate(pooledObject);
 			obj.SetActive(false);
 			pooledObjects.Add(obj);
 		}
@@ -37,7 +37,7 @@ public class ObjectPooler : MonoBehaviour {
 			}
 		}
 		if (willGrow){
-			GameObject obj = (GameObject)Instantiate(pooledObject);
+			GameObject obj = Instantiate(pooledObject);
 			pooledObjects.Add (obj);
 			return obj;
 		}

@@ -223,7 +223,7 @@ public class PowerupManager : GameView
 
     void SetupPowers()
     {
-        powerTom = (Powerup)Instantiate(powerTomPrefab, new Vector3(0,0,0),Quaternion.identity);
+        powerTom = Instantiate(powerTomPrefab, new Vector3(0,0,0),Quaternion.identity);
         PowerupConfigData powerTomData = powersConfigModel.GetConfig (PowerupConfigData.Type.TOM.ToString());
         powerTom.duration = 5f;
         if (Game.game.level.gameMode != GameDefinitions.GameModes.EVENT_MODE)
@@ -254,7 +254,7 @@ public class PowerupManager : GameView
 	        {
                 if(powerPrefab.powerType == PowerupConfigData.Type.INVISIBILITY)
                 {
-                    var power = Instantiate(powerPrefab, new Vector3(0,0,0),Quaternion.identity) as Powerup;
+                    var power = Instantiate(powerPrefab, new Vector3(0,0,0),Quaternion.identity);
                     power.gameObject.SetActive (false);
                     if(Game.game.activeOutfit != null)
 			        {
@@ -302,7 +302,7 @@ public class PowerupManager : GameView
                             }
                         }
                     }
-                    var power = Instantiate(powerPrefab, new Vector3(0,0,0),Quaternion.identity) as Powerup;
+                    var power = Instantiate(powerPrefab, new Vector3(0,0,0),Quaternion.identity);
                     power.gameObject.SetActive (false);
 
                     PowerupConfigData powerConfg = powersConfigModel.GetConfig(power.powerType.ToString());

@@ -39,7 +39,7 @@ public class SaveGameChecker
             if (dialogObject == null)
             {
                 GameObject prefab = Resources.Load("UpdatingGameProgress") as GameObject;
-                dialogObject = GameObject.Instantiate(prefab) as GameObject;
+                dialogObject = GameObject.Instantiate(prefab);
                 dialogObject.SetActive(true);
 
                 dialogObject.transform.FindChild("TextPlate").FindChild("Text").gameObject.GetComponent<Text>().text = GameLocalization.Get("updatingGameProgress");

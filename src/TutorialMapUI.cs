@@ -125,8 +125,8 @@ public class TutorialMapUI : GameView
 
     /// <summary>
     /// Level thresholds: events appear from EVENT_LEVEL_HIDE, the daily reward from
-    /// DAILY_REWARD_LEVEL_HIDE, shop tutorial at 3, upgrade tutorial at 7, lives tutorial one level
-    /// before energy is enabled.
+    /// DAILY_REWARD_LEVEL_HIDE, shop tutorial at UNLOCK_ME_SHOP_BUTTONS, upgrade tutorial at 7,
+    /// lives tutorial one level before energy is enabled.
     /// </summary>
     public void ManageTutorialUI(int levelIndex)
     {
@@ -174,7 +174,7 @@ public class TutorialMapUI : GameView
         // Shop tutorial
         isMysteryBoxTutShown = mapStateModel.IsMysteryBoxTutorialShown();
 
-        if (levelIndex == 3 && !isMysteryBoxTutShown)
+        if (levelIndex == UNLOCK_ME_SHOP_BUTTONS && !isMysteryBoxTutShown)
         {
             // Moving the button to last sibling draws it above the dark overlay so the highlighted
             // button stays visible.

@@ -180,7 +180,6 @@ public class WatcherBeam : TabTale.GameView {
 		currentBeam = normalBeam;
 		// initialLengthVector is the full-length spotlight offset; SetLength scales it, so 0 puts
 		// the spotlight at the cone origin and 1 at full length.
-		Vector3 initialLengthPosition = currentBeam.spotlight.position; 
 		initialLengthVector = currentBeam.spotlight.localPosition - currentBeam.cone.transform.localPosition;
 		currentBeam.cone.gameObject.SetActive (false);
 		currentBeam.spotlight.gameObject.SetActive (false);
@@ -367,7 +366,6 @@ public class WatcherBeam : TabTale.GameView {
 		SetBeamToTable(alertBeamTarget, false);
 		watcher.StartWatching();
 		WarningTrigger("open");
-		AnimatorStateInfo state = watcher.animator.GetCurrentAnimatorStateInfo(0);
 		ResetTimer();
 		SwitchState(State.WARNING_OPEN);
 	}
@@ -679,7 +677,6 @@ public class WatcherBeam : TabTale.GameView {
 	}
 	void Sweeping() {
 		currentAngle += direction * angularSpeed * Time.deltaTime;
-		var directionString = direction >= 0 ? "+" : "-";
 		if (Mathf.Abs(currentAngle) >= maxSwingHalfAngle && currentAngle * direction > 0f) {
 			// Clamps onto the edge the beam is moving toward, so an overshoot within one frame does
 			// not accumulate across passes; a beam aimed past an edge sweeps in toward the centre.
