@@ -274,9 +274,7 @@ public class DeltaDNAEventsService
         eventParams["levelStars"] = initialLevelNumberOfStars;
         eventParams["terminationReason"] = terminationReason;
         eventParams["userLevel"] = mapStateModel.IndexOfLastLevelFinish(); 
-        // The value is assigned to the same key twice in one expression. The result is identical
-        // to a single assignment.
-        eventParams["userScore"] = eventParams["userScore"] = progressState.GetProgress("LEVEL_SCORE") == null? 0 : progressState.GetProgress("LEVEL_SCORE").value;
+        eventParams["userScore"] = progressState.GetProgress("LEVEL_SCORE") == null? 0 : progressState.GetProgress("LEVEL_SCORE").value;
         eventParams["userXP"] = 0;
 
         DevDebug.Log("<color=yellow>missionAbandoned DDNA params =========== </color>");
@@ -663,8 +661,7 @@ Debug.LogWarning("transaction DDNA params : idItem = "+idItem+" reciveItemAmount
         {
             // Currencies go into a List, while items go into an array. Both hold {
             // virtualCurrency: {...} } wrappers.
-            List<Dictionary<string, object>> thisItemList = new List<Dictionary<string, object>>();
-            int counter = 0;
+            List<Dictionary<string, object>> currencyList = new List<Dictionary<string, object>>();
             foreach(VirtualCurrencyData vCurrencyData in virtualCurrencies)
             {
                 Dictionary<string, object> tempParamsObject = new Dictionary<string, object>();
@@ -673,10 +670,9 @@ Debug.LogWarning("transaction DDNA params : idItem = "+idItem+" reciveItemAmount
                 virtualCurrencyParams.Add("virtualCurrencyName", vCurrencyData.virtualCurrencyName);
                 virtualCurrencyParams.Add("virtualCurrencyType", vCurrencyData.virtualCurrencyType);
                 tempParamsObject.Add("virtualCurrency", virtualCurrencyParams);
-                thisItemList.Add(tempParamsObject);
-                counter++;
+                currencyList.Add(tempParamsObject);
             }
-            rewardProductsParams["virtualCurrencies"] = thisItemList;
+            rewardProductsParams["virtualCurrencies"] = currencyList;
 
             Debug.LogWarning(virtualCurrencies.ToString());
         }
