@@ -248,7 +248,6 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
     string typeOfrevard = string.Empty;
     bool isDoubled;
     bool isSomethingUnlocked;
-    bool unlockBlocksDouble;
     private List<VirtualCurrencyData> virtualCurencyRewardList = new List<VirtualCurrencyData>();
     private List<TransactionItemData> transactionItemRewardList = new List<TransactionItemData>();
     string unlockGroupId = string.Empty;
@@ -591,8 +590,8 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
         btnGreenDouble.SetActive(true);
         btnGreenDouble.transform.localScale = Vector3.zero;
         Button doubleUpButton = btnGreenDouble.GetComponent<Button>();
-        // isSomethingUnlocked is read before it is cleared below; SetData already clears it before
-        // the start signal, so here it is normally false.
+        // isSomethingUnlocked is set by SetData's unlock check and cleared only by the next
+        // SetData, so an unlock keeps the double off for this box.
         if (iRewaredAds.IsAdReady() && networkCheck.HasInternetConnection() && !isSomethingUnlocked)
         {
             doubleUpButton.interactable = true;
@@ -601,8 +600,6 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
         {
             doubleUpButton.interactable = false;
         }
-        unlockBlocksDouble = isSomethingUnlocked;
-        isSomethingUnlocked = false;
 
         descriptionTiteGObj = secondSreen.transform.FindChild("MaskImage/THERESTFORITEM").gameObject;
         descriptionTiteText = descriptionTiteGObj.GetComponent<Text>();
@@ -684,7 +681,7 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
 
     void OnAdIsReady(bool active)
     {
-        bool show = active && !isDoubled && !isSomethingUnlocked && !unlockBlocksDouble;
+        bool show = active && !isDoubled && !isSomethingUnlocked;
         btnGreenDouble.GetComponent<Button>().interactable = show;
         btnGreenDouble.SetActive(show);
     }
