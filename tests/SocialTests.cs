@@ -115,29 +115,20 @@ public class SocialTests
         Assert.Contains("\"askFor\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "requests.json")));
     }
 
-    [Fact]
-    public void AskForLivesWithAnEvenCountAddsTheInviteAsARowOfItsOwn()
+    // The player's own id among the friends is skipped without breaking the pairs.
+    [Theory]
+    [InlineData("{ \"friends\": [ { \"id\": \"ann\", \"name\": \"Ann\" }, { \"id\": \"bob\", \"name\": \"Bob\" } ] }")]
+    [InlineData("{ \"friends\": [ { \"id\": \"ann\", \"name\": \"Ann\" }, { \"id\": \"local-player\", \"name\": \"Me\" }, { \"id\": \"bob\", \"name\": \"Bob\" } ] }")]
+    public void AskForLivesWithAnEvenCountAddsTheInviteAsARowOfItsOwn(string social)
     {
-        Boot(1, "{ \"friends\": [ { \"id\": \"ann\", \"name\": \"Ann\" }, { \"id\": \"bob\", \"name\": \"Bob\" } ] }");
-        Get<ISocialNetworkService>().Login();
-        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/AskForLivesPopup"), true, true);
-        Get<AskForLivesPopupModalStarted>().Dispatch();
-        Transform list = Play.Find<AskForLivesView>().parent.transform;
-        Assert.Equal(2, list.childCount);
-        Assert.True(list.GetChild(0).GetComponent<TwoFriendsElementControl>().friend2.gameObject.activeSelf);
-        Assert.StartsWith("FBInviteElement", list.GetChild(1).name);
-    }
-
-    [Fact]
-    public void AskForLivesSkipsThePlayersOwnIdWithoutBreakingThePairs()
-    {
-        Boot(1, "{ \"friends\": [ { \"id\": \"ann\", \"name\": \"Ann\" }, { \"id\": \"local-player\", \"name\": \"Me\" }, { \"id\": \"bob\", \"name\": \"Bob\" } ] }");
+        Boot(1, social);
         Get<ISocialNetworkService>().Login();
         Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/AskForLivesPopup"), true, true);
         Get<AskForLivesPopupModalStarted>().Dispatch();
         Transform list = Play.Find<AskForLivesView>().parent.transform;
         Assert.Equal(2, list.childCount);
         TwoFriendsElementControl pair = list.GetChild(0).GetComponent<TwoFriendsElementControl>();
+        Assert.True(pair.friend2.gameObject.activeSelf);
         Assert.Equal("Ann Bob", pair.friend1.name.text + " " + pair.friend2.name.text);
         Assert.StartsWith("FBInviteElement", list.GetChild(1).name);
     }
