@@ -206,8 +206,7 @@ public class ModalUnlockPopup : BaseModalView, IBackButtonListener
     }
 
 	/// <summary>
-	/// levelStation is kept from an earlier opening when null is passed, so a stale station can be
-	/// used for the pre-level popup.
+	/// levelStation is the one passed with this opening; null means no station.
 	/// </summary>
 	private void OnUnlockPopupModalStarted (bool openPreLevel, string groupID, LevelStation levelStation)
 	{
@@ -222,8 +221,7 @@ public class ModalUnlockPopup : BaseModalView, IBackButtonListener
         itemServices.Init();
         this.openPreLevel = openPreLevel;
 
-		if (levelStation != null)
-			this.levelStation = levelStation;
+		this.levelStation = levelStation;
         
         this.groupID = groupID;
 
