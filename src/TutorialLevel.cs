@@ -1213,6 +1213,8 @@ public class TutorialLevel : GameView
     {
         if (currentLevelType == TutorialLevelType.ANGER && !isFinishedStep(TutorialStep.ANGER_STEP_2))
         {
+            patronPos = patron.transform;
+            angredPatronVisualEffects = patron.angryFX;
             StartNextStep();
         }
     }
