@@ -336,7 +336,7 @@ public class ModalPopupPromotingPurches : BaseModalView, IBackButtonListener
 
     /// <summary>
     /// Items with the same id are merged by adding their quantities onto the first instance found.
-    /// That instance comes from itemConfigModel, so the stored config item itself is changed.
+    /// That instance is a copy of the fields read here, so the stored config item is not changed.
     /// </summary>
     private List<ItemConfigData> GetAndSortAllItemsFromGroup(ItemGroupConfigData itemGroupData)
     {
@@ -357,7 +357,7 @@ public class ModalPopupPromotingPurches : BaseModalView, IBackButtonListener
             }
             if(!contains)
             {
-                localSearchItems.Add(item);
+                localSearchItems.Add(new ItemConfigData { id = item.id, index = item.index, category = item.category, itemType = item.itemType, quantity = item.quantity });
             }
         }
         // Sorting is by ascending index; ties keep no guaranteed order, because List.Sort is not

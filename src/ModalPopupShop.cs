@@ -804,8 +804,9 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
                     break;
                 }
             }
+            // A copy, so a later union does not change the stored config item.
             if (!isUnionOccured)
-                sortedItems.Add(itemData);
+                sortedItems.Add(new ItemConfigData { id = itemData.id, index = itemData.index, itemType = itemData.itemType, quantity = itemData.quantity, iapConfigId = itemData.iapConfigId, properties = itemData.properties });
             
         }
         sortedItems.Sort((ItemConfigData x, ItemConfigData y) =>
